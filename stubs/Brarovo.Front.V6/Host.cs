@@ -1,0 +1,31 @@
+// Front stand-in: what one API version (6, or 7 when built with V7) publishes, and how it names each fault.
+using System;
+using Brarovo.Front.Api.Exceptions;
+using Brarovo.Front.Api.Ipc;
+using Brarovo.Front.Model;
+
+namespace Brarovo.Front.Service
+{
+    public static class Host
+    {
+        public static Version ContractVersion => typeof(IPluginHostingService).Assembly.GetName().Version;
+
+        public static MarshalByRefObject CreatePluginHostingService(Restaurant restaurant)
+        {
+            FaultSinkProvider.Translators[typeof(IPluginHostingService).Assembly] = Translate;
+            FaultSinkProvider.Translators[typeof(Host).Assembly] = Translate;
+            return new PluginHostingService(new ServiceProvider(new OperationService(restaurant)));
+        }
+
+        private static Exception Translate(Fault fault)
+        {
+            switch (fault.Kind)
+            {
+                case FaultKind.Authentication:
+                    return new AuthenticationException(fault.Message);
+                default:
+                    return new InvalidOperationException(fault.Message);
+            }
+        }
+    }
+}
