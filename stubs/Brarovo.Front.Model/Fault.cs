@@ -6,6 +6,11 @@ namespace Brarovo.Front.Model
     public enum FaultKind
     {
         Authentication,
+        ConstraintViolation,
+        PermissionDenied,
+        EntityNotFound,
+        EntityUsing,
+        CannotAddInactiveProduct,
     }
 
     public sealed class Fault : Exception
@@ -16,5 +21,11 @@ namespace Brarovo.Front.Model
         }
 
         public FaultKind Kind { get; }
+
+        public static void Check(bool condition, string message)
+        {
+            if (!condition)
+                throw new Fault(FaultKind.ConstraintViolation, message);
+        }
     }
 }

@@ -16,11 +16,46 @@ namespace Brarovo.Front.Model
 
         public List<User> Users { get; } = new List<User>();
 
+        /// <summary>What changes; replaced whole when a submit fails.</summary>
+        public State State { get; private set; } = new State();
+
         /// <summary>Runs <paramref name="action"/> under the restaurant's lock: one change at a time.</summary>
         public T Locked<T>(Func<T> action)
         {
             lock (sync)
                 return action();
+        }
+
+        public void Locked(Action action)
+        {
+            lock (sync)
+                action();
+        }
+
+        /// <summary>Applies the changes all or nothing: when one of them throws, the state is restored.</summary>
+        public void Submit(Action changes)
+        {
+            lock (sync)
+            {
+                var backup = State.Copy();
+                try
+                {
+                    changes();
+                }
+                catch
+                {
+                    State = backup;
+                    throw;
+                }
+            }
+        }
+
+        /// <summary>Runs <paramref name="action"/> as a submit of its own.</summary>
+        public T Submit<T>(Func<T> action)
+        {
+            var result = default(T);
+            Submit(() => { result = action(); });
+            return result;
         }
 
         public User AuthenticateByPin(string pin)

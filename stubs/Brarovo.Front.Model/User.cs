@@ -1,19 +1,35 @@
-// Front stand-in: a user of the restaurant.
+// Front stand-in: a user of the restaurant and the rights the suites rely on.
 using System;
+using System.Collections.Generic;
 
 namespace Brarovo.Front.Model
 {
+    public enum Right
+    {
+        /// <summary>Open a second order on a table that has one.</summary>
+        OrderOnOccupiedTable,
+        ChangePriceCategory,
+    }
+
     public sealed class User
     {
-        public User(Guid id, string name, string pin)
+        public User(Guid id, string name, string pin, params Right[] rights)
         {
             Id = id;
             Name = name;
             Pin = pin;
+            Rights = new HashSet<Right>(rights);
         }
 
         public Guid Id { get; }
         public string Name { get; }
         public string Pin { get; }
+        public HashSet<Right> Rights { get; }
+
+        public void Demand(Right right)
+        {
+            if (!Rights.Contains(right))
+                throw new Fault(FaultKind.PermissionDenied, string.Format("{0} has no right {1}.", Name, right));
+        }
     }
 }

@@ -1,0 +1,87 @@
+// Front stand-in: an order with its guests and items, as the restaurant keeps it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Brarovo.Front.Model
+{
+    public enum OrderStatus
+    {
+        New,
+        Bill,
+        Closed,
+        Deleted,
+    }
+
+    public enum ItemStatus
+    {
+        Added,
+        Printed,
+        CookingStarted,
+        Served,
+    }
+
+    [Serializable]
+    public sealed class Order
+    {
+        public Guid Id;
+        public int Number;
+        public List<Guid> TableIds = new List<Guid>();
+        public Guid WaiterId;
+        public OrderStatus Status;
+        public DateTime OpenTime;
+        public DateTime? BillTime;
+        public DateTime? CloseTime;
+        public List<Guest> Guests = new List<Guest>();
+        public List<OrderItem> Items = new List<OrderItem>();
+        public Guid? OrderTypeId;
+        public Guid? PriceCategoryId;
+        public int? EstimatedGuestsCount;
+        public Dictionary<string, string> ExternalData = new Dictionary<string, string>();
+
+        public IEnumerable<OrderItem> ActiveItems => Items.Where(item => !item.IsDeleted);
+
+        public decimal FullSum => ActiveItems.Sum(item => item.Cost);
+
+        public Guest Guest(Guid guestId)
+        {
+            return Guests.FirstOrDefault(guest => guest.Id == guestId);
+        }
+
+        public OrderItem Item(Guid itemId)
+        {
+            return Items.FirstOrDefault(item => item.Id == itemId);
+        }
+    }
+
+    [Serializable]
+    public sealed class Guest
+    {
+        public Guid Id;
+        public string Name;
+    }
+
+    [Serializable]
+    public sealed class OrderItem
+    {
+        public Guid Id;
+        public Guid ProductId;
+        public Guid GuestId;
+        public decimal Amount;
+        public decimal Price;
+        public decimal? TaxPercent;
+        /// <summary>The course number: 0 is the VIP course, 1 the main course, then the second, third, fourth.</summary>
+        public int Course = 1;
+        public Guid? SizeId;
+        public ItemStatus Status;
+        public DateTime? PrintTime;
+        public DateTime? CookingStartTime;
+        public DateTime? ServeTime;
+        public bool IsDeleted;
+        public string Comment;
+
+        public decimal Cost => Price * Amount;
+
+        public bool IsPrinted => Status != ItemStatus.Added;
+    }
+}

@@ -1,0 +1,255 @@
+// Front stand-in: orders, guests and product items, with the checks the Front makes on them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Brarovo.Front.Model
+{
+    public sealed partial class Restaurant
+    {
+        public const int MaxGuestNameLength = 100;
+        public const decimal MaxAmount = 1000m;
+
+        public Dictionary<Guid, Product> Products { get; } = new Dictionary<Guid, Product>();
+        public List<ProductGroup> ProductGroups { get; } = new List<ProductGroup>();
+        public List<ProductScale> Scales { get; } = new List<ProductScale>();
+        public List<Section> Sections { get; } = new List<Section>();
+        public List<OrderType> OrderTypes { get; } = new List<OrderType>();
+        public List<PriceCategory> PriceCategories { get; } = new List<PriceCategory>();
+
+        public Table Table(Guid tableId)
+        {
+            return Sections.SelectMany(section => section.Tables).FirstOrDefault(table => table.Id == tableId)
+                ?? throw new Fault(FaultKind.EntityNotFound, "No such table.");
+        }
+
+        public Product Product(Guid productId)
+        {
+            return Products.TryGetValue(productId, out var product) ? product : throw new Fault(FaultKind.EntityNotFound, "No such product.");
+        }
+
+        public OrderType OrderType(Guid orderTypeId)
+        {
+            return OrderTypes.FirstOrDefault(type => type.Id == orderTypeId) ?? throw new Fault(FaultKind.EntityNotFound, "No such order type.");
+        }
+
+        public Order Order(Guid orderId)
+        {
+            return State.Orders.TryGetValue(orderId, out var order) && order.Status != OrderStatus.Deleted
+                ? order
+                : throw new Fault(FaultKind.EntityNotFound, "No such order.");
+        }
+
+        public Order TryGetOrder(Guid orderId)
+        {
+            return State.Orders.TryGetValue(orderId, out var order) && order.Status != OrderStatus.Deleted ? order : null;
+        }
+
+        public IEnumerable<Order> OpenOrders => State.Orders.Values.Where(order => order.Status != OrderStatus.Deleted && order.Status != OrderStatus.Closed);
+
+        public static void CheckId(Guid id, string name)
+        {
+            if (id == Guid.Empty)
+                throw new ArgumentOutOfRangeException(name, "An empty id is not allowed.");
+        }
+
+        /// <summary>A positive amount below 1000 with at most three digits after the point.</summary>
+        public static void CheckAmount(decimal amount)
+        {
+            Fault.Check(amount > 0 && amount < MaxAmount && decimal.Round(amount, 3) == amount, "Wrong amount: " + amount);
+        }
+
+        public Order CreateOrder(User user, Guid orderId, IList<Guid?> tableIds, Guid? orderTypeId = null)
+        {
+            CheckId(orderId, nameof(orderId));
+            if (tableIds == null)
+                throw new ArgumentNullException(nameof(tableIds));
+            if (tableIds.Count == 0 || tableIds.Any(id => id == null))
+                throw new ArgumentException("Every table of an order must be given.", nameof(tableIds));
+            if (tableIds.Distinct().Count() != tableIds.Count)
+                throw new ArgumentException("A table is listed twice.", nameof(tableIds));
+            var tables = tableIds.Select(id => Table(id.Value)).ToList();
+            Fault.Check(tables.Select(table => table.SectionId).Distinct().Count() == 1, "The tables of an order belong to one section.");
+            if (OpenOrders.Any(other => other.TableIds.Intersect(tables.Select(table => table.Id)).Any()))
+                user.Demand(Right.OrderOnOccupiedTable);
+            Fault.Check(!State.Orders.ContainsKey(orderId), "An order with this id exists.");
+            var order = new Order
+            {
+                Id = orderId,
+                Number = ++State.LastOrderNumber,
+                TableIds = tables.Select(table => table.Id).ToList(),
+                WaiterId = user.Id,
+                OpenTime = DateTime.Now,
+            };
+            State.Orders.Add(orderId, order);
+            if (orderTypeId != null)
+                SetOrderType(user, order.Id, orderTypeId);
+            return order;
+        }
+
+        public Order EditableOrder(Guid orderId)
+        {
+            var order = Order(orderId);
+            Fault.Check(order.Status == OrderStatus.New, "The order is not open for changes.");
+            return order;
+        }
+
+        public void SetOrderType(User user, Guid orderId, Guid? orderTypeId)
+        {
+            if (orderTypeId == null)
+                throw new ArgumentNullException(nameof(orderTypeId));
+            var order = EditableOrder(orderId);
+            var type = OrderType(orderTypeId.Value);
+            if (type.IsDeleted)
+                throw new Fault(FaultKind.EntityUsing, "The order type is deleted.");
+            Fault.Check(type.ServiceKind == ServiceKind.Common, "A table order takes a common order type only.");
+            order.OrderTypeId = type.Id;
+            foreach (var item in order.ActiveItems)
+                item.TaxPercent = TaxPercent(order, Product(item.ProductId));
+        }
+
+        public decimal? TaxPercent(Order order, Product product)
+        {
+            var overriding = order.OrderTypeId == null ? null : OrderType(order.OrderTypeId.Value).TaxPercentOverride;
+            return product.TaxPercent != null && overriding != null ? overriding : product.TaxPercent;
+        }
+
+        public Guest AddGuest(User user, Guid orderId, Guid guestId, string name)
+        {
+            CheckId(guestId, nameof(guestId));
+            CheckGuestName(name, true);
+            var order = EditableOrder(orderId);
+            Fault.Check(order.Guest(guestId) == null, "A guest with this id exists.");
+            var guest = new Guest { Id = guestId, Name = name ?? "Гость " + (order.Guests.Count + 1) };
+            order.Guests.Add(guest);
+            return guest;
+        }
+
+        private static void CheckGuestName(string name, bool mayBeNull)
+        {
+            if (name == null && mayBeNull)
+                return;
+            if (name == null)
+                throw new ArgumentNullException(nameof(name));
+            if (name.Trim().Length == 0 || name.Length > MaxGuestNameLength)
+                throw new ArgumentOutOfRangeException(nameof(name), "A guest name is 1 to " + MaxGuestNameLength + " characters, not blank.");
+        }
+
+        public Guest Guest(Order order, Guid guestId)
+        {
+            return order.Guest(guestId) ?? throw new Fault(FaultKind.EntityNotFound, "The order has no such guest.");
+        }
+
+        public void RenameGuest(User user, Guid orderId, Guid guestId, string name)
+        {
+            CheckId(guestId, nameof(guestId));
+            CheckGuestName(name, false);
+            Guest(EditableOrder(orderId), guestId).Name = name;
+        }
+
+        public void DeleteGuest(User user, Guid orderId, Guid guestId)
+        {
+            var order = EditableOrder(orderId);
+            var guest = Guest(order, guestId);
+            Fault.Check(order.Guests.Count > 1, "An order keeps at least one guest.");
+            Fault.Check(order.ActiveItems.All(item => item.GuestId != guestId), "The guest has items.");
+            order.Guests.Remove(guest);
+        }
+
+        public OrderItem AddProductItem(User user, Guid orderId, Guid itemId, Guid productId, decimal amount, Guid guestId, Guid? sizeId, int course)
+        {
+            CheckId(itemId, nameof(itemId));
+            var product = Product(productId);
+            if (product.IsDeleted)
+                throw new Fault(FaultKind.CannotAddInactiveProduct, "The product is deleted.");
+            Fault.Check(!product.IsNotOnSale, "The product is not on sale.");
+            Fault.Check(product.Kind != ProductKind.Rate && product.Kind != ProductKind.Modifier, "This product cannot be ordered on its own.");
+            CheckAmount(amount);
+            var order = EditableOrder(orderId);
+            Guest(order, guestId);
+            Fault.Check(order.Item(itemId) == null, "An item with this id exists.");
+            var item = new OrderItem
+            {
+                Id = itemId,
+                ProductId = product.Id,
+                GuestId = guestId,
+                Amount = amount,
+                SizeId = sizeId,
+                Course = course,
+                TaxPercent = TaxPercent(order, product),
+            };
+            item.Price = Price(order, product, sizeId);
+            order.Items.Add(item);
+            if (product.IsAutoPrinted)
+                Print(order, new[] { item });
+            return item;
+        }
+
+        public decimal Price(Order order, Product product, Guid? sizeId)
+        {
+            if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
+                return sizePrice;
+            if (order.PriceCategoryId != null && product.CategoryPrices.TryGetValue(order.PriceCategoryId.Value, out var categoryPrice))
+                return categoryPrice;
+            return product.Price;
+        }
+
+        public OrderItem Item(Order order, Guid itemId)
+        {
+            var item = order.Item(itemId);
+            if (item == null || item.IsDeleted)
+                throw new Fault(FaultKind.EntityNotFound, "The order has no such item.");
+            return item;
+        }
+
+        public void ChangeItemAmount(User user, Guid orderId, Guid itemId, decimal amount)
+        {
+            CheckAmount(amount);
+            var order = EditableOrder(orderId);
+            var item = Item(order, itemId);
+            Fault.Check(item.Status == ItemStatus.Added || Product(item.ProductId).IsTimePayService, "The item's cooking has started.");
+            item.Amount = amount;
+        }
+
+        public void DeleteItem(User user, Guid orderId, Guid itemId)
+        {
+            var order = EditableOrder(orderId);
+            var item = Item(order, itemId);
+            Fault.Check(!item.IsPrinted, "A printed item is deleted as a printed one.");
+            order.Items.Remove(item);
+        }
+
+        public void DeleteOrder(User user, Guid orderId)
+        {
+            var order = Order(orderId);
+            Fault.Check(order.Status == OrderStatus.New && order.ActiveItems.All(item => !item.IsPrinted), "Only an order without printed items can be deleted.");
+            order.Status = OrderStatus.Deleted;
+        }
+
+        /// <summary>Sends the items to the kitchen: they become printed.</summary>
+        public void Print(Order order, IEnumerable<OrderItem> items)
+        {
+            foreach (var item in items.Where(item => !item.IsDeleted && item.Status == ItemStatus.Added))
+            {
+                item.Status = ItemStatus.Printed;
+                item.PrintTime = DateTime.Now;
+            }
+        }
+
+        public void PrintItems(User user, Guid orderId, IEnumerable<Guid> itemIds)
+        {
+            var order = EditableOrder(orderId);
+            Print(order, itemIds.Select(id => Item(order, id)).ToList());
+        }
+
+        /// <summary>The bill cheque: every item printed, at least one item; the order goes to the Bill status.</summary>
+        public void Bill(User user, Guid orderId)
+        {
+            var order = EditableOrder(orderId);
+            Fault.Check(order.ActiveItems.Any(), "The order is empty.");
+            Fault.Check(order.ActiveItems.All(item => item.IsPrinted), "The order has unprinted items.");
+            order.Status = OrderStatus.Bill;
+            order.BillTime = DateTime.Now;
+        }
+    }
+}
