@@ -105,3 +105,14 @@ namespace Brarovo.Front.Model
         public bool CanBeSetManually;
     }
 }
+
+namespace Brarovo.Front.Model
+{
+    [Serializable]
+    public sealed class RemovalType
+    {
+        public Guid Id;
+        public string Name;
+        public bool WriteOff;
+    }
+}

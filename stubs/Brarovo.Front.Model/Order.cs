@@ -79,6 +79,10 @@ namespace Brarovo.Front.Model
         public DateTime? ServeTime;
         public bool IsDeleted;
         public string Comment;
+        public bool HasOpenPriceSet;
+        public Guid? RemovalTypeId;
+        public string RemovalComment;
+        public bool IsWrittenOff;
 
         public decimal Cost => Price * Amount;
 

@@ -16,6 +16,7 @@ namespace Brarovo.Front.Model
         public List<Section> Sections { get; } = new List<Section>();
         public List<OrderType> OrderTypes { get; } = new List<OrderType>();
         public List<PriceCategory> PriceCategories { get; } = new List<PriceCategory>();
+        public List<RemovalType> RemovalTypes { get; } = new List<RemovalType>();
 
         public Table Table(Guid tableId)
         {
@@ -185,13 +186,20 @@ namespace Brarovo.Front.Model
             return item;
         }
 
+        /// <summary>The price by size, else by the order's price category (or its section's when it has none).</summary>
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
                 return sizePrice;
-            if (order.PriceCategoryId != null && product.CategoryPrices.TryGetValue(order.PriceCategoryId.Value, out var categoryPrice))
+            var categoryId = order.PriceCategoryId ?? Section(order).DefaultPriceCategoryId;
+            if (categoryId != null && product.CategoryPrices.TryGetValue(categoryId.Value, out var categoryPrice))
                 return categoryPrice;
             return product.Price;
+        }
+
+        public Section Section(Order order)
+        {
+            return Sections.First(section => section.Id == Table(order.TableIds[0]).SectionId);
         }
 
         public OrderItem Item(Order order, Guid itemId)
@@ -207,7 +215,7 @@ namespace Brarovo.Front.Model
             CheckAmount(amount);
             var order = EditableOrder(orderId);
             var item = Item(order, itemId);
-            Fault.Check(item.Status == ItemStatus.Added || Product(item.ProductId).IsTimePayService, "The item's cooking has started.");
+            Fault.Check(item.CookingStartTime == null || Product(item.ProductId).IsTimePayService, "The item's cooking has started.");
             item.Amount = amount;
         }
 
@@ -219,6 +227,19 @@ namespace Brarovo.Front.Model
             order.Items.Remove(item);
         }
 
+        /// <summary>Deletes a printed item with a removal type; it stays in the order as deleted.</summary>
+        public void DeletePrintedItem(User user, Guid orderId, Guid itemId, string comment, Guid removalTypeId, bool writeOff)
+        {
+            var order = EditableOrder(orderId);
+            var item = Item(order, itemId);
+            Fault.Check(item.IsPrinted, "The item is not printed.");
+            var removalType = RemovalTypes.FirstOrDefault(type => type.Id == removalTypeId) ?? throw new Fault(FaultKind.EntityNotFound, "No such removal type.");
+            item.IsDeleted = true;
+            item.RemovalTypeId = removalType.Id;
+            item.RemovalComment = comment;
+            item.IsWrittenOff = writeOff;
+        }
+
         public void DeleteOrder(User user, Guid orderId)
         {
             var order = Order(orderId);
@@ -226,14 +247,110 @@ namespace Brarovo.Front.Model
             order.Status = OrderStatus.Deleted;
         }
 
-        /// <summary>Sends the items to the kitchen: they become printed.</summary>
+        /// <summary>Sends the items to the kitchen: they become printed, and the VIP and main courses start cooking.</summary>
         public void Print(Order order, IEnumerable<OrderItem> items)
         {
             foreach (var item in items.Where(item => !item.IsDeleted && item.Status == ItemStatus.Added))
             {
                 item.Status = ItemStatus.Printed;
                 item.PrintTime = DateTime.Now;
+                if (item.Course <= 1)
+                    item.CookingStartTime = item.PrintTime;
             }
+        }
+
+        /// <summary>Starts cooking printed items of a later course.</summary>
+        public void StartCooking(User user, Guid orderId, IEnumerable<Guid> itemIds)
+        {
+            var order = EditableOrder(orderId);
+            foreach (var item in itemIds.Select(id => Item(order, id)).ToList())
+            {
+                Fault.Check(item.IsPrinted, "Only a printed item starts cooking.");
+                item.CookingStartTime = item.CookingStartTime ?? DateTime.Now;
+            }
+        }
+
+        public void ChangeCourse(User user, Guid orderId, Guid itemId, int course)
+        {
+            var item = Item(EditableOrder(orderId), itemId);
+            Fault.Check(item.CookingStartTime == null, "The item's cooking has started.");
+            item.Course = course;
+        }
+
+        /// <summary>Splits <paramref name="amount"/> off an item into a new item of the same guest.</summary>
+        public OrderItem Split(User user, Guid orderId, Guid itemId, decimal amount, Guid newItemId)
+        {
+            CheckAmount(amount);
+            var order = Order(orderId);
+            if (order.Status != OrderStatus.New)
+                throw new Fault(FaultKind.EntityUsing, "The order is billed.");
+            var item = order.Item(itemId) ?? throw new Fault(FaultKind.EntityNotFound, "The order has no such item.");
+            if (item.IsDeleted)
+                throw new Fault(FaultKind.EntityUsing, "The item is deleted.");
+            if (amount >= item.Amount)
+                throw new ArgumentOutOfRangeException(nameof(amount), "The split amount is less than the item's.");
+            var part = Copy(item);
+            part.Id = newItemId;
+            part.Amount = amount;
+            item.Amount -= amount;
+            order.Items.Insert(order.Items.IndexOf(item) + 1, part);
+            return part;
+        }
+
+        private static OrderItem Copy(OrderItem item)
+        {
+            var state = new State();
+            var order = new Order();
+            order.Items.Add(item);
+            state.Orders.Add(Guid.Empty, order);
+            return state.Copy().Orders[Guid.Empty].Items[0];
+        }
+
+        public const int MaxExternalDataKeyLength = 256;
+        public const int MaxExternalDataValueLength = 32000;
+
+        public void AddExternalData(User user, Guid orderId, string key, string value)
+        {
+            if (key == null)
+                throw new ArgumentNullException(nameof(key));
+            if (key.Length == 0 || key.Length > MaxExternalDataKeyLength)
+                throw new ArgumentOutOfRangeException(nameof(key));
+            if (value != null && value.Length > MaxExternalDataValueLength)
+                throw new ArgumentOutOfRangeException(nameof(value));
+            Order(orderId).ExternalData[key] = value;
+        }
+
+        public void SetOpenPrice(User user, Guid orderId, Guid itemId, decimal price)
+        {
+            var order = EditableOrder(orderId);
+            var item = order.Item(itemId) ?? throw new Fault(FaultKind.EntityNotFound, "The order has no such item.");
+            Fault.Check(!item.IsDeleted, "The item is deleted.");
+            var product = Product(item.ProductId);
+            Fault.Check(product.HasOpenPrice, "The product has no open price.");
+            if (price < 0 && !product.IsForPurchase)
+                throw new ArgumentOutOfRangeException(nameof(price), "An open price is not negative.");
+            item.Price = price;
+            item.HasOpenPriceSet = true;
+        }
+
+        public void ChangePriceCategory(User user, Guid orderId, Guid? categoryId)
+        {
+            var order = EditableOrder(orderId);
+            if (categoryId == null)
+            {
+                if (order.PriceCategoryId == null)
+                    throw new InvalidOperationException("The order has no price category to reset.");
+                categoryId = Section(order).DefaultPriceCategoryId;
+            }
+            else
+            {
+                var category = PriceCategories.FirstOrDefault(c => c.Id == categoryId) ?? throw new Fault(FaultKind.EntityNotFound, "No such price category.");
+                Fault.Check(category.CanBeSetManually, "This price category is not set by hand.");
+                user.Demand(Right.ChangePriceCategory);
+            }
+            order.PriceCategoryId = categoryId;
+            foreach (var item in order.ActiveItems.Where(item => !item.HasOpenPriceSet))
+                item.Price = Price(order, Product(item.ProductId), item.SizeId);
         }
 
         public void PrintItems(User user, Guid orderId, IEnumerable<Guid> itemIds)

@@ -37,6 +37,10 @@ namespace Brarovo.Front.Model
             OrderTypes.Add(new OrderType { Id = Guid.NewGuid(), Name = "Доставка самовывоз", ServiceKind = ServiceKind.DeliveryByClient });
             OrderTypes.Add(new OrderType { Id = new Guid("DCFE12FF-CA5F-4AB0-8286-A6E844EEE8A1"), Name = "ЛЬГОТНЫЙ НДС", ServiceKind = ServiceKind.Common, TaxPercentOverride = 10 });
 
+            RemovalTypes.Add(new RemovalType { Id = new Guid("471E15A1-B635-A7B1-8886-1514364D11A8"), Name = "Без списания" });
+            RemovalTypes.Add(new RemovalType { Id = new Guid("3F578008-81F7-ACE3-2462-4360CA311B43"), Name = "Со списанием", WriteOff = true });
+            RemovalTypes.Add(new RemovalType { Id = new Guid("BBF56132-B205-4F05-A800-39CF2393A0C1"), Name = "По флаеру" });
+
             Dish("1F1730E8-A2C9-4E3E-B239-E38B28B1D0A5", "Товар Колбаса", 100, kind: ProductKind.Goods);
             Dish("46B256EF-DAE6-4D71-BD94-D849FC506781", "Товар НДС 10", 100, tax: 10, kind: ProductKind.Goods);
             Dish("E4143694-E0C6-4F81-86C8-6F65FF5B1670", "Товар НДС 20", 100, tax: 20, kind: ProductKind.Goods);
