@@ -10,7 +10,7 @@ namespace Brarovo.Framework.Testing
     {
         private static readonly Random Random = new Random();
 
-        public static T GetRandom<T>(IEnumerable<T> items)
+        public static T GetRandom<T>(this IEnumerable<T> items)
         {
             var list = items.ToList();
             if (list.Count == 0)
