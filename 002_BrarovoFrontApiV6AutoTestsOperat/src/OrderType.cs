@@ -6,7 +6,6 @@ using NUnit.Framework;
 using Brarovo.Framework.Common;
 using Brarovo.Framework.Testing;
 using Brarovo.Front.Api;
-using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Security;

@@ -11,7 +11,6 @@ using Brarovo.Front.Api.Data.Organization.Sections;
 using Brarovo.Front.Api.Data.Assortment;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.Extensions;
-using Brarovo.Framework.Common;
 
 namespace Brarovo.Front.Api.V7.AutoTests.Operations
 {

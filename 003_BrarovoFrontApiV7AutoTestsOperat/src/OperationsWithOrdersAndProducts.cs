@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
 using Brarovo.Front.Api.Data.Assortment;
-using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Organization.Sections;

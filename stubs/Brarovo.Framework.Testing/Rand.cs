@@ -10,7 +10,8 @@ namespace Brarovo.Framework.Testing
     {
         private static readonly Random Random = new Random();
 
-        public static T GetRandom<T>(IEnumerable<T> items)
+        /// <summary>One of the items, picked at random; also called as an extension, items.GetRandom().</summary>
+        public static T GetRandom<T>(this IEnumerable<T> items)
         {
             var list = items.ToList();
             if (list.Count == 0)

@@ -1,0 +1,9 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: an order type.
+namespace Brarovo.Front.Api.Data.Orders
+{
+    public interface IOrderType
+    {
+        string Name { get; }
+        OrderServiceTypes OrderServiceType { get; }
+    }
+}

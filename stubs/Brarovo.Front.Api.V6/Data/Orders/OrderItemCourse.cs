@@ -1,0 +1,14 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: the course of an order item; the member names differ between versions.
+namespace Brarovo.Front.Api.Data.Orders
+{
+    public enum OrderItemCourse
+    {
+#if V7
+        Invalid,
+        Course2
+#else
+        MainCourse,
+        SecondCourse
+#endif
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: how an order of a type is served; the member names differ between versions.
+namespace Brarovo.Front.Api.Data.Orders
+{
+    public enum OrderServiceTypes
+    {
+#if V7
+        Common
+#else
+        CommonOrder
+#endif
+    }
+}

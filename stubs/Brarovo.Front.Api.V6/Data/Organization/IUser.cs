@@ -1,0 +1,7 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: a user (employee) of the restaurant.
+namespace Brarovo.Front.Api.Data.Organization
+{
+    public interface IUser
+    {
+    }
+}

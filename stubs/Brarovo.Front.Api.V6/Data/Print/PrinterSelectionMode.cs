@@ -1,0 +1,12 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: which printer a cheque goes to; the member names differ between versions.
+namespace Brarovo.Front.Api.Data.Print
+{
+    public enum PrinterSelectionMode
+    {
+#if V7
+        UseDefaultCashPrinter
+#else
+        Cheque
+#endif
+    }
+}
