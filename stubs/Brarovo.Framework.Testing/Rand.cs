@@ -10,6 +10,7 @@ namespace Brarovo.Framework.Testing
     {
         private static readonly Random Random = new Random();
 
+        /// <summary>One of the items, picked at random; also called as an extension, items.GetRandom().</summary>
         public static T GetRandom<T>(this IEnumerable<T> items)
         {
             var list = items.ToList();
