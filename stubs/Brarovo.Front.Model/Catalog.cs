@@ -40,6 +40,8 @@ namespace Brarovo.Front.Model
         public bool IsTimePayService;
         public Guid? GroupId;
         public Guid? ScaleId;
+        /// <summary>For a compound (a pizza of halves): the groups each half takes its modifiers from.</summary>
+        public List<Guid> CommonModifierGroupIds = new List<Guid>();
         /// <summary>Price per size, where the product has a scale.</summary>
         public Dictionary<Guid, decimal> SizePrices = new Dictionary<Guid, decimal>();
         /// <summary>Price per price category, where it differs from <see cref="Price"/>.</summary>
@@ -51,6 +53,7 @@ namespace Brarovo.Front.Model
     {
         public Guid Id;
         public string Name;
+        public List<Guid> ProductIds = new List<Guid>();
     }
 
     [Serializable]

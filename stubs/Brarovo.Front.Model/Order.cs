@@ -55,6 +55,26 @@ namespace Brarovo.Front.Model
     }
 
     [Serializable]
+    public sealed class ModifierItem
+    {
+        public Guid Id;
+        public Guid ProductId;
+        public Guid? GroupId;
+        public int Amount;
+        public decimal Price;
+        public decimal? TaxPercent;
+    }
+
+    [Serializable]
+    public sealed class Component
+    {
+        public Guid Id;
+        public Guid ProductId;
+        public bool IsPrimary;
+        public decimal? TaxPercent;
+    }
+
+    [Serializable]
     public sealed class Guest
     {
         public Guid Id;
@@ -84,7 +104,11 @@ namespace Brarovo.Front.Model
         public string RemovalComment;
         public bool IsWrittenOff;
 
-        public decimal Cost => Price * Amount;
+        /// <summary>For a compound item: its components (halves), each with the tax of the compound.</summary>
+        public List<Component> Components = new List<Component>();
+        public List<ModifierItem> Modifiers = new List<ModifierItem>();
+
+        public decimal Cost => Price * Amount + Modifiers.Sum(modifier => modifier.Price * modifier.Amount);
 
         public bool IsPrinted => Status != ItemStatus.Added;
     }

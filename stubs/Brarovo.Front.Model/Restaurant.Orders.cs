@@ -7,7 +7,7 @@ namespace Brarovo.Front.Model
 {
     public sealed partial class Restaurant
     {
-        public const int MaxGuestNameLength = 100;
+        public const int MaxGuestNameLength = 50;
         public const decimal MaxAmount = 1000m;
 
         public Dictionary<Guid, Product> Products { get; } = new Dictionary<Guid, Product>();
@@ -106,7 +106,11 @@ namespace Brarovo.Front.Model
             Fault.Check(type.ServiceKind == ServiceKind.Common, "A table order takes a common order type only.");
             order.OrderTypeId = type.Id;
             foreach (var item in order.ActiveItems)
+            {
                 item.TaxPercent = TaxPercent(order, Product(item.ProductId));
+                item.Modifiers.ForEach(modifier => modifier.TaxPercent = TaxPercent(order, Product(modifier.ProductId)));
+                item.Components.ForEach(component => component.TaxPercent = item.TaxPercent);
+            }
         }
 
         public decimal? TaxPercent(Order order, Product product)
@@ -187,6 +191,35 @@ namespace Brarovo.Front.Model
         }
 
         /// <summary>The price by size, else by the order's price category (or its section's when it has none).</summary>
+        public OrderItem AddCompoundItem(User user, Guid orderId, Guid itemId, Guid productId, Guid guestId, Guid? sizeId, int course)
+        {
+            var product = Product(productId);
+            Fault.Check(product.Kind == ProductKind.Compound, "The product is not a compound.");
+            return AddProductItem(user, orderId, itemId, productId, 1, guestId, sizeId, course);
+        }
+
+        public Component AddComponent(User user, Guid orderId, Guid itemId, Guid componentId, Guid productId, bool isPrimary)
+        {
+            var order = EditableOrder(orderId);
+            var item = Item(order, itemId);
+            var component = new Component { Id = componentId, ProductId = productId, IsPrimary = isPrimary, TaxPercent = TaxPercent(order, Product(productId)) };
+            item.Components.Add(component);
+            return component;
+        }
+
+        public ModifierItem AddModifier(User user, Guid orderId, Guid itemId, Guid modifierId, Guid productId, Guid? groupId, int amount)
+        {
+            CheckId(modifierId, nameof(modifierId));
+            var order = EditableOrder(orderId);
+            var item = Item(order, itemId);
+            var product = Product(productId);
+            Fault.Check(product.Kind == ProductKind.Modifier, "The product is not a modifier.");
+            Fault.Check(amount >= 0, "Wrong modifier amount.");
+            var modifier = new ModifierItem { Id = modifierId, ProductId = productId, GroupId = groupId, Amount = amount, Price = product.Price, TaxPercent = TaxPercent(order, product) };
+            item.Modifiers.Add(modifier);
+            return modifier;
+        }
+
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))

@@ -3,10 +3,13 @@ namespace Brarovo.Front.Api.Data.Orders
 {
     public enum OrderItemStatus
     {
+        Added,
 #if V7
-        Removed
+        Removed,
 #else
-        Printed
+        Printed,
 #endif
+        CookingStarted,
+        Served
     }
 }

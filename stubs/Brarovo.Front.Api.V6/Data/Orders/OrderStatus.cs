@@ -3,7 +3,9 @@ namespace Brarovo.Front.Api.Data.Orders
 {
     public enum OrderStatus
     {
+        New,
         /// <summary>The bill cheque is printed; the order takes no new items.</summary>
-        Bill
+        Bill,
+        Closed
     }
 }

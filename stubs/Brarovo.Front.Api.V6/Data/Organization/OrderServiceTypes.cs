@@ -1,12 +1,16 @@
 // Stand-in for the Front's plugin API contract, versions 6 and 7: how an order of a type is served; the member names differ between versions.
-namespace Brarovo.Front.Api.Data.Orders
+namespace Brarovo.Front.Api.Data.Organization
 {
     public enum OrderServiceTypes
     {
 #if V7
-        Common
+        Common,
+        PersonalDelivery,
+        Bring,
 #else
-        CommonOrder
+        CommonOrder,
+        DeliveryByCourier,
+        DeliveryByClient,
 #endif
     }
 }

@@ -1,0 +1,337 @@
+// Front stand-in: the snapshots of restaurant entities that API version 6 (or 7) hands to a suite.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Data.Organization;
+using Brarovo.Front.Api.Data.Organization.Sections;
+using Brarovo.Front.Api.Data.Payments;
+using Brarovo.Front.Api.Editors.Stubs;
+using Brarovo.Front.Model;
+using Model = Brarovo.Front.Model;
+using OrderStatus = Brarovo.Front.Api.Data.Orders.OrderStatus;
+
+namespace Brarovo.Front.Service
+{
+    /// <summary>How this version names the restaurant's states.</summary>
+    internal static class Map
+    {
+        public static OrderStatus Status(Order order)
+        {
+            switch (order.Status)
+            {
+                case Model.OrderStatus.Bill: return OrderStatus.Bill;
+                case Model.OrderStatus.Closed: return OrderStatus.Closed;
+                default: return OrderStatus.New;
+            }
+        }
+
+        /// <summary>A printed item of a billed order has the status that version 6 calls Printed, version 7 Removed.</summary>
+        public static OrderItemStatus Status(Order order, OrderItem item)
+        {
+            if (item.IsPrinted && order.Status != Model.OrderStatus.New)
+#if V7
+                return OrderItemStatus.Removed;
+#else
+                return OrderItemStatus.Printed;
+#endif
+            if (item.Status == ItemStatus.Served)
+                return OrderItemStatus.Served;
+            return item.IsPrinted ? OrderItemStatus.CookingStarted : OrderItemStatus.Added;
+        }
+
+        /// <summary>The restaurant's course number: 1 is the main course.</summary>
+        public static int Course(OrderItemCourse course)
+        {
+#if V7
+            return course == OrderItemCourse.Course2 ? 2 : 1;
+#else
+            return course == OrderItemCourse.SecondCourse ? 2 : 1;
+#endif
+        }
+
+        public static OrderServiceTypes ServiceType(ServiceKind kind)
+        {
+            switch (kind)
+            {
+#if V7
+                case ServiceKind.DeliveryByCourier: return OrderServiceTypes.PersonalDelivery;
+                case ServiceKind.DeliveryByClient: return OrderServiceTypes.Bring;
+                default: return OrderServiceTypes.Common;
+#else
+                case ServiceKind.DeliveryByCourier: return OrderServiceTypes.DeliveryByCourier;
+                case ServiceKind.DeliveryByClient: return OrderServiceTypes.DeliveryByClient;
+                default: return OrderServiceTypes.CommonOrder;
+#endif
+            }
+        }
+    }
+
+    internal sealed class OrderEntity : Snapshot, IOrder
+    {
+        public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
+        {
+            Status = Map.Status(order);
+            Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
+            Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
+            FullSum = order.FullSum;
+            ResultSum = FullSum;
+            var category = restaurant.PriceCategories.FirstOrDefault(c => c.Id == order.PriceCategoryId);
+            PriceCategory = category == null ? null : new PriceCategoryEntity(category);
+            OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
+        }
+
+        public OrderStatus Status { get; }
+        public IReadOnlyList<IOrderGuestItem> Guests { get; }
+        public IReadOnlyList<IOrderRootItem> Items { get; }
+        public decimal FullSum { get; }
+        public decimal ResultSum { get; }
+        public IPriceCategory PriceCategory { get; }
+        public IOrderType OrderType { get; }
+    }
+
+    internal sealed class GuestEntity : Snapshot, IOrderGuestItem
+    {
+        public GuestEntity(Guest guest) : base(guest.Id)
+        {
+            Name = guest.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal abstract class ItemEntity : Snapshot, IOrderCookingItem
+    {
+        protected ItemEntity(Order order, OrderItem item) : base(item.Id)
+        {
+            Status = Map.Status(order, item);
+            Amount = item.Amount;
+            TaxPercent = item.TaxPercent;
+        }
+
+        public OrderItemStatus Status { get; }
+        public decimal Amount { get; }
+        public decimal? TaxPercent { get; }
+
+        public static ItemEntity Create(Restaurant restaurant, Order order, OrderItem item)
+        {
+            var product = restaurant.Product(item.ProductId);
+            if (product.Kind == ProductKind.Service)
+                return new ServiceItemEntity(restaurant, order, item);
+            return new ProductItemEntity(restaurant, order, item);
+        }
+    }
+
+    internal class ProductItemEntity : ItemEntity, IOrderProductItem
+    {
+        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(order, item)
+        {
+            Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
+            Guest = new GuestEntity(order.Guest(item.GuestId));
+            Cost = item.Cost;
+        }
+
+        public IProduct Product { get; }
+        public IOrderGuestItem Guest { get; }
+        public decimal Cost { get; }
+    }
+
+    internal sealed class ServiceItemEntity : ProductItemEntity, IOrderServiceItem
+    {
+        public ServiceItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
+        {
+        }
+    }
+
+    internal sealed class ModifierItemEntity : Snapshot, IOrderModifierItem
+    {
+        public ModifierItemEntity(ModifierItem modifier) : base(modifier.Id)
+        {
+            TaxPercent = modifier.TaxPercent;
+        }
+
+        public decimal? TaxPercent { get; }
+    }
+
+    internal sealed class ComponentEntity : Snapshot, IOrderCompoundItemComponent
+    {
+        public ComponentEntity(Component component) : base(component.Id)
+        {
+            TaxPercent = component.TaxPercent;
+        }
+
+        public decimal? TaxPercent { get; }
+    }
+
+    internal sealed class ProductEntity : Snapshot, IProduct
+    {
+        public ProductEntity(Restaurant restaurant, Product product) : base(product.Id)
+        {
+            Name = product.Name;
+            Price = product.Price;
+            TaxPercent = product.TaxPercent;
+            if (product.Kind == ProductKind.Compound)
+                Template = new CompoundTemplateEntity(restaurant, product);
+        }
+
+        public string Name { get; }
+        public decimal Price { get; }
+        public decimal? TaxPercent { get; }
+        public ICompoundItemTemplate Template { get; }
+    }
+
+    internal sealed class CompoundTemplateEntity : Snapshot, ICompoundItemTemplate
+    {
+        private readonly Restaurant restaurant;
+        private readonly Product product;
+
+        public CompoundTemplateEntity(Restaurant restaurant, Product product) : base(product.Id)
+        {
+            this.restaurant = restaurant;
+            this.product = product;
+            Scale = new ScaleEntity(restaurant.Scales.First(scale => scale.Id == product.ScaleId));
+        }
+
+        public IProductScale Scale { get; }
+
+        public IReadOnlyList<IGroupModifier> GetCommonGroupModifiers(IPriceCategory priceCategory)
+        {
+            return product.CommonModifierGroupIds
+                .Select(id => new GroupModifierEntity(restaurant, restaurant.ProductGroups.First(group => group.Id == id)))
+                .ToList<IGroupModifier>();
+        }
+    }
+
+    internal sealed class GroupModifierEntity : Snapshot, IGroupModifier
+    {
+        public GroupModifierEntity(Restaurant restaurant, ProductGroup group) : base(group.Id)
+        {
+            ProductGroup = new ProductGroupEntity(group);
+            Items = group.ProductIds.Select(id => new ChildModifierEntity(new ProductEntity(restaurant, restaurant.Product(id)))).ToList<IChildModifier>();
+        }
+
+        public IProductGroup ProductGroup { get; }
+        public IReadOnlyList<IChildModifier> Items { get; }
+    }
+
+    internal sealed class ChildModifierEntity : Snapshot, IChildModifier
+    {
+        public ChildModifierEntity(ProductEntity product) : base(product.Id)
+        {
+            Product = product;
+        }
+
+        public IProduct Product { get; }
+    }
+
+    internal sealed class ProductGroupEntity : Snapshot, IProductGroup
+    {
+        public ProductGroupEntity(ProductGroup group) : base(group.Id)
+        {
+            Name = group.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class ScaleEntity : Snapshot, IProductScale
+    {
+        public ScaleEntity(ProductScale scale) : base(scale.Id)
+        {
+        }
+    }
+
+    internal sealed class SizeEntity : Snapshot, IProductSize
+    {
+        public SizeEntity(ProductSize size) : base(size.Id)
+        {
+            Name = size.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class PriceCategoryEntity : Snapshot, IPriceCategory
+    {
+        public PriceCategoryEntity(PriceCategory category) : base(category.Id)
+        {
+            Name = category.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class OrderTypeEntity : Snapshot, IOrderType
+    {
+        public OrderTypeEntity(Model.OrderType type) : base(type.Id)
+        {
+            Name = type.Name;
+            OrderServiceType = Map.ServiceType(type.ServiceKind);
+        }
+
+        public string Name { get; }
+        public OrderServiceTypes OrderServiceType { get; }
+    }
+
+    internal sealed class RemovalTypeEntity : Snapshot, IRemovalType
+    {
+        public RemovalTypeEntity(RemovalType type) : base(type.Id)
+        {
+        }
+    }
+
+    internal sealed class SectionEntity : Snapshot, IRestaurantSection
+    {
+        public SectionEntity(Section section) : base(section.Id)
+        {
+            Name = section.Name;
+            Tables = section.Tables.Select(table => new TableEntity(table)).ToList<ITable>();
+        }
+
+        public string Name { get; }
+        public IReadOnlyList<ITable> Tables { get; }
+    }
+
+    internal sealed class TableEntity : Snapshot, ITable
+    {
+        public TableEntity(Table table) : base(table.Id)
+        {
+            Number = table.Number;
+        }
+
+        public int Number { get; }
+    }
+
+    internal sealed class UserEntity : Snapshot, IUser
+    {
+        public UserEntity(User user) : base(user.Id)
+        {
+        }
+    }
+
+    internal sealed class RestaurantEntity : Snapshot, IRestaurant
+    {
+        public RestaurantEntity() : base(Guid.Empty)
+        {
+        }
+
+#if V7
+        public OrderTypeFillRequirements OrderTypeFillRequirements => OrderTypeFillRequirements.NotRequired;
+#else
+        public OrderTypeFillRequirements OrderTypeFillRequirements => OrderTypeFillRequirements.None;
+#endif
+    }
+}
+#if V7
+
+namespace Brarovo.Front.Service
+{
+    internal sealed class TerminalsGroupEntity : Brarovo.Front.Model.Snapshot, Brarovo.Front.Api.Data.Organization.ITerminalsGroup
+    {
+        public TerminalsGroupEntity() : base(System.Guid.Empty)
+        {
+        }
+    }
+}
+#endif
