@@ -11,7 +11,6 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
     using Brarovo.Front.Api.Data.Security;
     using Brarovo.Front.Api.Extensions;
 
-    using UI.Helpers;
 
     /// <summary> Серверные тесты для операций с улицами. </summary>
     [TestFixture]

@@ -1,0 +1,16 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: a street and its city.
+using System;
+
+namespace Brarovo.Front.Api.Data.Brd
+{
+    public interface IStreet
+    {
+        Guid Id { get; }
+        ICity City { get; }
+    }
+
+    public interface ICity
+    {
+        string Name { get; }
+    }
+}
