@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Brarovo.Front.Api.V5.Data;
 using Brarovo.Front.Api.V5.Data.Assortment;
-using Brarovo.Front.Api.V5.Data.Common;
 using Brarovo.Front.Api.V5.Data.Orders;
 using Brarovo.Front.Api.V5.Data.Organization;
 using Brarovo.Front.Api.V5.Data.Organization.Sections;

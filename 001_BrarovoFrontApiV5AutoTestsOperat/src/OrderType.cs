@@ -3,7 +3,6 @@ using System.Linq;
 using NUnit.Framework;
 using Brarovo.Framework.Common;
 using Brarovo.Framework.Testing;
-using Brarovo.FrontApiV5.Testing;
 using Brarovo.Front.Api.V5.Data.Security;
 using Brarovo.Front.Api.V5.Data.Organization;
 using Brarovo.Front.Api.V5.Data.Organization.Sections;

@@ -1,0 +1,8 @@
+// Stand-in for the Front's plugin API contract, version 5: a modifier of a group modifier.
+namespace Brarovo.Front.Api.V5.Data.Assortment
+{
+    public interface IChildModifier
+    {
+        IProduct Product { get; }
+    }
+}

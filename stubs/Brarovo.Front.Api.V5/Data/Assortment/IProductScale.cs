@@ -1,0 +1,7 @@
+// Stand-in for the Front's plugin API contract, version 5: a scale of product sizes.
+namespace Brarovo.Front.Api.V5.Data.Assortment
+{
+    public interface IProductScale
+    {
+    }
+}

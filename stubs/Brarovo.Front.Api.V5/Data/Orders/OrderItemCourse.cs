@@ -1,0 +1,8 @@
+// Stand-in for the Front's plugin API contract, version 5: the course of an order item.
+namespace Brarovo.Front.Api.V5.Data.Orders
+{
+    public enum OrderItemCourse
+    {
+        ORDER_COURSE_2
+    }
+}

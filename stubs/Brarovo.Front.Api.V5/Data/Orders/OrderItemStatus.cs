@@ -1,0 +1,8 @@
+// Stand-in for the Front's plugin API contract, version 5: the status of an order item.
+namespace Brarovo.Front.Api.V5.Data.Orders
+{
+    public enum OrderItemStatus
+    {
+        BILL_CHECK_PRINTED
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Front's plugin API contract, version 5: the status of an order.
+namespace Brarovo.Front.Api.V5.Data.Orders
+{
+    public enum OrderStatus
+    {
+        BILL_CHEQUE_PRINTED
+    }
+}
