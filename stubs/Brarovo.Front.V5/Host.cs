@@ -23,6 +23,16 @@ namespace Brarovo.Front.Service
             {
                 case FaultKind.Authentication:
                     return new AuthenticationException(fault.Message);
+                case FaultKind.ConstraintViolation:
+                    return new ConstraintViolationException(fault.Message);
+                case FaultKind.PermissionDenied:
+                    return new PermissionDeniedException(fault.Message);
+                case FaultKind.EntityNotFound:
+                    return new EntityNotFoundException(fault.Message);
+                case FaultKind.EntityUsing:
+                    return new EntityUsingException(fault.Message);
+                case FaultKind.CannotAddInactiveProduct:
+                    return new CannotAddInactiveProductException(fault.Message);
                 default:
                     return new InvalidOperationException(fault.Message);
             }

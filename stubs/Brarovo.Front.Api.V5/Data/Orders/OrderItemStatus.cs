@@ -3,6 +3,9 @@ namespace Brarovo.Front.Api.V5.Data.Orders
 {
     public enum OrderItemStatus
     {
+        ADDED,
+        PRINTED,
+        SERVED,
         BILL_CHECK_PRINTED
     }
 }

@@ -3,6 +3,8 @@ namespace Brarovo.Front.Api.V5.Data.Orders
 {
     public enum OrderStatus
     {
-        BILL_CHEQUE_PRINTED
+        NEW,
+        BILL_CHEQUE_PRINTED,
+        CLOSED
     }
 }

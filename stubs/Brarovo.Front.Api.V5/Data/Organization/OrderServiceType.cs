@@ -3,6 +3,8 @@ namespace Brarovo.Front.Api.V5.Data.Organization
 {
     public enum OrderServiceType
     {
-        Common
+        Common,
+        DeliveryByCourier,
+        DeliveryByClient
     }
 }
