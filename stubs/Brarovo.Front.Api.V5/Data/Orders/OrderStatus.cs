@@ -1,0 +1,10 @@
+// Stand-in for the Front's plugin API contract, version 5: the status of an order.
+namespace Brarovo.Front.Api.V5.Data.Orders
+{
+    public enum OrderStatus
+    {
+        NEW,
+        BILL_CHEQUE_PRINTED,
+        CLOSED
+    }
+}
