@@ -9,6 +9,8 @@ namespace Brarovo.Front.Model
         /// <summary>Open a second order on a table that has one.</summary>
         OrderOnOccupiedTable,
         ChangePriceCategory,
+        /// <summary>Create and start banquets.</summary>
+        Banquets,
     }
 
     public sealed class User

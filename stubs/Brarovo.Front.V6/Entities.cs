@@ -68,7 +68,7 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class OrderEntity : Snapshot, IOrder
+    internal sealed partial class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
@@ -80,6 +80,8 @@ namespace Brarovo.Front.Service
             var category = restaurant.PriceCategories.FirstOrDefault(c => c.Id == order.PriceCategoryId);
             PriceCategory = category == null ? null : new PriceCategoryEntity(category);
             OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
+            Tables = order.TableIds.Select(id => new TableEntity(restaurant.Table(id))).ToList<ITable>();
+            EstimatedGuestsCount = Restaurant.EstimatedGuestsCount(order);
         }
 
         public OrderStatus Status { get; }

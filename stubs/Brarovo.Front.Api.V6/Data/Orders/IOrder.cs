@@ -7,7 +7,7 @@ using Brarovo.Front.Api.Editors.Stubs;
 namespace Brarovo.Front.Api.Data.Orders
 {
     /// <summary>A snapshot of an order at the moment it was read; snapshots of one order are equal by Id.</summary>
-    public interface IOrder : IOrderStub
+    public partial interface IOrder : IOrderStub
     {
         Guid Id { get; }
         OrderStatus Status { get; }

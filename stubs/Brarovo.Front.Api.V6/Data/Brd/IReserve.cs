@@ -1,0 +1,28 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: a reserve or a banquet as the Front returns it.
+using System;
+using System.Collections.Generic;
+using Brarovo.Front.Api.Data.Organization.Sections;
+using Brarovo.Front.Api.Editors.Stubs;
+
+namespace Brarovo.Front.Api.Data.Brd
+{
+    /// <summary>A snapshot of a reserve (or banquet) at the moment it was read; snapshots of one reserve are equal by Id.</summary>
+    public interface IReserve : IReserveStub
+    {
+        Guid Id { get; }
+        ReserveStatus Status { get; }
+
+        /// <summary>Null until the reserve is cancelled.</summary>
+        ReserveCancelReason? CancelReason { get; }
+
+        /// <summary>A banquet of an order expects as many guests as the order.</summary>
+        int GuestsCount { get; }
+
+        IReadOnlyList<ITable> Tables { get; }
+        IClient Client { get; }
+        string Comment { get; }
+
+        /// <summary>True for a new reserve.</summary>
+        bool ShouldRemind { get; }
+    }
+}
