@@ -4,7 +4,6 @@ using System.Linq;
 using NUnit.Framework;
 using Brarovo.Front.Api.V5.Data.PreliminaryOrders;
 using Brarovo.Front.Api.V5.Data.Assortment;
-using Brarovo.Front.Api.V5.Data.Common;
 using Brarovo.Front.Api.V5.Data.DataTransferObjects;
 using Brarovo.Front.Api.V5.Exceptions;
 using Brarovo.Framework.Common;

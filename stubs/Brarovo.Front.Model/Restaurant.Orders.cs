@@ -164,11 +164,7 @@ namespace Brarovo.Front.Model
         public OrderItem AddProductItem(User user, Guid orderId, Guid itemId, Guid productId, decimal amount, Guid guestId, Guid? sizeId, int course)
         {
             CheckId(itemId, nameof(itemId));
-            var product = Product(productId);
-            if (product.IsDeleted)
-                throw new Fault(FaultKind.CannotAddInactiveProduct, "The product is deleted.");
-            Fault.Check(!product.IsNotOnSale, "The product is not on sale.");
-            Fault.Check(product.Kind != ProductKind.Rate && product.Kind != ProductKind.Modifier, "This product cannot be ordered on its own.");
+            var product = OrderableProduct(productId);
             CheckAmount(amount);
             var order = EditableOrder(orderId);
             Guest(order, guestId);
@@ -212,9 +208,7 @@ namespace Brarovo.Front.Model
             CheckId(modifierId, nameof(modifierId));
             var order = EditableOrder(orderId);
             var item = Item(order, itemId);
-            var product = Product(productId);
-            Fault.Check(product.Kind == ProductKind.Modifier, "The product is not a modifier.");
-            Fault.Check(amount >= 0, "Wrong modifier amount.");
+            var product = ModifierProduct(productId, amount);
             var modifier = new ModifierItem { Id = modifierId, ProductId = productId, GroupId = groupId, Amount = amount, Price = product.Price, TaxPercent = TaxPercent(order, product) };
             item.Modifiers.Add(modifier);
             return modifier;
