@@ -108,7 +108,8 @@ namespace Brarovo.Front.Model
         public List<Component> Components = new List<Component>();
         public List<ModifierItem> Modifiers = new List<ModifierItem>();
 
-        public decimal Cost => Price * Amount + Modifiers.Sum(modifier => modifier.Price * modifier.Amount);
+        /// <summary>A modifier's amount is per unit of its item, so its line is price x its amount x the item's amount.</summary>
+        public decimal Cost => Price * Amount + Modifiers.Sum(modifier => modifier.Price * modifier.Amount * Amount);
 
         public bool IsPrinted => Status != ItemStatus.Added;
     }

@@ -9,6 +9,8 @@ namespace Brarovo.Front.Model
         /// <summary>Open a second order on a table that has one.</summary>
         OrderOnOccupiedTable,
         ChangePriceCategory,
+        /// <summary>Add and delete an order's discounts and increases.</summary>
+        EditDiscounts,
     }
 
     public sealed class User

@@ -1,0 +1,20 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: a discount card.
+using System;
+using Brarovo.Front.Api.Data.Assortment;
+
+namespace Brarovo.Front.Api.Data.Orders
+{
+    /// <summary>A discount card: it carries either a discount type or a price category, never both.</summary>
+    public interface IDiscountCard
+    {
+        Guid Id { get; }
+        string CardNumber { get; }
+        string OwnerName { get; }
+
+        /// <summary>Null when the card carries a price category.</summary>
+        IDiscountType DiscountType { get; }
+
+        /// <summary>Null when the card carries a discount type.</summary>
+        IPriceCategory PriceCategory { get; }
+    }
+}

@@ -1,0 +1,43 @@
+// Front stand-in: the snapshots of discount types, discount cards and an order's discounts for API version 6 (or 7).
+using System;
+using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Model;
+using Model = Brarovo.Front.Model;
+
+namespace Brarovo.Front.Service
+{
+    internal sealed class DiscountTypeEntity : Snapshot, IDiscountType
+    {
+        public DiscountTypeEntity(Model.DiscountType type) : base(type.Id)
+        {
+            Name = type.Name;
+            Deleted = type.IsDeleted;
+            IsActive = type.IsActive;
+            CanApplyByDiscountCard = type.CanApplyByCard;
+        }
+
+        public string Name { get; }
+        public bool Deleted { get; }
+        public bool IsActive { get; }
+        public bool CanApplyByDiscountCard { get; }
+    }
+
+    internal sealed class DiscountCardEntity : Snapshot, IDiscountCard
+    {
+        public DiscountCardEntity(Restaurant restaurant, Model.DiscountCard card) : base(card.Id)
+        {
+            CardNumber = card.Number;
+            OwnerName = card.OwnerName;
+            if (card.DiscountTypeId != null)
+                DiscountType = new DiscountTypeEntity(restaurant.DiscountType(card.DiscountTypeId.Value));
+            if (card.PriceCategoryId != null)
+                PriceCategory = new PriceCategoryEntity(restaurant.PriceCategories.Find(category => category.Id == card.PriceCategoryId));
+        }
+
+        public string CardNumber { get; }
+        public string OwnerName { get; }
+        public IDiscountType DiscountType { get; }
+        public IPriceCategory PriceCategory { get; }
+    }
+}
