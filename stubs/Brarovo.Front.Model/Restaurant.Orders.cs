@@ -9,6 +9,7 @@ namespace Brarovo.Front.Model
     {
         public const int MaxGuestNameLength = 50;
         public const decimal MaxAmount = 1000m;
+        public const decimal MaxPrice = 999999999999999m;
 
         public Dictionary<Guid, Product> Products { get; } = new Dictionary<Guid, Product>();
         public List<ProductGroup> ProductGroups { get; } = new List<ProductGroup>();
@@ -362,6 +363,7 @@ namespace Brarovo.Front.Model
             Fault.Check(product.HasOpenPrice, "The product has no open price.");
             if (price < 0 && !product.IsForPurchase)
                 throw new ArgumentOutOfRangeException(nameof(price), "An open price is not negative.");
+            Fault.Check(Math.Abs(price) <= MaxPrice, "An open price has at most 15 digits before the point.");
             item.Price = price;
             item.HasOpenPriceSet = true;
         }

@@ -41,3 +41,16 @@ namespace Brarovo.Front.Service
         public IPriceCategory PriceCategory { get; }
     }
 }
+
+namespace Brarovo.Front.Service
+{
+    internal sealed class DiscountItemEntity : Snapshot, Brarovo.Front.Api.Data.Orders.IDiscountItem
+    {
+        public DiscountItemEntity(Restaurant restaurant, OrderDiscount discount) : base(discount.Id)
+        {
+            DiscountType = new DiscountTypeEntity(restaurant.DiscountType(discount.DiscountTypeId));
+        }
+
+        public Brarovo.Front.Api.Data.Orders.IDiscountType DiscountType { get; }
+    }
+}

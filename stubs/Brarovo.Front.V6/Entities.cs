@@ -76,7 +76,8 @@ namespace Brarovo.Front.Service
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
             FullSum = order.FullSum;
-            ResultSum = FullSum;
+            ResultSum = restaurant.ResultSums(order).Order;
+            Discounts = restaurant.Discounts(order).Select(discount => new DiscountItemEntity(restaurant, discount)).ToList<IDiscountItem>();
             var category = restaurant.PriceCategories.FirstOrDefault(c => c.Id == order.PriceCategoryId);
             PriceCategory = category == null ? null : new PriceCategoryEntity(category);
             OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
@@ -89,6 +90,7 @@ namespace Brarovo.Front.Service
         public decimal ResultSum { get; }
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
+        public IReadOnlyList<IDiscountItem> Discounts { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem
@@ -130,11 +132,15 @@ namespace Brarovo.Front.Service
             Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
             Guest = new GuestEntity(order.Guest(item.GuestId));
             Cost = item.Cost;
+            Price = item.Price;
+            ResultSum = restaurant.ResultSums(order).Of(item.Id);
         }
 
         public IProduct Product { get; }
         public IOrderGuestItem Guest { get; }
         public decimal Cost { get; }
+        public decimal Price { get; }
+        public decimal ResultSum { get; }
     }
 
     internal sealed class ServiceItemEntity : ProductItemEntity, IOrderServiceItem
@@ -146,12 +152,16 @@ namespace Brarovo.Front.Service
 
     internal sealed class ModifierItemEntity : Snapshot, IOrderModifierItem
     {
-        public ModifierItemEntity(ModifierItem modifier) : base(modifier.Id)
+        public ModifierItemEntity(ModifierItem modifier, OrderItem item, Restaurant.Sums sums) : base(modifier.Id)
         {
             TaxPercent = modifier.TaxPercent;
+            Price = modifier.Price;
+            ResultSum = sums.Of(modifier.Id);
         }
 
         public decimal? TaxPercent { get; }
+        public decimal Price { get; }
+        public decimal ResultSum { get; }
     }
 
     internal sealed class ComponentEntity : Snapshot, IOrderCompoundItemComponent

@@ -25,5 +25,8 @@ namespace Brarovo.Front.Api.Data.Orders
 
         /// <summary>Null until an order type is set on the order.</summary>
         IOrderType OrderType { get; }
+
+        /// <summary>The discounts and increases added to the order, in the order they were added.</summary>
+        IReadOnlyList<IDiscountItem> Discounts { get; }
     }
 }

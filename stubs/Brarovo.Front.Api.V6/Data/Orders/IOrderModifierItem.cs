@@ -5,5 +5,11 @@ namespace Brarovo.Front.Api.Data.Orders
     {
         /// <summary>Null when the modifier is not taxed.</summary>
         decimal? TaxPercent { get; }
+
+        /// <summary>The price of one unit.</summary>
+        decimal Price { get; }
+
+        /// <summary>Price x the modifier's amount x its item's amount, after the order's discounts and increases.</summary>
+        decimal ResultSum { get; }
     }
 }

@@ -12,6 +12,12 @@ namespace Brarovo.Front.Api.Data.Orders
         /// <summary>Price times amount, not rounded.</summary>
         decimal Cost { get; }
 
+        /// <summary>The price of one unit.</summary>
+        decimal Price { get; }
+
+        /// <summary>The item's own sum (without its modifiers) after the order's discounts and increases.</summary>
+        decimal ResultSum { get; }
+
         /// <summary>Null when the item is not taxed.</summary>
         decimal? TaxPercent { get; }
     }

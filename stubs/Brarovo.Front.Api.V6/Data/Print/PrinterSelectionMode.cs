@@ -4,7 +4,8 @@ namespace Brarovo.Front.Api.Data.Print
     public enum PrinterSelectionMode
     {
 #if V7
-        UseDefaultCashPrinter
+        UseDefaultCashPrinter,
+        Default,
 #else
         Cheque
 #endif
