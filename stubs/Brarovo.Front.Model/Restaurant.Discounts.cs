@@ -142,9 +142,8 @@ namespace Brarovo.Front.Model
         {
             user.Demand(Right.EditDiscounts);
             var order = EditableOrder(orderId);
-            var discounts = Discounts(order) as List<OrderDiscount>;
-            var discount = discounts?.FirstOrDefault(d => d.Id == discountId) ?? throw new Fault(FaultKind.EntityNotFound, "The order has no such discount.");
-            discounts.Remove(discount);
+            var discount = Discounts(order).FirstOrDefault(d => d.Id == discountId) ?? throw new Fault(FaultKind.EntityNotFound, "The order has no such discount.");
+            State.OrderDiscounts[order.Id].Remove(discount);
         }
 
         /// <summary>Chooses the items that a selective discount of the order covers.</summary>

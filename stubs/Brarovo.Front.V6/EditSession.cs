@@ -216,7 +216,7 @@ namespace Brarovo.Front.Service
             var parent = order.Item(EditSession.Id(stub.Item, "item"));
             var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
             if (modifier != null)
-                return new ModifierItemEntity(modifier, parent, restaurant.ResultSums(order));
+                return new ModifierItemEntity(modifier, restaurant.ResultSums(order));
             return new ComponentEntity(parent.Components.First(c => c.Id == stub.Id));
         }
 

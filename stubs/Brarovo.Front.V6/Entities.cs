@@ -152,7 +152,7 @@ namespace Brarovo.Front.Service
 
     internal sealed class ModifierItemEntity : Snapshot, IOrderModifierItem
     {
-        public ModifierItemEntity(ModifierItem modifier, OrderItem item, Restaurant.Sums sums) : base(modifier.Id)
+        public ModifierItemEntity(ModifierItem modifier, Restaurant.Sums sums) : base(modifier.Id)
         {
             TaxPercent = modifier.TaxPercent;
             Price = modifier.Price;

@@ -3,7 +3,9 @@
 using System;
 using Brarovo.Front.Api.Data.Assortment;
 using Brarovo.Front.Api.Data.Orders;
+#if !V7
 using Brarovo.Front.Api.Data.Print;
+#endif
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Editors;
 using Brarovo.Front.Api.Editors.Stubs;
