@@ -90,6 +90,7 @@ namespace Brarovo.Front.Model
             priceCategoryDish.CategoryPrices[barCategory.Id] = 3;
 
             SeedReserves();
+            SeedDiscounts();
         }
 
         private void AddSection(string name, Guid? defaultPriceCategoryId, System.Collections.Generic.IEnumerable<int> tableNumbers)

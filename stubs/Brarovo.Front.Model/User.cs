@@ -11,6 +11,8 @@ namespace Brarovo.Front.Model
         ChangePriceCategory,
         /// <summary>Create and start banquets.</summary>
         Banquets,
+        /// <summary>Add and delete an order's discounts and increases.</summary>
+        EditDiscounts,
     }
 
     public sealed class User
