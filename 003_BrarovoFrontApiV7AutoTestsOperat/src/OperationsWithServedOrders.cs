@@ -10,7 +10,6 @@ using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Editors;
 using Brarovo.Front.Api.Extensions;
 using Brarovo.Front.Api.Exceptions;
-using Brarovo.Front.Api.V7.AutoTests.Attributes;
 using Brarovo.Framework.Testing;
 
 namespace Brarovo.Front.Api.V7.AutoTests.Operations

@@ -44,6 +44,8 @@ namespace Brarovo.Front.Service
         /// <summary>The restaurant's course number: 1 is the main course.</summary>
         public static int Course(OrderItemCourse course)
         {
+            if (course == OrderItemCourse.Fourth)
+                return 4;
 #if V7
             return course == OrderItemCourse.Course2 ? 2 : 1;
 #else

@@ -5,10 +5,12 @@ namespace Brarovo.Front.Api.Data.Orders
     {
 #if V7
         Invalid,
-        Course2
+        Course2,
 #else
         MainCourse,
-        SecondCourse
+        SecondCourse,
 #endif
+        /// <summary>The fourth course.</summary>
+        Fourth,
     }
 }
