@@ -4,33 +4,10 @@ using NUnit.Framework;
 using Brarovo.Framework.Common;
 using Brarovo.Framework.Testing;
 
-using Brarovo.Front.Api.Data.Assortment;
-using Brarovo.Front.Api.Data.Brd;
-using Brarovo.Front.Api.Data.Common;
-using Brarovo.Front.Api.Data.Kitchen;
-using Brarovo.Front.Api.Data.Menu;
-using Brarovo.Front.Api.Data.Organization;
-using Brarovo.Front.Api.Data.Organization.Sections;
 using Brarovo.Front.Api.Data.Orders;
-using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Editors;
-using Brarovo.Front.Api.Editors.PluginCommand;
-using Brarovo.Front.Api.Editors.Stubs;
 using Brarovo.Front.Api.Exceptions;
-using Brarovo.Front.Api.Extensions;
-using Brarovo.Front.Api.Fiscalization.Cash;
-using Brarovo.Front.Api.Fiscalization.Fiscal;
-using Brarovo.Front.Api.Fiscalization.Model;
-using Brarovo.Front.Api.Logistics;
-using Brarovo.Front.Api.Operations;
-using Brarovo.Front.Api.PaymentProcessingParameter;
-using Brarovo.Front.Api.Payments;
-using Brarovo.Front.Api.Plugins;
-using Brarovo.Front.Api.PrintForm;
-using Brarovo.Front.Api.Stubs;
-using Brarovo.Front.Api.UI;
-using Brarovo.Front.Api.UI.Filters;
 
 namespace Brarovo.Front.Api.V6.AutoTests.Operations
 {

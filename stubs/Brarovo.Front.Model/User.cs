@@ -9,6 +9,8 @@ namespace Brarovo.Front.Model
         /// <summary>Open a second order on a table that has one.</summary>
         OrderOnOccupiedTable,
         ChangePriceCategory,
+        /// <summary>Move items from one order to another.</summary>
+        MoveItems,
     }
 
     public sealed class User

@@ -30,7 +30,7 @@ namespace Brarovo.Front.Service
         public object Item { get; }
     }
 
-    internal sealed class EditSession : RemoteObject, IEditSession
+    internal sealed partial class EditSession : RemoteObject, IEditSession
     {
         public List<Action<User>> Changes { get; } = new List<Action<User>>();
         public List<Stub> Stubs { get; } = new List<Stub>();

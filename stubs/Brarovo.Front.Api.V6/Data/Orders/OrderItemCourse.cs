@@ -9,6 +9,8 @@ namespace Brarovo.Front.Api.Data.Orders
 #else
         MainCourse,
         SecondCourse,
+        /// <summary>The first (main) course.</summary>
+        FIRST_COURSE,
 #endif
         /// <summary>The fourth course.</summary>
         Fourth,

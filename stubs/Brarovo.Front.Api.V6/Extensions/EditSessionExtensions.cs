@@ -1,0 +1,35 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: short forms of edit session calls.
+using System;
+using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Editors;
+using Brarovo.Front.Api.Editors.Stubs;
+
+namespace Brarovo.Front.Api.Extensions
+{
+    /// <summary>Edit session calls with the usual defaults: no size, the default course, no comment.</summary>
+    public static class EditSessionExtensions
+    {
+#if V7
+        private const OrderItemCourse DefaultCourse = OrderItemCourse.Invalid;
+#else
+        private const OrderItemCourse DefaultCourse = OrderItemCourse.MainCourse;
+#endif
+
+        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest)
+        {
+            return AddOrderProductItem(editSession, Guid.NewGuid(), amount, product, order, guest);
+        }
+
+        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest)
+        {
+            if (editSession == null)
+                throw new ArgumentNullException(nameof(editSession));
+#if V7
+            return editSession.AddOrderProductItem(id, amount, product, order, guest, null, DefaultCourse, null);
+#else
+            return editSession.AddOrderProductItem(id, amount, product, order, guest, null, DefaultCourse);
+#endif
+        }
+    }
+}
