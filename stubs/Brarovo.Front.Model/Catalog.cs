@@ -117,5 +117,7 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public string Name;
         public bool WriteOff;
+        /// <summary>Set by the Front itself (for instance by a discount); a user cannot choose it.</summary>
+        public bool IsAutomatic;
     }
 }

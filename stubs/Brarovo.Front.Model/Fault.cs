@@ -22,6 +22,9 @@ namespace Brarovo.Front.Model
 
         public FaultKind Kind { get; }
 
+        /// <summary>For a refused permission: the right that is missing, if it is one of the named rights.</summary>
+        public Right? Right { get; set; }
+
         public static void Check(bool condition, string message)
         {
             if (!condition)

@@ -73,6 +73,7 @@ namespace Brarovo.Front.Model
             Fault.Check(tables.Select(table => table.SectionId).Distinct().Count() == 1, "The tables of an order belong to one section.");
             if (OpenOrders.Any(other => other.TableIds.Intersect(tables.Select(table => table.Id)).Any()))
                 user.Demand(Right.OrderOnOccupiedTable);
+            DemandSection(user, tables[0].SectionId);
             Fault.Check(!State.Orders.ContainsKey(orderId), "An order with this id exists.");
             var order = new Order
             {
@@ -224,7 +225,7 @@ namespace Brarovo.Front.Model
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
                 return sizePrice;
-            var categoryId = order.PriceCategoryId ?? Section(order).DefaultPriceCategoryId;
+            var categoryId = order.PriceCategoryId ?? Section(order)?.DefaultPriceCategoryId;
             if (categoryId != null && product.CategoryPrices.TryGetValue(categoryId.Value, out var categoryPrice))
                 return categoryPrice;
             return product.Price;
@@ -232,7 +233,7 @@ namespace Brarovo.Front.Model
 
         public Section Section(Order order)
         {
-            return Sections.First(section => section.Id == Table(order.TableIds[0]).SectionId);
+            return order.TableIds.Count == 0 ? null : Sections.First(section => section.Id == Table(order.TableIds[0]).SectionId);
         }
 
         public OrderItem Item(Order order, Guid itemId)
@@ -260,17 +261,10 @@ namespace Brarovo.Front.Model
             order.Items.Remove(item);
         }
 
-        /// <summary>Deletes a printed item with a removal type; it stays in the order as deleted.</summary>
+        /// <summary>Deletes a printed item with a removal type; it stays in the order as deleted (see RemovePrintedItem).</summary>
         public void DeletePrintedItem(User user, Guid orderId, Guid itemId, string comment, Guid removalTypeId, bool writeOff)
         {
-            var order = EditableOrder(orderId);
-            var item = Item(order, itemId);
-            Fault.Check(item.IsPrinted, "The item is not printed.");
-            var removalType = RemovalTypes.FirstOrDefault(type => type.Id == removalTypeId) ?? throw new Fault(FaultKind.EntityNotFound, "No such removal type.");
-            item.IsDeleted = true;
-            item.RemovalTypeId = removalType.Id;
-            item.RemovalComment = comment;
-            item.IsWrittenOff = writeOff;
+            RemovePrintedItem(user, orderId, itemId, comment, removalTypeId, writeOff);
         }
 
         public void DeleteOrder(User user, Guid orderId)
@@ -389,13 +383,16 @@ namespace Brarovo.Front.Model
         public void PrintItems(User user, Guid orderId, IEnumerable<Guid> itemIds)
         {
             var order = EditableOrder(orderId);
-            Print(order, itemIds.Select(id => Item(order, id)).ToList());
+            Print(order, PrintableItems(order, itemIds));
         }
 
         /// <summary>The bill cheque: every item printed, at least one item; the order goes to the Bill status.</summary>
         public void Bill(User user, Guid orderId)
         {
             var order = EditableOrder(orderId);
+            Fault.Check(!IsDelivery(order), "A delivery order has no bill cheque here.");
+            if (order.WaiterId != user.Id)
+                user.Demand(Right.BillOtherWaitersOrder);
             Fault.Check(order.ActiveItems.Any(), "The order is empty.");
             Fault.Check(order.ActiveItems.All(item => item.IsPrinted), "The order has unprinted items.");
             order.Status = OrderStatus.Bill;

@@ -13,10 +13,12 @@ namespace Brarovo.Front.Model
         {
             var all = Enum.GetValues(typeof(Right)).Cast<Right>().ToArray();
             Users.Add(new User(new Guid("5cbc877b-f382-4a07-8913-099a62e35faf"), "7 Админ", "777", all));
-            Users.Add(new User(new Guid("d1629df5-45ce-4499-bbec-52ba4627aa6c"), "1 Официант", "111"));
+            var waiter = new User(new Guid("d1629df5-45ce-4499-bbec-52ba4627aa6c"), "1 Официант", "111");
+            waiter.Sections.UnionWith(new[] { "Зал", "Веранда", "Банкетный зал" });
+            Users.Add(waiter);
             Users.Add(new User(Guid.NewGuid(), "20 Официант D_CAD+D_MD+D_CD", "7979"));
             Users.Add(new User(Guid.NewGuid(), "21 Официант c D_СD", "9529"));
-            Users.Add(new User(Guid.NewGuid(), "4 Менеджер", "444", Right.ChangePriceCategory));
+            Users.Add(new User(Guid.NewGuid(), "4 Менеджер", "444", Right.ChangePriceCategory, Right.BillOtherWaitersOrder));
             Users.Add(new User(Guid.NewGuid(), "3 Менеджер", "333", all));
             Users.Add(new User(Guid.NewGuid(), "Доставка централизованная", "12344321"));
 
@@ -39,7 +41,7 @@ namespace Brarovo.Front.Model
 
             RemovalTypes.Add(new RemovalType { Id = new Guid("471E15A1-B635-A7B1-8886-1514364D11A8"), Name = "Без списания" });
             RemovalTypes.Add(new RemovalType { Id = new Guid("3F578008-81F7-ACE3-2462-4360CA311B43"), Name = "Со списанием", WriteOff = true });
-            RemovalTypes.Add(new RemovalType { Id = new Guid("BBF56132-B205-4F05-A800-39CF2393A0C1"), Name = "По флаеру" });
+            RemovalTypes.Add(new RemovalType { Id = new Guid("BBF56132-B205-4F05-A800-39CF2393A0C1"), Name = "По флаеру", IsAutomatic = true });
 
             Dish("1F1730E8-A2C9-4E3E-B239-E38B28B1D0A5", "Товар Колбаса", 100, kind: ProductKind.Goods);
             Dish("46B256EF-DAE6-4D71-BD94-D849FC506781", "Товар НДС 10", 100, tax: 10, kind: ProductKind.Goods);

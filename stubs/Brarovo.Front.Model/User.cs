@@ -11,6 +11,10 @@ namespace Brarovo.Front.Model
         ChangePriceCategory,
         /// <summary>Move items from one order to another.</summary>
         MoveItems,
+        /// <summary>Print the bill cheque of another waiter's order.</summary>
+        BillOtherWaitersOrder,
+        /// <summary>Cancel a bill cheque.</summary>
+        CancelBill,
     }
 
     public sealed class User
@@ -28,10 +32,13 @@ namespace Brarovo.Front.Model
         public string Pin { get; }
         public HashSet<Right> Rights { get; }
 
+        /// <summary>The names of the sections where the user opens orders; empty for every section.</summary>
+        public HashSet<string> Sections { get; } = new HashSet<string>();
+
         public void Demand(Right right)
         {
             if (!Rights.Contains(right))
-                throw new Fault(FaultKind.PermissionDenied, string.Format("{0} has no right {1}.", Name, right));
+                throw new Fault(FaultKind.PermissionDenied, string.Format("{0} has no right {1}.", Name, right)) { Right = right };
         }
     }
 }

@@ -14,7 +14,7 @@ using Brarovo.Front.Model;
 namespace Brarovo.Front.Service
 {
     /// <summary>What a stub stands for: a new entity of an order (or the order itself).</summary>
-    internal sealed class Stub : Snapshot, INewOrderStub, INewOrderGuestItemStub, INewOrderProductItemStub, INewOrderCompoundItemStub,
+    internal sealed partial class Stub : Snapshot, INewOrderStub, INewOrderGuestItemStub, INewOrderProductItemStub, INewOrderCompoundItemStub,
         INewOrderModifierItemStub, INewOrderCompoundItemComponentStub
     {
         public Stub(object order, Guid id, object item = null) : base(id)
@@ -185,14 +185,14 @@ namespace Brarovo.Front.Service
             {
                 if (writeoffOptions == null)
                     throw new ArgumentNullException(nameof(writeoffOptions));
-                restaurant.DeletePrintedItem(user, Id(order, nameof(order)), Id(orderItem, nameof(orderItem)), comment,
-                    Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), false);
+                restaurant.RemovePrintedItem(user, Id(order, nameof(order)), Id(orderItem, nameof(orderItem)), comment,
+                    Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), writeoffOptions.Writeoff);
             });
         }
     }
 
     /// <summary>What a submit created, as it was right after the submit.</summary>
-    internal sealed class SubmittedEntities : RemoteObject, ISubmittedEntities
+    internal sealed partial class SubmittedEntities : RemoteObject, ISubmittedEntities
     {
         private readonly Dictionary<Stub, Snapshot> created = new Dictionary<Stub, Snapshot>();
 
@@ -204,6 +204,8 @@ namespace Brarovo.Front.Service
 
         private static Snapshot Create(Restaurant restaurant, Stub stub)
         {
+            if (EditSession.Snapshots.TryGetValue(stub, out var snapshot))
+                return snapshot(restaurant);
             if (stub.Order == null)
                 return new OrderEntity(restaurant, restaurant.Order(stub.Id));
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));

@@ -70,7 +70,7 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class OrderEntity : Snapshot, IOrder
+    internal class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
@@ -108,11 +108,13 @@ namespace Brarovo.Front.Service
         protected ItemEntity(Order order, OrderItem item) : base(item.Id)
         {
             Status = Map.Status(order, item);
+            PrintTime = item.PrintTime;
             Amount = item.Amount;
             TaxPercent = item.TaxPercent;
         }
 
         public OrderItemStatus Status { get; }
+        public DateTime? PrintTime { get; }
         public decimal Amount { get; }
         public decimal? TaxPercent { get; }
 

@@ -26,6 +26,10 @@ namespace Brarovo.Front.Service
                 case FaultKind.ConstraintViolation:
                     return new ConstraintViolationException(fault.Message);
                 case FaultKind.PermissionDenied:
+#if V7
+                    if (fault.Right != null && Rights.TryGetName(fault.Right.Value, out var code, out var localName))
+                        return new PermissionDeniedException(fault.Message, new[] { code }, new[] { localName });
+#endif
                     return new PermissionDeniedException(fault.Message);
                 case FaultKind.EntityNotFound:
                     return new EntityNotFoundException(fault.Message);

@@ -31,5 +31,15 @@ namespace Brarovo.Front.Api.Extensions
             return editSession.AddOrderProductItem(id, amount, product, order, guest, null, DefaultCourse);
 #endif
         }
+
+#if V7
+        /// <summary>Adds a guest with the default name.</summary>
+        public static INewOrderGuestItemStub AddOrderGuest(this IEditSession editSession, IOrderStub order)
+        {
+            if (editSession == null)
+                throw new ArgumentNullException(nameof(editSession));
+            return editSession.AddOrderGuest(null, order);
+        }
+#endif
     }
 }

@@ -7,5 +7,8 @@ namespace Brarovo.Front.Api.Data.Orders
     {
         Guid Id { get; }
         OrderItemStatus Status { get; }
+
+        /// <summary>When the item was sent to the kitchen; null until it is printed.</summary>
+        DateTime? PrintTime { get; }
     }
 }

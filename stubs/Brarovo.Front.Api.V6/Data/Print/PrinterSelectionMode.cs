@@ -4,9 +4,15 @@ namespace Brarovo.Front.Api.Data.Print
     public enum PrinterSelectionMode
     {
 #if V7
-        UseDefaultCashPrinter
+        UseDefaultCashPrinter,
+        /// <summary>The printer currently chosen.</summary>
+        UseCurrent,
 #else
-        Cheque
+        Cheque,
+        /// <summary>Asks which printer to use.</summary>
+        SelectPrinter,
+        /// <summary>Prints on the client's printer, or asks.</summary>
+        PrintOnClientOrDisplayDialog,
 #endif
     }
 }

@@ -1,0 +1,14 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: what SubmitChanges created (clients and delivery orders).
+using Brarovo.Front.Api.Data.Brd;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Editors.Stubs;
+
+namespace Brarovo.Front.Api.Editors
+{
+    public partial interface ISubmittedEntities
+    {
+        IDeliveryOrder Get(INewDeliveryOrderStub stub);
+
+        IClient Get(INewClientStub stub);
+    }
+}

@@ -1,0 +1,90 @@
+// Front stand-in: clients, streets and delivery orders, with the checks the Front makes on them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Brarovo.Front.Model
+{
+    public sealed partial class Restaurant
+    {
+        /// <summary>The streets of the environment (EnvironmentSpecificValues), with no regions.</summary>
+        public List<Street> Streets { get; } = new List<Street>
+        {
+            new Street { Id = new Guid("83C8AB82-47A7-48A0-9AD9-E2BA111247CE"), Name = "Большая Красная" },
+            new Street { Id = Guid.NewGuid(), Name = "Тестовая улица" },
+        };
+
+        public List<Region> Regions { get; } = new List<Region>();
+
+        public bool IsDelivery(Order order)
+        {
+            return State.Deliveries.ContainsKey(order.Id);
+        }
+
+        public Client CreateClient(User user, Guid id, string name, IEnumerable<Phone> phones, Address address, DateTime? birthday)
+        {
+            CheckId(id, nameof(id));
+            if (name == null)
+                throw new ArgumentNullException(nameof(name));
+            Fault.Check(name.Trim().Length > 0, "A client has a name.");
+            Fault.Check(!State.Clients.ContainsKey(id), "A client with this id exists.");
+            if (address != null)
+                CheckAddress(address);
+            var client = new Client { Id = id, Name = name, Address = address, Birthday = birthday };
+            client.Phones.AddRange(phones ?? Enumerable.Empty<Phone>());
+            State.Clients.Add(id, client);
+            return client;
+        }
+
+        public Client Client(Guid clientId)
+        {
+            return State.Clients.TryGetValue(clientId, out var client) ? client : throw new Fault(FaultKind.EntityNotFound, "No such client.");
+        }
+
+        private void CheckAddress(Address address)
+        {
+            Fault.Check(Streets.Any(street => street.Id == address.StreetId && !street.IsDeleted), "No such street.");
+            Fault.Check(address.RegionId == null || Regions.Any(region => region.Id == address.RegionId), "No such region.");
+            Fault.Check(!string.IsNullOrWhiteSpace(address.House), "An address has a house.");
+        }
+
+        /// <summary>A delivery order: no tables, a delivery order type; a courier delivery needs an address.</summary>
+        public Order CreateDeliveryOrder(User user, Guid orderId, int number, DateTime openTime, string phone, Address address,
+            DateTime expectedTime, Guid orderTypeId, Guid? clientId, Guid managerId, TimeSpan cookingDuration)
+        {
+            CheckId(orderId, nameof(orderId));
+            Fault.Check(!State.Orders.ContainsKey(orderId), "An order with this id exists.");
+            var type = OrderType(orderTypeId);
+            if (type.IsDeleted)
+                throw new Fault(FaultKind.EntityUsing, "The order type is deleted.");
+            Fault.Check(type.ServiceKind != ServiceKind.Common, "A delivery order takes a delivery order type.");
+            Fault.Check(type.ServiceKind != ServiceKind.DeliveryByCourier || address != null, "A courier delivery needs an address.");
+            if (address != null)
+                CheckAddress(address);
+            if (clientId != null)
+                Client(clientId.Value);
+            Fault.Check(Users.Any(u => u.Id == managerId), "No such user.");
+            var order = new Order
+            {
+                Id = orderId,
+                Number = ++State.LastOrderNumber,
+                WaiterId = user.Id,
+                OpenTime = openTime,
+                OrderTypeId = type.Id,
+            };
+            State.Orders.Add(orderId, order);
+            State.Deliveries.Add(orderId, new Delivery
+            {
+                OrderId = orderId,
+                Number = number,
+                Phone = phone,
+                Address = address,
+                ExpectedTime = expectedTime,
+                ClientId = clientId,
+                ManagerId = managerId,
+                CookingDuration = cookingDuration,
+            });
+            return order;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+// Front stand-in: the clients and the delivery data of orders, part of what changes in the restaurant.
+using System;
+using System.Collections.Generic;
+
+namespace Brarovo.Front.Model
+{
+    public sealed partial class State
+    {
+        public Dictionary<Guid, Client> Clients = new Dictionary<Guid, Client>();
+
+        /// <summary>Per delivery order (by order id): where and when it goes.</summary>
+        public Dictionary<Guid, Delivery> Deliveries = new Dictionary<Guid, Delivery>();
+    }
+
+    [Serializable]
+    public sealed class Phone
+    {
+        public string Value;
+        public bool IsMain;
+    }
+
+    [Serializable]
+    public sealed class Address
+    {
+        public Guid StreetId;
+        public Guid? RegionId;
+        public string House;
+        public string Building;
+        public string Flat;
+    }
+
+    [Serializable]
+    public sealed class Client
+    {
+        public Guid Id;
+        public string Name;
+        public List<Phone> Phones = new List<Phone>();
+        public Address Address;
+        public DateTime? Birthday;
+    }
+
+    [Serializable]
+    public sealed class Delivery
+    {
+        public Guid OrderId;
+        public int Number;
+        public string Phone;
+        public Address Address;
+        public DateTime ExpectedTime;
+        public Guid? ClientId;
+        public Guid ManagerId;
+        public TimeSpan CookingDuration;
+    }
+
+    [Serializable]
+    public sealed class Street
+    {
+        public Guid Id;
+        public string Name;
+        public bool IsDeleted;
+    }
+
+    [Serializable]
+    public sealed class Region
+    {
+        public Guid Id;
+        public string Name;
+    }
+}

@@ -1,0 +1,45 @@
+// Front stand-in: the snapshots of clients, streets, regions and delivery orders that API version 6 (or 7) hands to a suite.
+using System;
+using Brarovo.Front.Api.Data.Brd;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Model;
+
+namespace Brarovo.Front.Service
+{
+    internal sealed class DeliveryOrderEntity : OrderEntity, IDeliveryOrder
+    {
+        public DeliveryOrderEntity(Restaurant restaurant, Order order) : base(restaurant, order)
+        {
+        }
+    }
+
+    internal sealed class ClientEntity : Snapshot, IClient
+    {
+        public ClientEntity(Client client) : base(client.Id)
+        {
+            Name = client.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class StreetEntity : Snapshot, IStreet
+    {
+        public StreetEntity(Street street) : base(street.Id)
+        {
+            Name = street.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class RegionEntity : Snapshot, IRegion
+    {
+        public RegionEntity(Region region) : base(region.Id)
+        {
+            Name = region.Name;
+        }
+
+        public string Name { get; }
+    }
+}
