@@ -16,6 +16,22 @@ namespace Brarovo.Front.Model
 
         public List<Region> Regions { get; } = new List<Region>();
 
+        /// <summary>The clients of the environment (EnvironmentSpecificValues); those created later are kept in the state.</summary>
+        public List<Client> KnownClients { get; } = new List<Client>
+        {
+            new Client
+            {
+                Id = new Guid("65B8855B-36F4-4C19-BEE0-582ABC718CEE"),
+                Name = "Петр Сергеевич",
+                Phones = { new Phone { Value = "+79991234567", IsMain = true } },
+            },
+        };
+
+        public List<DeliveryCancelCause> DeliveryCancelCauses { get; } = new List<DeliveryCancelCause>
+        {
+            new DeliveryCancelCause { Id = Guid.NewGuid(), Name = "Отказ клиента" },
+        };
+
         public bool IsDelivery(Order order)
         {
             return State.Deliveries.ContainsKey(order.Id);
@@ -27,7 +43,7 @@ namespace Brarovo.Front.Model
             if (name == null)
                 throw new ArgumentNullException(nameof(name));
             Fault.Check(name.Trim().Length > 0, "A client has a name.");
-            Fault.Check(!State.Clients.ContainsKey(id), "A client with this id exists.");
+            Fault.Check(!State.Clients.ContainsKey(id) && KnownClients.All(known => known.Id != id), "A client with this id exists.");
             if (address != null)
                 CheckAddress(address);
             var client = new Client { Id = id, Name = name, Address = address, Birthday = birthday };
@@ -38,7 +54,8 @@ namespace Brarovo.Front.Model
 
         public Client Client(Guid clientId)
         {
-            return State.Clients.TryGetValue(clientId, out var client) ? client : throw new Fault(FaultKind.EntityNotFound, "No such client.");
+            return State.Clients.TryGetValue(clientId, out var client) ? client
+                : KnownClients.FirstOrDefault(known => known.Id == clientId) ?? throw new Fault(FaultKind.EntityNotFound, "No such client.");
         }
 
         private void CheckAddress(Address address)
@@ -46,6 +63,22 @@ namespace Brarovo.Front.Model
             Fault.Check(Streets.Any(street => street.Id == address.StreetId && !street.IsDeleted), "No such street.");
             Fault.Check(address.RegionId == null || Regions.Any(region => region.Id == address.RegionId), "No such region.");
             Fault.Check(!string.IsNullOrWhiteSpace(address.House), "An address has a house.");
+        }
+
+        public Order DeliveryOrder(Guid orderId)
+        {
+            var order = Order(orderId);
+            return IsDelivery(order) ? order : throw new Fault(FaultKind.EntityNotFound, "No such delivery order.");
+        }
+
+        /// <summary>Cancels a delivery that is still new, for a cause; it stays as cancelled.</summary>
+        public void CancelDelivery(User user, Guid orderId, Guid causeId)
+        {
+            var order = DeliveryOrder(orderId);
+            var cause = DeliveryCancelCauses.FirstOrDefault(c => c.Id == causeId) ?? throw new Fault(FaultKind.EntityNotFound, "No such cancel cause.");
+            var delivery = State.Deliveries[order.Id];
+            Fault.Check(order.Status == OrderStatus.New && delivery.CancelCauseId == null, "Only a new delivery is cancelled.");
+            delivery.CancelCauseId = cause.Id;
         }
 
         /// <summary>A delivery order: no tables, a delivery order type; a courier delivery needs an address.</summary>

@@ -50,6 +50,14 @@ namespace Brarovo.Front.Model
         public Guid? ClientId;
         public Guid ManagerId;
         public TimeSpan CookingDuration;
+        public Guid? CancelCauseId;
+    }
+
+    [Serializable]
+    public sealed class DeliveryCancelCause
+    {
+        public Guid Id;
+        public string Name;
     }
 
     [Serializable]

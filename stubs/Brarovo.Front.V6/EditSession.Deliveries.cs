@@ -46,11 +46,23 @@ namespace Brarovo.Front.Service
         {
             return AddDeliveryOrder(Guid.NewGuid(), deliveryOrderCustomNumber, startTime, phone, orderAddress, pickedUpTime, orderType, client, user, timeSpan);
         }
+
+        public INewDeliveryOrderStub CreateDeliveryOrder(Guid id, Guid externalId, int deliveryOrderCustomNumber, DateTime startTime, string phone, AddressDto orderAddress,
+            DateTime pickedUpTime, IOrderType orderType, IClientStub client, IUser user, TimeSpan timeSpan, bool service)
+        {
+            return AddDeliveryOrder(id, deliveryOrderCustomNumber, startTime, phone, orderAddress, pickedUpTime, orderType, client, user, timeSpan);
+        }
 #else
         public INewDeliveryOrderStub CreateDeliveryOrder(int number, DateTime openTime, string phone, AddressDto customerAddress,
             DateTime deliveryExpectedTime, IOrderType orderType, IClientStub customerId, IUser deliveryManager, TimeSpan cookingDuration)
         {
             return AddDeliveryOrder(Guid.NewGuid(), number, openTime, phone, customerAddress, deliveryExpectedTime, orderType, customerId, deliveryManager, cookingDuration);
+        }
+
+        public INewDeliveryOrderStub CreateDeliveryOrder(Guid id, Guid externalId, int number, DateTime openTime, string phone, AddressDto customerAddress,
+            DateTime deliveryExpectedTime, IOrderType orderType, IClientStub customerId, IUser deliveryManager, TimeSpan cookingDuration)
+        {
+            return AddDeliveryOrder(id, number, openTime, phone, customerAddress, deliveryExpectedTime, orderType, customerId, deliveryManager, cookingDuration);
         }
 #endif
 

@@ -23,6 +23,23 @@ namespace Brarovo.Front.Service
         public string Name { get; }
     }
 
+    internal sealed class ReserveEntity : Snapshot, IReserve
+    {
+        public ReserveEntity(Reserve reserve) : base(reserve.Id)
+        {
+        }
+    }
+
+    internal sealed class DeliveryCancelCauseEntity : Snapshot, IDeliveryCancelCause
+    {
+        public DeliveryCancelCauseEntity(DeliveryCancelCause cause) : base(cause.Id)
+        {
+            Name = cause.Name;
+        }
+
+        public string Name { get; }
+    }
+
     internal sealed class StreetEntity : Snapshot, IStreet
     {
         public StreetEntity(Street street) : base(street.Id)

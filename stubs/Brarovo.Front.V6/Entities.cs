@@ -77,6 +77,8 @@ namespace Brarovo.Front.Service
             Status = Map.Status(order);
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
+            Waiter = new UserEntity(restaurant.User(order.WaiterId));
+            Tables = order.TableIds.Select(id => new TableEntity(restaurant.Table(id))).ToList<ITable>();
             FullSum = order.FullSum;
             ResultSum = FullSum;
             var category = restaurant.PriceCategories.FirstOrDefault(c => c.Id == order.PriceCategoryId);
@@ -87,6 +89,8 @@ namespace Brarovo.Front.Service
         public OrderStatus Status { get; }
         public IReadOnlyList<IOrderGuestItem> Guests { get; }
         public IReadOnlyList<IOrderRootItem> Items { get; }
+        public IUser Waiter { get; }
+        public IReadOnlyList<ITable> Tables { get; }
         public decimal FullSum { get; }
         public decimal ResultSum { get; }
         public IPriceCategory PriceCategory { get; }
@@ -311,7 +315,10 @@ namespace Brarovo.Front.Service
     {
         public UserEntity(User user) : base(user.Id)
         {
+            Name = user.Name;
         }
+
+        public string Name { get; }
     }
 
     internal sealed class RestaurantEntity : Snapshot, IRestaurant

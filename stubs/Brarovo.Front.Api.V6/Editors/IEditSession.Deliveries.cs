@@ -18,10 +18,20 @@ namespace Brarovo.Front.Api.Editors
         /// <paramref name="service"/>; what it switches is not shown.</summary>
         INewDeliveryOrderStub CreateDeliveryOrder(int deliveryOrderCustomNumber, DateTime startTime, string phone, AddressDto orderAddress,
             DateTime pickedUpTime, IOrderType orderType, IClientStub client, IUser user, TimeSpan timeSpan, bool service);
+
+        /// <summary>As the other form, with the order's id; the suites pass a new id for <paramref name="externalId"/>,
+        /// whose meaning is not shown.</summary>
+        INewDeliveryOrderStub CreateDeliveryOrder(Guid id, Guid externalId, int deliveryOrderCustomNumber, DateTime startTime, string phone, AddressDto orderAddress,
+            DateTime pickedUpTime, IOrderType orderType, IClientStub client, IUser user, TimeSpan timeSpan, bool service);
 #else
         /// <summary>A delivery order of a delivery order type, opened at <paramref name="openTime"/>, expected at
         /// <paramref name="deliveryExpectedTime"/>, cooked in <paramref name="cookingDuration"/>.</summary>
         INewDeliveryOrderStub CreateDeliveryOrder(int number, DateTime openTime, string phone, AddressDto customerAddress,
+            DateTime deliveryExpectedTime, IOrderType orderType, IClientStub customerId, IUser deliveryManager, TimeSpan cookingDuration);
+
+        /// <summary>As the other form, with the order's id; the suites pass a new id for <paramref name="externalId"/>,
+        /// whose meaning is not shown.</summary>
+        INewDeliveryOrderStub CreateDeliveryOrder(Guid id, Guid externalId, int number, DateTime openTime, string phone, AddressDto customerAddress,
             DateTime deliveryExpectedTime, IOrderType orderType, IClientStub customerId, IUser deliveryManager, TimeSpan cookingDuration);
 #endif
     }

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Organization;
+using Brarovo.Front.Api.Data.Organization.Sections;
 using Brarovo.Front.Api.Editors.Stubs;
 
 namespace Brarovo.Front.Api.Data.Orders
@@ -13,6 +15,12 @@ namespace Brarovo.Front.Api.Data.Orders
         OrderStatus Status { get; }
         IReadOnlyList<IOrderGuestItem> Guests { get; }
         IReadOnlyList<IOrderRootItem> Items { get; }
+
+        /// <summary>The waiter the order belongs to.</summary>
+        IUser Waiter { get; }
+
+        /// <summary>The tables of the order; none for a delivery.</summary>
+        IReadOnlyList<ITable> Tables { get; }
 
         /// <summary>The sum of the items' costs before discounts.</summary>
         decimal FullSum { get; }

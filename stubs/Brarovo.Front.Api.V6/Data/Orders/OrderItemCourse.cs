@@ -6,6 +6,8 @@ namespace Brarovo.Front.Api.Data.Orders
 #if V7
         Invalid,
         Course2,
+        /// <summary>No course chosen: the main course.</summary>
+        Unspecified,
 #else
         MainCourse,
         SecondCourse,

@@ -3,5 +3,6 @@ namespace Brarovo.Front.Api.Data.Organization
 {
     public interface IUser
     {
+        string Name { get; }
     }
 }

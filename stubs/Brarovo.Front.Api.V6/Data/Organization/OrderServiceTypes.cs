@@ -7,10 +7,14 @@ namespace Brarovo.Front.Api.Data.Organization
         Common,
         PersonalDelivery,
         Bring,
+        /// <summary>The same service type as <see cref="PersonalDelivery"/>, under the name some suites use.</summary>
+        Delivery = PersonalDelivery,
 #else
         CommonOrder,
         DeliveryByCourier,
         DeliveryByClient,
+        /// <summary>The same service type as <see cref="DeliveryByCourier"/>, under the name some suites use.</summary>
+        DeliveryService = DeliveryByCourier,
 #endif
     }
 }

@@ -1,0 +1,90 @@
+// Front stand-in: the operation service of API version 6 (or 7): orders listed and their waiters changed, banquets,
+// clients and deliveries read.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brarovo.Front.Api.Data.Brd;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Data.Organization;
+using Brarovo.Front.Api.Data.Payments;
+using Brarovo.Front.Api.Data.Security;
+using static Brarovo.Front.Service.EditSession;
+
+namespace Brarovo.Front.Service
+{
+    internal sealed partial class OperationService
+    {
+        public IUser GetUserById(Guid userId)
+        {
+            return Read(() => new UserEntity(restaurant.User(userId)));
+        }
+
+#if V7
+        public IReadOnlyList<IOrder> GetOrders(bool includeDeleted, bool includeClosed)
+        {
+            return Orders(includeDeleted, includeClosed);
+        }
+#else
+        public IReadOnlyList<IOrder> GetOrders()
+        {
+            return Orders(false, true);
+        }
+#endif
+
+        private IReadOnlyList<IOrder> Orders(bool includeDeleted, bool includeClosed)
+        {
+            return Read(() => restaurant.ListOrders(includeDeleted, includeClosed)
+                .Select(order => restaurant.IsDelivery(order) ? new DeliveryOrderEntity(restaurant, order) : new OrderEntity(restaurant, order))
+                .ToList<IOrder>());
+        }
+
+        public void ChangeOrderWaiter(IOrder order, IUser waiter, ICredentials credentials)
+        {
+            Change(credentials, user => restaurant.ChangeWaiter(user, Id(order, nameof(order)), Id(waiter, nameof(waiter))));
+        }
+
+        public void ChangeEstimatedOrderGuestsCount(int count, IOrder order, ICredentials credentials)
+        {
+            Change(credentials, user => restaurant.ChangeEstimatedGuestsCount(user, Id(order, nameof(order)), count));
+        }
+
+        public IReserve CreateBanquet(DateTime estimatedStartTime, IClient client, IOrder order, ICredentials credentials)
+        {
+            var user = User(credentials);
+            return restaurant.Submit(() => new ReserveEntity(restaurant.CreateBanquet(user, Guid.NewGuid(), Id(order, nameof(order)), Id(client, nameof(client)), estimatedStartTime)));
+        }
+
+        public void StartBanquet(IReserve reserve, IUser user, ICredentials credentials)
+        {
+            Change(credentials, by => restaurant.StartBanquet(by, Id(reserve, nameof(reserve)), Id(user, nameof(user))));
+        }
+
+        public IClient GetClientById(Guid clientId)
+        {
+            return Read(() => new ClientEntity(restaurant.Client(clientId)));
+        }
+
+        public IDeliveryOrder GetDeliveryOrderById(Guid orderId)
+        {
+            return Read(() => new DeliveryOrderEntity(restaurant, restaurant.DeliveryOrder(orderId)));
+        }
+
+#if !V7
+        public IReadOnlyList<IDeliveryCancelCause> GetDeliveryCancelCauses()
+        {
+            return Read(() => restaurant.DeliveryCancelCauses.Select(cause => new DeliveryCancelCauseEntity(cause)).ToList<IDeliveryCancelCause>());
+        }
+
+        public void CancelNewDelivery(ICredentials credentials, IDeliveryOrder deliveryOrder, IDeliveryCancelCause cancelCause)
+        {
+            Change(credentials, user => restaurant.CancelDelivery(user, Id(deliveryOrder, nameof(deliveryOrder)), Id(cancelCause, nameof(cancelCause))));
+        }
+
+        public void AddPaymentItem(decimal sum, PaymentItemAdditionalData additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
+        {
+            // Payments are not part of this stand-in yet (see PayOrder).
+            throw new NotImplementedException();
+        }
+#endif
+    }
+}
