@@ -22,6 +22,7 @@ namespace Brarovo.Front.Model
         public string Email;
         public DateTime? Birthday;
         public List<ClientPhone> Phones = new List<ClientPhone>();
+        public Address Address;
     }
 
     public sealed partial class State

@@ -13,6 +13,12 @@ namespace Brarovo.Front.Model
         Banquets,
         /// <summary>Add and delete an order's discounts and increases.</summary>
         EditDiscounts,
+        /// <summary>Move items from one order to another.</summary>
+        MoveItems,
+        /// <summary>Print the bill cheque of another waiter's order.</summary>
+        BillOtherWaitersOrder,
+        /// <summary>Cancel a bill cheque.</summary>
+        CancelBill,
     }
 
     public sealed class User
@@ -30,10 +36,13 @@ namespace Brarovo.Front.Model
         public string Pin { get; }
         public HashSet<Right> Rights { get; }
 
+        /// <summary>The names of the sections where the user opens orders; empty for every section.</summary>
+        public HashSet<string> Sections { get; } = new HashSet<string>();
+
         public void Demand(Right right)
         {
             if (!Rights.Contains(right))
-                throw new Fault(FaultKind.PermissionDenied, string.Format("{0} has no right {1}.", Name, right));
+                throw new Fault(FaultKind.PermissionDenied, string.Format("{0} has no right {1}.", Name, right)) { Right = right };
         }
     }
 }

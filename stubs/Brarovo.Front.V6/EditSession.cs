@@ -185,8 +185,8 @@ namespace Brarovo.Front.Service
             {
                 if (writeoffOptions == null)
                     throw new ArgumentNullException(nameof(writeoffOptions));
-                restaurant.DeletePrintedItem(user, Id(order, nameof(order)), Id(orderItem, nameof(orderItem)), comment,
-                    Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), false);
+                restaurant.RemovePrintedItem(user, Id(order, nameof(order)), Id(orderItem, nameof(orderItem)), comment,
+                    Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), writeoffOptions.Writeoff);
             });
         }
     }
@@ -206,6 +206,8 @@ namespace Brarovo.Front.Service
         {
             if (stub.Read != null)
                 return stub.Read(restaurant);
+            if (EditSession.Snapshots.TryGetValue(stub, out var snapshot))
+                return snapshot(restaurant);
             if (stub.Order == null)
                 return new OrderEntity(restaurant, restaurant.Order(stub.Id));
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));

@@ -44,6 +44,8 @@ namespace Brarovo.Front.Service
         /// <summary>The restaurant's course number: 1 is the main course.</summary>
         public static int Course(OrderItemCourse course)
         {
+            if (course == OrderItemCourse.Fourth)
+                return 4;
 #if V7
             return course == OrderItemCourse.Course2 ? 2 : 1;
 #else
@@ -68,13 +70,14 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed partial class OrderEntity : Snapshot, IOrder
+    internal partial class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
             Status = Map.Status(order);
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
+            Waiter = new UserEntity(restaurant.User(order.WaiterId));
             FullSum = order.FullSum;
             ResultSum = restaurant.ResultSums(order).Order;
             Discounts = restaurant.Discounts(order).Select(discount => new DiscountItemEntity(restaurant, discount)).ToList<IDiscountItem>();
@@ -88,6 +91,7 @@ namespace Brarovo.Front.Service
         public OrderStatus Status { get; }
         public IReadOnlyList<IOrderGuestItem> Guests { get; }
         public IReadOnlyList<IOrderRootItem> Items { get; }
+        public IUser Waiter { get; }
         public decimal FullSum { get; }
         public decimal ResultSum { get; }
         public IPriceCategory PriceCategory { get; }
@@ -110,11 +114,13 @@ namespace Brarovo.Front.Service
         protected ItemEntity(Order order, OrderItem item) : base(item.Id)
         {
             Status = Map.Status(order, item);
+            PrintTime = item.PrintTime;
             Amount = item.Amount;
             TaxPercent = item.TaxPercent;
         }
 
         public OrderItemStatus Status { get; }
+        public DateTime? PrintTime { get; }
         public decimal Amount { get; }
         public decimal? TaxPercent { get; }
 
@@ -319,7 +325,10 @@ namespace Brarovo.Front.Service
     {
         public UserEntity(User user) : base(user.Id)
         {
+            Name = user.Name;
         }
+
+        public string Name { get; }
     }
 
     internal sealed class RestaurantEntity : Snapshot, IRestaurant

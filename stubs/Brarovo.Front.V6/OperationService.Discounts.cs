@@ -53,12 +53,5 @@ namespace Brarovo.Front.Service
             var orderId = Id(order, nameof(order));
             Change(credentials, user => restaurant.DeleteDiscount(user, orderId, discountId));
         }
-
-        public void ServeOrderCookingItem(IOrderCookingItem orderCookingItem, IOrder order, ICredentials credentials)
-        {
-            var itemId = Id(orderCookingItem, nameof(orderCookingItem));
-            var orderId = Id(order, nameof(order));
-            Change(credentials, user => restaurant.Serve(user, orderId, itemId));
-        }
     }
 }

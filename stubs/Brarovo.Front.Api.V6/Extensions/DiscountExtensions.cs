@@ -3,9 +3,6 @@
 using System;
 using Brarovo.Front.Api.Data.Assortment;
 using Brarovo.Front.Api.Data.Orders;
-#if !V7
-using Brarovo.Front.Api.Data.Print;
-#endif
 using Brarovo.Front.Api.Data.Security;
 using Brarovo.Front.Api.Editors;
 using Brarovo.Front.Api.Editors.Stubs;
@@ -31,31 +28,6 @@ namespace Brarovo.Front.Api.Extensions
             return Session(editSession).AddOrderProductItem(id, amount, product, order, guest, size, OrderItemCourse.Invalid, null);
         }
 
-        /// <summary>A product item of the default size and the main course, without a comment.</summary>
-        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest)
-        {
-            return Session(editSession).AddOrderProductItem(amount, product, order, guest, null, OrderItemCourse.Invalid, null);
-        }
-#else
-        /// <summary>A product item of the default size and the main course.</summary>
-        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest)
-        {
-            return Session(editSession).AddOrderProductItem(id, amount, product, order, guest, null, OrderItemCourse.MainCourse);
-        }
-
-        /// <summary>A product item of the default size and the main course.</summary>
-        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest)
-        {
-            return Session(editSession).AddOrderProductItem(amount, product, order, guest, null, OrderItemCourse.MainCourse);
-        }
-
-        /// <summary>Prints the bill cheque on the default cheque printer.</summary>
-        public static void PrintBillCheque(this IOperationService operationService, ICredentials credentials, IOrder order)
-        {
-            if (operationService == null)
-                throw new ArgumentNullException(nameof(operationService));
-            operationService.PrintBillCheque(credentials, order, PrinterSelectionMode.Cheque);
-        }
 #endif
 
         private static IEditSession Session(IEditSession editSession)

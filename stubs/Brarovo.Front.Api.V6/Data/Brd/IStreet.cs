@@ -1,4 +1,4 @@
-// Stand-in for the Front's plugin API contract, versions 6 and 7: a street and its city.
+// Stand-in for the Front's plugin API contract, versions 6 and 7: a street that deliveries go to, and its city.
 using System;
 
 namespace Brarovo.Front.Api.Data.Brd
@@ -6,6 +6,7 @@ namespace Brarovo.Front.Api.Data.Brd
     public interface IStreet
     {
         Guid Id { get; }
+        string Name { get; }
         ICity City { get; }
     }
 

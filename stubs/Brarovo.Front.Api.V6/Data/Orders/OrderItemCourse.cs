@@ -5,10 +5,16 @@ namespace Brarovo.Front.Api.Data.Orders
     {
 #if V7
         Invalid,
-        Course2
+        Course2,
+        /// <summary>No course chosen: the main course.</summary>
+        Unspecified,
 #else
         MainCourse,
-        SecondCourse
+        SecondCourse,
+        /// <summary>The first (main) course.</summary>
+        FIRST_COURSE,
 #endif
+        /// <summary>The fourth course.</summary>
+        Fourth,
     }
 }

@@ -6,8 +6,14 @@ namespace Brarovo.Front.Api.Data.Print
 #if V7
         UseDefaultCashPrinter,
         Default,
+        /// <summary>The printer currently chosen.</summary>
+        UseCurrent,
 #else
-        Cheque
+        Cheque,
+        /// <summary>Asks which printer to use.</summary>
+        SelectPrinter,
+        /// <summary>Prints on the client's printer, or asks.</summary>
+        PrintOnClientOrDisplayDialog,
 #endif
     }
 }
