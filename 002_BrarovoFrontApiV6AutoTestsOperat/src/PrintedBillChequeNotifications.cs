@@ -11,8 +11,6 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
     using Brarovo.Front.Api.Data.Security;
     using Brarovo.Front.Api.Extensions;
 
-    using UI.Helpers;
-
     /// <summary>
     /// Тесты API на подписки об уведомлениях печати пречеков.
     /// </summary>

@@ -242,7 +242,7 @@ namespace Brarovo.Front.Service
 
         public void PrintBillCheque(ICredentials credentials, IOrder order, PrinterSelectionMode printerSelectionMode)
         {
-            Change(credentials, user => restaurant.Bill(user, Id(order, nameof(order))));
+            restaurant.PrintBillCheque(User(credentials), Id(order, nameof(order)));
         }
 
         public void BillOrder(ICredentials credentials, IOrder order, int value)
