@@ -18,7 +18,13 @@ namespace Brarovo.Front.Api
         void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
 #endif
 
+#if V7
+        /// <summary>Pays and closes the order (see the payments part of the contract). The suites pass null for
+        /// <paramref name="value"/> or leave it out; what it carries is not shown.</summary>
+        void PayOrder(ICredentials credentials, IOrder order, string value = null);
+#else
         void PayOrder(ICredentials credentials, IOrder order);
+#endif
 
         void OpenCafeSession(ICredentials credentials);
 

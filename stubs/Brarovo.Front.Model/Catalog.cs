@@ -87,6 +87,7 @@ namespace Brarovo.Front.Model
         Common,
         DeliveryByCourier,
         DeliveryByClient,
+        CentralizedDelivery,
     }
 
     [Serializable]

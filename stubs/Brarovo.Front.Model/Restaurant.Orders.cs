@@ -224,14 +224,17 @@ namespace Brarovo.Front.Model
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
                 return sizePrice;
-            var categoryId = order.PriceCategoryId ?? Section(order).DefaultPriceCategoryId;
+            var categoryId = order.PriceCategoryId ?? Section(order)?.DefaultPriceCategoryId;
             if (categoryId != null && product.CategoryPrices.TryGetValue(categoryId.Value, out var categoryPrice))
                 return categoryPrice;
             return product.Price;
         }
 
+        /// <summary>The section of the order's tables; null for an order without tables (a delivery).</summary>
         public Section Section(Order order)
         {
+            if (order.TableIds.Count == 0)
+                return null;
             return Sections.First(section => section.Id == Table(order.TableIds[0]).SectionId);
         }
 
@@ -373,7 +376,7 @@ namespace Brarovo.Front.Model
             {
                 if (order.PriceCategoryId == null)
                     throw new InvalidOperationException("The order has no price category to reset.");
-                categoryId = Section(order).DefaultPriceCategoryId;
+                categoryId = Section(order)?.DefaultPriceCategoryId;
             }
             else
             {

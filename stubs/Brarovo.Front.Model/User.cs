@@ -9,6 +9,8 @@ namespace Brarovo.Front.Model
         /// <summary>Open a second order on a table that has one.</summary>
         OrderOnOccupiedTable,
         ChangePriceCategory,
+        ManageCafeSession,
+        CancelDelivery,
     }
 
     public sealed class User

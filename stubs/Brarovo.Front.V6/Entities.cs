@@ -58,17 +58,19 @@ namespace Brarovo.Front.Service
 #if V7
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.PersonalDelivery;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.Bring;
+                case ServiceKind.CentralizedDelivery: return OrderServiceTypes.DeliveryByClient;
                 default: return OrderServiceTypes.Common;
 #else
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.DeliveryByCourier;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.DeliveryByClient;
+                case ServiceKind.CentralizedDelivery: return OrderServiceTypes.CentralizedDelivery;
                 default: return OrderServiceTypes.CommonOrder;
 #endif
             }
         }
     }
 
-    internal sealed class OrderEntity : Snapshot, IOrder
+    internal partial class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {

@@ -249,35 +249,6 @@ namespace Brarovo.Front.Service
         {
             Change(credentials, user => restaurant.Bill(user, Id(order, nameof(order))));
         }
-
-        public IPaymentType GetPaymentTypeById(Guid paymentTypeId)
-        {
-            throw new NotImplementedException();
-        }
-
-#if V7
-        public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials)
-#else
-        public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
-#endif
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PayOrder(ICredentials credentials, IOrder order)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void OpenCafeSession(ICredentials credentials)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void CloseCafeSession(ICredentials credentials)
-        {
-            throw new NotImplementedException();
-        }
     }
 
     internal sealed class Credentials : RemoteObject, ICredentials

@@ -13,7 +13,7 @@ namespace Brarovo.Front.Api.Editors
     /// Records changes and returns stubs for what it creates; nothing is checked or applied until
     /// IOperationService.SubmitChanges, which applies all of them or none.
     /// </summary>
-    public interface IEditSession
+    public partial interface IEditSession
     {
         INewOrderStub CreateOrder(ITable table);
 

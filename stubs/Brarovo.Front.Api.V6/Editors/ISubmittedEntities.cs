@@ -8,7 +8,7 @@ namespace Brarovo.Front.Api.Editors
     /// Maps each stub an edit session returned to the entity SubmitChanges created for it. One non-generic
     /// overload per stub type, since the calls cross .NET Remoting.
     /// </summary>
-    public interface ISubmittedEntities
+    public partial interface ISubmittedEntities
     {
         IOrder Get(INewOrderStub stub);
 

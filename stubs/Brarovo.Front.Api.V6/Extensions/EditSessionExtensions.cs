@@ -12,12 +12,18 @@ namespace Brarovo.Front.Api.Extensions
         /// <summary>Adds a product item without a size, in the default course.</summary>
         public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest)
         {
+            return AddOrderProductItem(editSession, amount, product, order, guest, null);
+        }
+
+        /// <summary>Adds a product item in the default course (and, in version 7, without a comment).</summary>
+        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size)
+        {
             if (editSession == null)
                 throw new ArgumentNullException(nameof(editSession));
 #if V7
-            return editSession.AddOrderProductItem(amount, product, order, guest, null, OrderItemCourse.Invalid, null);
+            return editSession.AddOrderProductItem(amount, product, order, guest, size, OrderItemCourse.Invalid, null);
 #else
-            return editSession.AddOrderProductItem(amount, product, order, guest, null, OrderItemCourse.MainCourse);
+            return editSession.AddOrderProductItem(amount, product, order, guest, size, OrderItemCourse.MainCourse);
 #endif
         }
     }

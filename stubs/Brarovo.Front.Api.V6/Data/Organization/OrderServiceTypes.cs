@@ -7,10 +7,12 @@ namespace Brarovo.Front.Api.Data.Organization
         Common,
         PersonalDelivery,
         Bring,
+        DeliveryByClient,
 #else
         CommonOrder,
         DeliveryByCourier,
         DeliveryByClient,
+        CentralizedDelivery,
 #endif
     }
 }

@@ -1,0 +1,129 @@
+// Front stand-in: cafe sessions, personal sessions, users, deliveries and payments of API version 6 (or 7),
+// mapped onto the restaurant.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brarovo.Front.Api.Data.Brd;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Data.Organization;
+using Brarovo.Front.Api.Data.Payments;
+using Brarovo.Front.Api.Data.Security;
+using static Brarovo.Front.Service.EditSession;
+
+namespace Brarovo.Front.Service
+{
+    internal sealed partial class OperationService
+    {
+        public bool IsAllCafeSessionsOpen()
+        {
+            return Read(() => restaurant.IsCafeSessionOpen);
+        }
+
+        public void OpenCafeSession(ICredentials credentials)
+        {
+            Change(credentials, user => restaurant.OpenCafeSession(user));
+        }
+
+        public void CloseCafeSession(ICredentials credentials)
+        {
+            Change(credentials, user => restaurant.CloseCafeSession(user));
+        }
+
+#if V7
+        public void OpenPersonalSession(ICredentials credentials, string value, string otherValue)
+        {
+            Change(credentials, user => restaurant.OpenPersonalSession(user));
+        }
+
+        public void ClosePersonalSession(ICredentials credentials, string value)
+        {
+            Change(credentials, user => restaurant.ClosePersonalSession(user));
+        }
+
+        public IUser GetUserById(Guid userId)
+        {
+            return Read(() => new UserEntity(restaurant.User(userId)));
+        }
+
+        public void ChangeOrderWaiter(IOrder order, IUser waiter, ICredentials credentials)
+        {
+            var orderId = Id(order, nameof(order));
+            var waiterId = Id(waiter, nameof(waiter));
+            Change(credentials, user => restaurant.ChangeOrderWaiter(user, orderId, waiterId));
+        }
+#endif
+
+        public IReadOnlyList<IUser> GetUsers()
+        {
+            return Read(() => restaurant.Users.Select(user => new UserEntity(user)).ToList<IUser>());
+        }
+
+        public IClient GetClientById(Guid clientId)
+        {
+            return Read(() => new ClientEntity(restaurant.Client(clientId)));
+        }
+
+        public IDeliveryOrder GetDeliveryOrderById(Guid deliveryOrderId)
+        {
+            return Read(() =>
+            {
+                restaurant.Delivery(deliveryOrderId);
+                return new DeliveryOrderEntity(restaurant, restaurant.Order(deliveryOrderId));
+            });
+        }
+
+        public IReadOnlyList<IDeliveryCancelCause> GetDeliveryCancelCauses()
+        {
+            return Read(() => restaurant.DeliveryCancelCauses.Select(cause => new DeliveryCancelCauseEntity(cause)).ToList<IDeliveryCancelCause>());
+        }
+
+#if V7
+        public void CancelNewDelivery(ICredentials credentials, IDeliveryOrder deliveryOrder, IDeliveryCancelCause cancelCause, string comment)
+#else
+        public void CancelNewDelivery(ICredentials credentials, IDeliveryOrder deliveryOrder, IDeliveryCancelCause cancelCause)
+#endif
+        {
+            var orderId = Id(deliveryOrder, nameof(deliveryOrder));
+            var causeId = Id(cancelCause, nameof(cancelCause));
+#if !V7
+            string comment = null;
+#endif
+            Change(credentials, user => restaurant.CancelNewDelivery(user, orderId, causeId, comment));
+        }
+
+        public IPaymentType GetPaymentTypeById(Guid paymentTypeId)
+        {
+            return Read(() => new PaymentTypeEntity(restaurant.PaymentType(paymentTypeId)));
+        }
+
+        public IPaymentItem AddPaymentItem(decimal sum, PaymentItemAdditionalData additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
+        {
+            var orderId = Id(order, nameof(order));
+            var paymentTypeId = Id(paymentType, nameof(paymentType));
+            var user = User(credentials);
+            return restaurant.Submit(() => new PaymentItemEntity(
+                restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, false, additionalData?.ToString())));
+        }
+
+#if V7
+        public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials)
+#else
+        public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
+#endif
+        {
+            var orderId = Id(order, nameof(order));
+            var paymentTypeId = Id(paymentType, nameof(paymentType));
+            Change(credentials, user => restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, isProcessed, additionalData));
+        }
+
+#if V7
+        public void PayOrder(ICredentials credentials, IOrder order, string value)
+#else
+        public void PayOrder(ICredentials credentials, IOrder order)
+#endif
+        {
+            var orderId = Id(order, nameof(order));
+            Change(credentials, user => restaurant.PayOrder(user, orderId));
+        }
+    }
+}
