@@ -12,10 +12,10 @@ namespace Brarovo.Front.Api
 
 #if V7
         /// <summary>The suites always pass null for the two string arguments; what they carry is not shown.</summary>
-        void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials);
+        IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials);
 #else
         /// <summary>The suites always pass null for <paramref name="additionalData"/>; what it carries is not shown.</summary>
-        void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
+        IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
 #endif
 
 #if V7

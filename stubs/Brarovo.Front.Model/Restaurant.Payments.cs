@@ -22,6 +22,10 @@ namespace Brarovo.Front.Model
         public bool IsProcessed;
         /// <summary>What came with the payment (a card number, a counteragent, a reason), as text; null for nothing.</summary>
         public string AdditionalData;
+        /// <summary>Added by a plugin as a payment taken outside the Front (AddExternalPaymentItem).</summary>
+        public bool IsExternal;
+        /// <summary>An external payment processed as a prepayment (ProcessPrepay).</summary>
+        public bool IsPrepay;
     }
 
     public sealed partial class State
@@ -51,7 +55,7 @@ namespace Brarovo.Front.Model
         }
 
         /// <summary>Adds a payment of a positive sum to an order that is not closed.</summary>
-        public Payment AddPayment(User user, Guid orderId, Guid paymentId, decimal sum, Guid paymentTypeId, bool isProcessed, string additionalData)
+        public Payment AddPayment(User user, Guid orderId, Guid paymentId, decimal sum, Guid paymentTypeId, bool isProcessed, string additionalData, bool isExternal = false)
         {
             var order = Order(orderId);
             Fault.Check(order.Status == OrderStatus.New || order.Status == OrderStatus.Bill, "The order is closed.");
@@ -59,9 +63,48 @@ namespace Brarovo.Front.Model
             Fault.Check(sum > 0, "Wrong payment sum: " + sum);
             if (!State.Payments.TryGetValue(orderId, out var payments))
                 State.Payments[orderId] = payments = new List<Payment>();
-            var payment = new Payment { Id = paymentId, PaymentTypeId = paymentTypeId, Sum = sum, IsProcessed = isProcessed, AdditionalData = additionalData };
+            var payment = new Payment { Id = paymentId, PaymentTypeId = paymentTypeId, Sum = sum, IsProcessed = isProcessed, AdditionalData = additionalData, IsExternal = isExternal };
             payments.Add(payment);
             return payment;
+        }
+
+        /// <summary>The payment of the order; ArgumentException when the order has no such payment (any more).</summary>
+        public Payment Payment(Guid orderId, Guid paymentId)
+        {
+            return Payments(orderId).FirstOrDefault(payment => payment.Id == paymentId)
+                ?? throw new ArgumentException("The order has no such payment item.", "paymentItem");
+        }
+
+        /// <summary>Deletes an external payment of an order that is not closed.</summary>
+        public void DeleteExternalPayment(User user, Guid orderId, Guid paymentId)
+        {
+            var order = Order(orderId);
+            var payment = Payment(orderId, paymentId);
+            Fault.Check(payment.IsExternal, "The payment item is not external.");
+            Fault.Check(order.Status == OrderStatus.New || order.Status == OrderStatus.Bill, "The order is closed.");
+            Fault.Check(!payment.IsPrepay, "The payment item is a processed prepayment.");
+            State.Payments[orderId].Remove(payment);
+        }
+
+        /// <summary>Makes an external payment of an order a prepayment: the user needs the right, the cafe session must be
+        /// open, the order not closed. When a receipt is asked for, it is recorded as printed on the receipt printer.</summary>
+        public void ProcessPrepay(User user, Guid orderId, Guid paymentId, bool needReceipt, string email)
+        {
+            var order = Order(orderId);
+            var payment = Payment(orderId, paymentId);
+            user.Demand(Right.ProcessPrepay);
+            Fault.Check(IsCafeSessionOpen, "The cafe session is closed.");
+            Fault.Check(order.Status == OrderStatus.New || order.Status == OrderStatus.Bill, "The order is closed.");
+            Fault.Check(payment.IsExternal, "Only an external payment item can be a prepayment.");
+            Fault.Check(!payment.IsPrepay, "The payment item is a prepayment already.");
+            payment.IsPrepay = true;
+            if (needReceipt)
+            {
+                var printer = TryGetPrinter(PrinterKind.ReceiptCheque, null, false)
+                    ?? throw new Fault(FaultKind.ConstraintViolation, "No receipt printer.");
+                var markup = string.Format("<receipt order=\"{0}\" sum=\"{1}\" email=\"{2}\"/>", order.Number, payment.Sum, System.Security.SecurityElement.Escape(email ?? ""));
+                State.PrintedDocuments.Add(new PrintedDocument { PrinterId = printer.Id, Markup = markup, Time = DateTime.Now, OrderId = orderId });
+            }
         }
 
         /// <summary>Pays and closes the order: the cafe session must be open, the order not closed, and its payments must

@@ -11,6 +11,7 @@ namespace Brarovo.Front.Model
         ChangePriceCategory,
         ManageCafeSession,
         CancelDelivery,
+        ProcessPrepay,
     }
 
     public sealed class User

@@ -43,16 +43,23 @@ namespace Brarovo.Front.Service
     {
         public PaymentTypeEntity(PaymentType type) : base(type.Id)
         {
+            Name = type.Name;
         }
+
+        public string Name { get; }
     }
 
     internal sealed class PaymentItemEntity : Snapshot, IPaymentItem
     {
-        public PaymentItemEntity(Payment payment) : base(payment.Id)
+        public PaymentItemEntity(Restaurant restaurant, Payment payment) : base(payment.Id)
         {
             Sum = payment.Sum;
+            Type = new PaymentTypeEntity(restaurant.PaymentType(payment.PaymentTypeId));
+            IsPrepay = payment.IsPrepay;
         }
 
         public decimal Sum { get; }
+        public IPaymentType Type { get; }
+        public bool IsPrepay { get; }
     }
 }

@@ -82,6 +82,7 @@ namespace Brarovo.Front.Service
             var category = restaurant.PriceCategories.FirstOrDefault(c => c.Id == order.PriceCategoryId);
             PriceCategory = category == null ? null : new PriceCategoryEntity(category);
             OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
+            Payments = restaurant.Payments(order.Id).Select(payment => new PaymentItemEntity(restaurant, payment)).ToList<IPaymentItem>();
         }
 
         public OrderStatus Status { get; }
@@ -91,6 +92,7 @@ namespace Brarovo.Front.Service
         public decimal ResultSum { get; }
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
+        public IReadOnlyList<IPaymentItem> Payments { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem

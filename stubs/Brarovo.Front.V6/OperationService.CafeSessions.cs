@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brarovo.Front.Api.Data.Brd;
+using Brarovo.Front.Api.Data.Common;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Payments;
@@ -101,19 +102,21 @@ namespace Brarovo.Front.Service
             var orderId = Id(order, nameof(order));
             var paymentTypeId = Id(paymentType, nameof(paymentType));
             var user = User(credentials);
-            return restaurant.Submit(() => new PaymentItemEntity(
+            return restaurant.Submit(() => new PaymentItemEntity(restaurant,
                 restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, false, additionalData?.ToString())));
         }
 
 #if V7
-        public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials)
+        public IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials)
 #else
-        public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
+        public IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
 #endif
         {
             var orderId = Id(order, nameof(order));
             var paymentTypeId = Id(paymentType, nameof(paymentType));
-            Change(credentials, user => restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, isProcessed, additionalData));
+            var user = User(credentials);
+            return restaurant.Submit(() => new PaymentItemEntity(restaurant,
+                restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, isProcessed, additionalData, isExternal: true)));
         }
 
 #if V7
@@ -124,6 +127,36 @@ namespace Brarovo.Front.Service
         {
             var orderId = Id(order, nameof(order));
             Change(credentials, user => restaurant.PayOrder(user, orderId));
+        }
+    }
+}
+
+namespace Brarovo.Front.Service
+{
+    internal sealed partial class OperationService
+    {
+        public IReadOnlyList<IPaymentType> GetPaymentTypes()
+        {
+            return Read(() => restaurant.PaymentTypes.Select(type => new PaymentTypeEntity(type)).ToList<IPaymentType>());
+        }
+
+        public void DeleteExternalPaymentItem(IPaymentItem paymentItem, IOrder order, ICredentials credentials)
+        {
+            var paymentId = Id(paymentItem, nameof(paymentItem));
+            var orderId = Id(order, nameof(order));
+            Change(credentials, user => restaurant.DeleteExternalPayment(user, orderId, paymentId));
+        }
+
+#if V7
+        public void ProcessPrepay(ICredentials credentials, IOrder order, IPaymentItem paymentItem, ChequeAdditionalInfo chequeInfo, string value)
+#else
+        public void ProcessPrepay(ICredentials credentials, IOrder order, IPaymentItem paymentItem, ChequeAdditionalInfo chequeInfo)
+#endif
+        {
+            var user = User(credentials);
+            var orderId = Id(order, nameof(order));
+            var paymentId = Id(paymentItem, nameof(paymentItem));
+            restaurant.Submit(() => restaurant.ProcessPrepay(user, orderId, paymentId, chequeInfo?.NeedReceipt ?? false, chequeInfo?.Email));
         }
     }
 }

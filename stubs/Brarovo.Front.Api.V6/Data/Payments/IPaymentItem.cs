@@ -3,9 +3,14 @@ using System;
 
 namespace Brarovo.Front.Api.Data.Payments
 {
+    /// <summary>A payment item as it was when read; snapshots of one item are equal by Id.</summary>
     public interface IPaymentItem
     {
         Guid Id { get; }
         decimal Sum { get; }
+        IPaymentType Type { get; }
+
+        /// <summary>Whether the (external) payment item has been processed as a prepayment.</summary>
+        bool IsPrepay { get; }
     }
 }

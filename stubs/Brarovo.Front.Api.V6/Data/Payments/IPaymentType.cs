@@ -3,5 +3,6 @@ namespace Brarovo.Front.Api.Data.Payments
 {
     public interface IPaymentType
     {
+        string Name { get; }
     }
 }
