@@ -1,10 +1,10 @@
 // Stand-in for the Front's plugin API contract, versions 6 and 7: the operation service (users part).
-#if V7
 using System;
+using System.Collections.Generic;
+#if V7
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Security;
 #endif
-using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Organization;
 
 namespace Brarovo.Front.Api
@@ -13,9 +13,9 @@ namespace Brarovo.Front.Api
     {
         IReadOnlyList<IUser> GetUsers();
 
-#if V7
         IUser GetUserById(Guid userId);
 
+#if V7
         /// <summary>Hands the order to another waiter: an order that is paid or closed gives
         /// ConstraintViolationException, a cancelled delivery NotSupportedException.</summary>
         void ChangeOrderWaiter(IOrder order, IUser waiter, ICredentials credentials);

@@ -11,6 +11,8 @@ namespace Brarovo.Front.Model
         EntityNotFound,
         EntityUsing,
         CannotAddInactiveProduct,
+        PaymentTypeConfiguration,
+        PaymentActionFailed,
     }
 
     public sealed class Fault : Exception

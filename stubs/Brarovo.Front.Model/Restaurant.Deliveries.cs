@@ -11,6 +11,8 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public string Name;
         public string Surname;
+        public string Email;
+        public DateTime? Birthday;
         public List<string> Phones = new List<string>();
     }
 

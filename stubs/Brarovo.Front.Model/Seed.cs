@@ -91,6 +91,7 @@ namespace Brarovo.Front.Model
             SeedCafeSessions();
             SeedDeliveries();
             SeedPayments();
+            SeedDiscounts();
         }
 
         private void AddSection(string name, Guid? defaultPriceCategoryId, System.Collections.Generic.IEnumerable<int> tableNumbers)

@@ -12,6 +12,9 @@ namespace Brarovo.Front.Model
         ManageCafeSession,
         CancelDelivery,
         ProcessPrepay,
+        EditPayments,
+        PayOrder,
+        CreateBanquet,
     }
 
     public sealed class User

@@ -205,7 +205,7 @@ namespace Brarovo.Front.Service
         private static Snapshot Create(Restaurant restaurant, Stub stub)
         {
             if (stub.Order == null)
-                return OrderEntity.Create(restaurant, restaurant.Order(stub.Id));
+                return CreateNew(restaurant, stub);
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));
             var guest = order.Guest(stub.Id);
             if (guest != null)

@@ -63,3 +63,43 @@ namespace Brarovo.Front.Service
         public bool IsPrepay { get; }
     }
 }
+
+namespace Brarovo.Front.Service
+{
+    /// <summary>One object per discount type, handed out every time: a suite compares discount types with ==, which holds
+    /// for two proxies only when they stand for the same server object.</summary>
+    internal sealed class DiscountTypeEntity : Snapshot, IDiscountType
+    {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<System.Guid, DiscountTypeEntity> Entities =
+            new System.Collections.Concurrent.ConcurrentDictionary<System.Guid, DiscountTypeEntity>();
+
+        private DiscountTypeEntity(DiscountType type) : base(type.Id)
+        {
+            Name = type.Name;
+        }
+
+        public static DiscountTypeEntity Of(DiscountType type)
+        {
+            return Entities.GetOrAdd(type.Id, _ => new DiscountTypeEntity(type));
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class DiscountItemEntity : Snapshot, IDiscountItem
+    {
+        public DiscountItemEntity(Restaurant restaurant, Discount discount) : base(discount.Id)
+        {
+            DiscountType = DiscountTypeEntity.Of(restaurant.DiscountType(discount.DiscountTypeId));
+        }
+
+        public IDiscountType DiscountType { get; }
+    }
+
+    internal sealed class ReserveEntity : Snapshot, IReserve
+    {
+        public ReserveEntity(Reserve reserve) : base(reserve.Id)
+        {
+        }
+    }
+}

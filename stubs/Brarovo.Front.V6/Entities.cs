@@ -15,7 +15,7 @@ using OrderStatus = Brarovo.Front.Api.Data.Orders.OrderStatus;
 namespace Brarovo.Front.Service
 {
     /// <summary>How this version names the restaurant's states.</summary>
-    internal static class Map
+    internal static partial class Map
     {
         public static OrderStatus Status(Order order)
         {
@@ -83,6 +83,9 @@ namespace Brarovo.Front.Service
             PriceCategory = category == null ? null : new PriceCategoryEntity(category);
             OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
             Payments = restaurant.Payments(order.Id).Select(payment => new PaymentItemEntity(restaurant, payment)).ToList<IPaymentItem>();
+            ProcessedPaymentsSum = restaurant.ProcessedPaymentsSum(order.Id);
+            Discounts = restaurant.Discounts(order.Id).Select(discount => new DiscountItemEntity(restaurant, discount)).ToList<IDiscountItem>();
+            EstimatedGuestsCount = order.EstimatedGuestsCount;
         }
 
         public OrderStatus Status { get; }
@@ -93,6 +96,9 @@ namespace Brarovo.Front.Service
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
         public IReadOnlyList<IPaymentItem> Payments { get; }
+        public decimal ProcessedPaymentsSum { get; }
+        public IReadOnlyList<IDiscountItem> Discounts { get; }
+        public int? EstimatedGuestsCount { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem

@@ -9,6 +9,7 @@ using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.Data.Security;
+using Brarovo.Front.Model;
 using static Brarovo.Front.Service.EditSession;
 
 namespace Brarovo.Front.Service
@@ -41,11 +42,6 @@ namespace Brarovo.Front.Service
             Change(credentials, user => restaurant.ClosePersonalSession(user));
         }
 
-        public IUser GetUserById(Guid userId)
-        {
-            return Read(() => new UserEntity(restaurant.User(userId)));
-        }
-
         public void ChangeOrderWaiter(IOrder order, IUser waiter, ICredentials credentials)
         {
             var orderId = Id(order, nameof(order));
@@ -53,6 +49,11 @@ namespace Brarovo.Front.Service
             Change(credentials, user => restaurant.ChangeOrderWaiter(user, orderId, waiterId));
         }
 #endif
+
+        public IUser GetUserById(Guid userId)
+        {
+            return Read(() => new UserEntity(restaurant.User(userId)));
+        }
 
         public IReadOnlyList<IUser> GetUsers()
         {
@@ -103,7 +104,7 @@ namespace Brarovo.Front.Service
             var paymentTypeId = Id(paymentType, nameof(paymentType));
             var user = User(credentials);
             return restaurant.Submit(() => new PaymentItemEntity(restaurant,
-                restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, false, additionalData?.ToString())));
+                restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, false, Map.PaymentData(additionalData))));
         }
 
 #if V7
@@ -116,7 +117,8 @@ namespace Brarovo.Front.Service
             var paymentTypeId = Id(paymentType, nameof(paymentType));
             var user = User(credentials);
             return restaurant.Submit(() => new PaymentItemEntity(restaurant,
-                restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, isProcessed, additionalData, isExternal: true)));
+                restaurant.AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, isProcessed,
+                    additionalData == null ? null : new PaymentData { CardNumber = additionalData }, isExternal: true)));
         }
 
 #if V7
@@ -157,6 +159,43 @@ namespace Brarovo.Front.Service
             var orderId = Id(order, nameof(order));
             var paymentId = Id(paymentItem, nameof(paymentItem));
             restaurant.Submit(() => restaurant.ProcessPrepay(user, orderId, paymentId, chequeInfo?.NeedReceipt ?? false, chequeInfo?.Email));
+        }
+    }
+}
+
+namespace Brarovo.Front.Service
+{
+    internal sealed partial class OperationService
+    {
+        public void DeletePaymentItem(IPaymentItem paymentItem, IOrder order, ICredentials credentials)
+        {
+            var paymentId = Id(paymentItem, nameof(paymentItem));
+            var orderId = Id(order, nameof(order));
+            Change(credentials, user => restaurant.DeletePayment(user, orderId, paymentId));
+        }
+
+        public IUser GetUser(ICredentials credentials)
+        {
+            return new UserEntity(User(credentials));
+        }
+
+        public IDiscountType GetDiscountTypeById(Guid discountTypeId)
+        {
+            return Read(() => DiscountTypeEntity.Of(restaurant.DiscountType(discountTypeId)));
+        }
+
+        public void ChangeEstimatedOrderGuestsCount(int count, IOrder order, ICredentials credentials)
+        {
+            var orderId = Id(order, nameof(order));
+            Change(credentials, user => restaurant.ChangeEstimatedGuestsCount(user, orderId, count));
+        }
+
+        public IReserve CreateBanquet(DateTime estimatedStartTime, IClient client, IOrder order, ICredentials credentials)
+        {
+            var clientId = Id(client, nameof(client));
+            var orderId = Id(order, nameof(order));
+            var user = User(credentials);
+            return restaurant.Submit(() => new ReserveEntity(restaurant.CreateBanquet(user, orderId, clientId, estimatedStartTime)));
         }
     }
 }

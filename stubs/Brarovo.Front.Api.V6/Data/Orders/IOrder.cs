@@ -29,5 +29,13 @@ namespace Brarovo.Front.Api.Data.Orders
 
         /// <summary>The payment items of the order, in the order they were added.</summary>
         IReadOnlyList<IPaymentItem> Payments { get; }
+
+        /// <summary>The sum of the payment items that are processed.</summary>
+        decimal ProcessedPaymentsSum { get; }
+
+        IReadOnlyList<IDiscountItem> Discounts { get; }
+
+        /// <summary>How many guests the order expects; null until it is set.</summary>
+        int? EstimatedGuestsCount { get; }
     }
 }
