@@ -1,4 +1,4 @@
-// Front stand-in: the cafe session (the restaurant's shift) and the users' personal sessions.
+// Front stand-in: the cafe session (the restaurant's shift), the users' personal sessions, the users and who waits on an order.
 using System;
 using System.Collections.Generic;
 using System.Linq;
