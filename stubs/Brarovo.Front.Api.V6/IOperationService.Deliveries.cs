@@ -1,4 +1,4 @@
-// Stand-in for the Front's plugin API contract, versions 6 and 7: the operation service (clients, streets, regions and deliveries part).
+// Stand-in for the Front's plugin API contract, versions 6 and 7: the operation service (clients, regions and deliveries part).
 using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Brd;
@@ -9,18 +9,20 @@ namespace Brarovo.Front.Api
 {
     public partial interface IOperationService
     {
-        /// <summary>The streets deliveries go to, without deleted ones.</summary>
-
         IReadOnlyList<IRegion> GetRegions();
 
         IClient GetClientById(Guid clientId);
 
-        IDeliveryOrder GetDeliveryOrderById(Guid orderId);
+        IDeliveryOrder GetDeliveryOrderById(Guid deliveryOrderId);
 
-#if !V7
         IReadOnlyList<IDeliveryCancelCause> GetDeliveryCancelCauses();
 
-        /// <summary>Cancels a delivery that is not sent yet, for the given cause.</summary>
+        /// <summary>Cancels a delivery that is still new (ConstraintViolationException otherwise) for the cause; the
+        /// order is closed.</summary>
+#if V7
+        /// <remarks>The suites always pass null for <paramref name="comment"/>.</remarks>
+        void CancelNewDelivery(ICredentials credentials, IDeliveryOrder deliveryOrder, IDeliveryCancelCause cancelCause, string comment);
+#else
         void CancelNewDelivery(ICredentials credentials, IDeliveryOrder deliveryOrder, IDeliveryCancelCause cancelCause);
 #endif
     }

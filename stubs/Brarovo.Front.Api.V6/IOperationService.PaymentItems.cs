@@ -5,11 +5,14 @@ using Brarovo.Front.Api.Data.Security;
 
 namespace Brarovo.Front.Api
 {
+    /// <remarks>
+    /// An order is paid by payment items of payment types; PayOrder closes it when the cafe session is open and its
+    /// payments cover its sum (ConstraintViolationException otherwise).
+    /// </remarks>
     public partial interface IOperationService
     {
-#if !V7
-        /// <summary>Adds a payment of the given type to the order; <paramref name="additionalData"/> is what that kind of payment needs, or null.</summary>
-        void AddPaymentItem(decimal sum, PaymentItemAdditionalData additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
-#endif
+        /// <summary>Adds a payment of <paramref name="sum"/> to an order that is not closed; some payment types take
+        /// <paramref name="additionalData"/> (null for none).</summary>
+        IPaymentItem AddPaymentItem(decimal sum, PaymentItemAdditionalData additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
     }
 }

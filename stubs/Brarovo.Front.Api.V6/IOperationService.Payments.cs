@@ -12,13 +12,19 @@ namespace Brarovo.Front.Api
 
 #if V7
         /// <summary>The suites always pass null for the two string arguments; what they carry is not shown.</summary>
-        void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials);
+        IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, string additionalInfo, IPaymentType paymentType, IOrder order, ICredentials credentials);
 #else
         /// <summary>The suites always pass null for <paramref name="additionalData"/>; what it carries is not shown.</summary>
-        void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
+        IPaymentItem AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials);
 #endif
 
+#if V7
+        /// <summary>Pays and closes the order (see the payments part of the contract). The suites pass null for
+        /// <paramref name="value"/> or leave it out; what it carries is not shown.</summary>
+        void PayOrder(ICredentials credentials, IOrder order, string value = null);
+#else
         void PayOrder(ICredentials credentials, IOrder order);
+#endif
 
         void OpenCafeSession(ICredentials credentials);
 

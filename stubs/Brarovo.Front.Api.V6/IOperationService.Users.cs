@@ -1,4 +1,5 @@
 // Stand-in for the Front's plugin API contract, versions 6 and 7: the operation service (users part).
+using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Security;
@@ -11,5 +12,6 @@ namespace Brarovo.Front.Api
         IUser GetUser(ICredentials credentials);
 
         IReadOnlyList<IUser> GetUsers();
+
     }
 }

@@ -56,14 +56,25 @@ namespace Brarovo.Front.Model
             return IsDelivery(order) ? order : throw new Fault(FaultKind.EntityNotFound, "No such delivery order.");
         }
 
-        /// <summary>Cancels a delivery that is still new, for a cause; it stays as cancelled.</summary>
-        public void CancelDelivery(User user, Guid orderId, Guid causeId)
+        /// <summary>Cancels a delivery that is new and whose order is still open, for a cause; the order is closed.</summary>
+        public void CancelNewDelivery(User user, Guid orderId, Guid causeId, string comment)
         {
+            user.Demand(Right.CancelDelivery);
             var order = DeliveryOrder(orderId);
             var cause = DeliveryCancelCauses.FirstOrDefault(c => c.Id == causeId) ?? throw new Fault(FaultKind.EntityNotFound, "No such cancel cause.");
             var delivery = State.Deliveries[order.Id];
-            Fault.Check(order.Status == OrderStatus.New && delivery.CancelCauseId == null, "Only a new delivery is cancelled.");
+            Fault.Check(delivery.CancelCauseId == null, "The delivery is not new.");
+            Fault.Check(order.Status == OrderStatus.New || order.Status == OrderStatus.Bill, "The delivery order is closed.");
             delivery.CancelCauseId = cause.Id;
+            delivery.CancelComment = comment;
+            order.Status = OrderStatus.Closed;
+            order.CloseTime = DateTime.Now;
+        }
+
+        private void SeedDeliveries()
+        {
+            DeliveryCancelCauses.Add(new DeliveryCancelCause { Id = Guid.NewGuid(), Name = "Долгое ожидание" });
+            OrderTypes.Add(new OrderType { Id = Guid.NewGuid(), Name = "Доставка централизованная", ServiceKind = ServiceKind.CentralizedDelivery });
         }
 
         /// <summary>A delivery order: no tables, a delivery order type; a courier delivery needs an address.</summary>

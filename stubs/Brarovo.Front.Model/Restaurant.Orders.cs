@@ -226,6 +226,7 @@ namespace Brarovo.Front.Model
             return product.Price;
         }
 
+        /// <summary>The section of the order's tables; null for an order without tables (a delivery).</summary>
         public Section Section(Order order)
         {
             return order.TableIds.Count == 0 ? null : Sections.First(section => section.Id == Table(order.TableIds[0]).SectionId);
@@ -363,7 +364,7 @@ namespace Brarovo.Front.Model
             {
                 if (order.PriceCategoryId == null)
                     throw new InvalidOperationException("The order has no price category to reset.");
-                categoryId = Section(order).DefaultPriceCategoryId;
+                categoryId = Section(order)?.DefaultPriceCategoryId;
             }
             else
             {

@@ -26,10 +26,10 @@ namespace Brarovo.Front.Model
         {
             var order = State.Orders.TryGetValue(orderId, out var found) ? found : throw new Fault(FaultKind.EntityNotFound, "No such order.");
             var waiter = User(waiterId);
-            Fault.Check(order.Status != OrderStatus.Deleted, "The order is deleted.");
-            Fault.Check(order.Status != OrderStatus.Closed, "The order is closed.");
             if (IsDelivery(order))
                 throw new NotSupportedException("A delivery order is not handed to a waiter.");
+            Fault.Check(order.Status != OrderStatus.Deleted, "The order is deleted.");
+            Fault.Check(order.Status != OrderStatus.Closed, "The order is closed.");
             var banquet = ReserveOfOrder(order.Id);
             if (banquet != null && banquet.IsBanquet && banquet.Status != ReserveStatus.Started)
                 throw new InvalidOperationException("The banquet has not started; its waiter is changed once it starts.");

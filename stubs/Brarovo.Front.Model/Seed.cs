@@ -93,6 +93,9 @@ namespace Brarovo.Front.Model
             priceCategoryDish.CategoryPrices[barCategory.Id] = 3;
 
             SeedReserves();
+            SeedCafeSessions();
+            SeedDeliveries();
+            SeedPayments();
             SeedDiscounts();
         }
 

@@ -34,6 +34,7 @@ namespace Brarovo.Front.Model
         public Guid ManagerId;
         public TimeSpan CookingDuration;
         public Guid? CancelCauseId;
+        public string CancelComment;
     }
 
     [Serializable]

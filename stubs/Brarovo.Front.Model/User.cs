@@ -19,6 +19,12 @@ namespace Brarovo.Front.Model
         BillOtherWaitersOrder,
         /// <summary>Cancel a bill cheque.</summary>
         CancelBill,
+        ManageCafeSession,
+        CancelDelivery,
+        ProcessPrepay,
+        EditPayments,
+        PayOrder,
+        CreateBanquet,
     }
 
     public sealed class User

@@ -209,7 +209,7 @@ namespace Brarovo.Front.Service
             if (EditSession.Snapshots.TryGetValue(stub, out var snapshot))
                 return snapshot(restaurant);
             if (stub.Order == null)
-                return new OrderEntity(restaurant, restaurant.Order(stub.Id));
+                return CreateNew(restaurant, stub);
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));
             var guest = order.Guest(stub.Id);
             if (guest != null)

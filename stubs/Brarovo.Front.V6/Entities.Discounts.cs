@@ -7,9 +7,19 @@ using Model = Brarovo.Front.Model;
 
 namespace Brarovo.Front.Service
 {
+    /// <summary>One object per discount type, handed out every time: a suite compares discount types with ==, which holds
+    /// for two proxies only when they stand for the same server object.</summary>
     internal sealed class DiscountTypeEntity : Snapshot, IDiscountType
     {
-        public DiscountTypeEntity(Model.DiscountType type) : base(type.Id)
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<System.Guid, DiscountTypeEntity> Entities =
+            new System.Collections.Concurrent.ConcurrentDictionary<System.Guid, DiscountTypeEntity>();
+
+        public static DiscountTypeEntity Of(Model.DiscountType type)
+        {
+            return Entities.GetOrAdd(type.Id, _ => new DiscountTypeEntity(type));
+        }
+
+        private DiscountTypeEntity(Model.DiscountType type) : base(type.Id)
         {
             Name = type.Name;
             Deleted = type.IsDeleted;
@@ -30,7 +40,7 @@ namespace Brarovo.Front.Service
             CardNumber = card.Number;
             OwnerName = card.OwnerName;
             if (card.DiscountTypeId != null)
-                DiscountType = new DiscountTypeEntity(restaurant.DiscountType(card.DiscountTypeId.Value));
+                DiscountType = DiscountTypeEntity.Of(restaurant.DiscountType(card.DiscountTypeId.Value));
             if (card.PriceCategoryId != null)
                 PriceCategory = new PriceCategoryEntity(restaurant.PriceCategories.Find(category => category.Id == card.PriceCategoryId));
         }
@@ -48,7 +58,7 @@ namespace Brarovo.Front.Service
     {
         public DiscountItemEntity(Restaurant restaurant, OrderDiscount discount) : base(discount.Id)
         {
-            DiscountType = new DiscountTypeEntity(restaurant.DiscountType(discount.DiscountTypeId));
+            DiscountType = DiscountTypeEntity.Of(restaurant.DiscountType(discount.DiscountTypeId));
         }
 
         public Brarovo.Front.Api.Data.Orders.IDiscountType DiscountType { get; }

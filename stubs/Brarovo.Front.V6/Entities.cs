@@ -15,7 +15,7 @@ using OrderStatus = Brarovo.Front.Api.Data.Orders.OrderStatus;
 namespace Brarovo.Front.Service
 {
     /// <summary>How this version names the restaurant's states.</summary>
-    internal static class Map
+    internal static partial class Map
     {
         public static OrderStatus Status(Order order)
         {
@@ -60,10 +60,12 @@ namespace Brarovo.Front.Service
 #if V7
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.PersonalDelivery;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.Bring;
+                case ServiceKind.CentralizedDelivery: return OrderServiceTypes.DeliveryByClient;
                 default: return OrderServiceTypes.Common;
 #else
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.DeliveryByCourier;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.DeliveryByClient;
+                case ServiceKind.CentralizedDelivery: return OrderServiceTypes.CentralizedDelivery;
                 default: return OrderServiceTypes.CommonOrder;
 #endif
             }
@@ -86,6 +88,8 @@ namespace Brarovo.Front.Service
             OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
             Tables = order.TableIds.Select(id => new TableEntity(restaurant.Table(id))).ToList<ITable>();
             EstimatedGuestsCount = Restaurant.EstimatedGuestsCount(order);
+            Payments = restaurant.Payments(order.Id).Select(payment => new PaymentItemEntity(restaurant, payment)).ToList<IPaymentItem>();
+            ProcessedPaymentsSum = restaurant.ProcessedPaymentsSum(order.Id);
         }
 
         public OrderStatus Status { get; }
@@ -97,6 +101,8 @@ namespace Brarovo.Front.Service
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
         public IReadOnlyList<IDiscountItem> Discounts { get; }
+        public IReadOnlyList<IPaymentItem> Payments { get; }
+        public decimal ProcessedPaymentsSum { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem

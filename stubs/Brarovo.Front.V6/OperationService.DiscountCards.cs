@@ -13,7 +13,7 @@ namespace Brarovo.Front.Service
     {
         public IReadOnlyList<IDiscountType> GetDiscountTypes()
         {
-            return Read(() => restaurant.DiscountTypes.Select(type => new DiscountTypeEntity(type)).ToList<IDiscountType>());
+            return Read(() => restaurant.DiscountTypes.Select(type => DiscountTypeEntity.Of(type)).ToList<IDiscountType>());
         }
 
         public IDiscountCard CreateDiscountCard(string cardNumber, string ownerName, IPriceCategory priceCategory, IDiscountType discountType)

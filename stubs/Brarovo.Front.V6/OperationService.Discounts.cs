@@ -11,7 +11,7 @@ namespace Brarovo.Front.Service
     {
         public IDiscountType GetDiscountTypeById(Guid discountTypeId)
         {
-            return Read(() => new DiscountTypeEntity(restaurant.DiscountType(discountTypeId)));
+            return Read(() => DiscountTypeEntity.Of(restaurant.DiscountType(discountTypeId)));
         }
 
         public IDiscountCard GetDiscountCardById(Guid discountCardId)

@@ -43,32 +43,5 @@ namespace Brarovo.Front.Service
             Change(credentials, user => restaurant.ChangeWaiter(user, Id(order, nameof(order)), Id(waiter, nameof(waiter))));
         }
 
-        public IClient GetClientById(Guid clientId)
-        {
-            return Read(() => new ClientEntity(restaurant.Client(clientId)));
-        }
-
-        public IDeliveryOrder GetDeliveryOrderById(Guid orderId)
-        {
-            return Read(() => new DeliveryOrderEntity(restaurant, restaurant.DeliveryOrder(orderId)));
-        }
-
-#if !V7
-        public IReadOnlyList<IDeliveryCancelCause> GetDeliveryCancelCauses()
-        {
-            return Read(() => restaurant.DeliveryCancelCauses.Select(cause => new DeliveryCancelCauseEntity(cause)).ToList<IDeliveryCancelCause>());
-        }
-
-        public void CancelNewDelivery(ICredentials credentials, IDeliveryOrder deliveryOrder, IDeliveryCancelCause cancelCause)
-        {
-            Change(credentials, user => restaurant.CancelDelivery(user, Id(deliveryOrder, nameof(deliveryOrder)), Id(cancelCause, nameof(cancelCause))));
-        }
-
-        public void AddPaymentItem(decimal sum, PaymentItemAdditionalData additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
-        {
-            // Payments are not part of this stand-in yet (see PayOrder).
-            throw new NotImplementedException();
-        }
-#endif
     }
 }

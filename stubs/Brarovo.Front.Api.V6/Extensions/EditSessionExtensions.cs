@@ -32,6 +32,18 @@ namespace Brarovo.Front.Api.Extensions
 #endif
         }
 
+        /// <summary>Adds a product item in the default course (and, in version 7, without a comment).</summary>
+        public static INewOrderProductItemStub AddOrderProductItem(this IEditSession editSession, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size)
+        {
+            if (editSession == null)
+                throw new ArgumentNullException(nameof(editSession));
+#if V7
+            return editSession.AddOrderProductItem(amount, product, order, guest, size, DefaultCourse, null);
+#else
+            return editSession.AddOrderProductItem(amount, product, order, guest, size, DefaultCourse);
+#endif
+        }
+
 #if V7
         /// <summary>Adds a guest with the default name.</summary>
         public static INewOrderGuestItemStub AddOrderGuest(this IEditSession editSession, IOrderStub order)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Assortment;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Organization.Sections;
+using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.Editors.Stubs;
 
 namespace Brarovo.Front.Api.Data.Orders
@@ -19,8 +20,6 @@ namespace Brarovo.Front.Api.Data.Orders
         /// <summary>The waiter the order belongs to.</summary>
         IUser Waiter { get; }
 
-        /// <summary>The tables of the order; none for a delivery.</summary>
-
         /// <summary>The sum of the items' costs before discounts.</summary>
         decimal FullSum { get; }
 
@@ -35,5 +34,11 @@ namespace Brarovo.Front.Api.Data.Orders
 
         /// <summary>The discounts and increases added to the order, in the order they were added.</summary>
         IReadOnlyList<IDiscountItem> Discounts { get; }
+
+        /// <summary>The payment items of the order, in the order they were added.</summary>
+        IReadOnlyList<IPaymentItem> Payments { get; }
+
+        /// <summary>The sum of the payment items that are processed.</summary>
+        decimal ProcessedPaymentsSum { get; }
     }
 }

@@ -9,12 +9,14 @@ namespace Brarovo.Front.Api.Data.Organization
         Bring,
         /// <summary>The same service type as <see cref="PersonalDelivery"/>, under the name some suites use.</summary>
         Delivery = PersonalDelivery,
+        DeliveryByClient,
 #else
         CommonOrder,
         DeliveryByCourier,
         DeliveryByClient,
         /// <summary>The same service type as <see cref="DeliveryByCourier"/>, under the name some suites use.</summary>
         DeliveryService = DeliveryByCourier,
+        CentralizedDelivery,
 #endif
     }
 }
