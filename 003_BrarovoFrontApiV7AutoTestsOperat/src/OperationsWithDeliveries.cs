@@ -18,7 +18,6 @@ using Brarovo.Framework.Testing;
 
 using NUnit.Framework;
 
-using EnvironmentSpecificValues = Brarovo.Front.Api.Data.EnvironmentSpecificValues;
 using Brarovo.Front.Api.Extensions;
 
 namespace Brarovo.Front.Api.V7.AutoTests.Operations

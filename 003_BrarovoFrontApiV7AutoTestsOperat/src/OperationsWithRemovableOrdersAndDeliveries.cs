@@ -9,16 +9,13 @@ using Brarovo.Front.Api.Editors.Stubs;
 using Brarovo.Front.Api.Exceptions;
 using Brarovo.Front.Api.Extensions;
 using Brarovo.Framework.Testing;
-using ArgumentNullException = Brarovo.Front.Api.Exceptions.ArgumentNullException;
 using IDeliveryOrder = Brarovo.Front.Api.Data.Orders.IDeliveryOrder;
 using IOrder = Brarovo.Front.Api.Data.Orders.IOrder;
 using IOrderCookingItem = Brarovo.Front.Api.Data.Orders.IOrderCookingItem;
 using IOrderProductItem = Brarovo.Front.Api.Data.Orders.IOrderProductItem;
 using IOrderRootItem = Brarovo.Front.Api.Data.Orders.IOrderRootItem;
 using IRemovalType = Brarovo.Front.Api.Data.Orders.IRemovalType;
-using IPreliminaryPaymentItem = Brarovo.Front.Api.Data.Orders.IPreliminaryPaymentItem;
 using OrderServiceTypes = Brarovo.Front.Api.Data.Organization.OrderServiceTypes;
-using PaymentItemType = Brarovo.Front.Api.Data.Payments.PaymentItemType;
 using ReserveCancelReason = Brarovo.Front.Api.Data.Brd.ReserveCancelReason;
 using ReserveStatus = Brarovo.Front.Api.Data.Brd.ReserveStatus;
 using WriteoffOptions = Brarovo.Front.Api.Data.Orders.WriteoffOptions;
@@ -27,7 +24,6 @@ using Brarovo.Front.Api.Data.Assortment;
 using Brarovo.Front.Api.Data.Organization.Sections;
 using Brarovo.Front.Api.Data.Payments;
 using Brarovo.Front.Api.Data.Security;
-using Brarovo.Front.Api.Editors.Parameters;
 using ITable = Brarovo.Front.Api.Data.Organization.Sections.ITable;
 
 namespace Brarovo.Front.Api.V7.AutoTests.Operations

@@ -1,4 +1,4 @@
-// Stand-in for the maker's testing framework (Brarovo.Framework.Testing): test category names, read under four class names.
+// Stand-in for the maker's testing framework (Brarovo.Framework.Testing): test category names, read under five class names.
 namespace Brarovo.Framework.Testing
 {
     public class Categories
@@ -20,6 +20,10 @@ namespace Brarovo.Framework.Testing
     }
 
     public sealed class TestsCategory : Categories
+    {
+    }
+
+    public sealed class TestCategoryNames : Categories
     {
     }
 }

@@ -87,6 +87,10 @@ namespace Brarovo.Front.Model
         Common,
         DeliveryByCourier,
         DeliveryByClient,
+        /// <summary>A delivery by courier whose order type does not say so itself.</summary>
+        Delivery,
+        /// <summary>Served in a dining room without tables: neither a table order nor a delivery.</summary>
+        DiningRoom,
     }
 
     [Serializable]

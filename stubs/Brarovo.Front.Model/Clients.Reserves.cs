@@ -1,27 +1,30 @@
-// Front stand-in: the clients of the restaurant, as far as reserves and banquets need them (a client is created with
-// a name and phones, and gets a surname and a comment). Kept minimal: the clients fixtures add the rest.
+// Front stand-in: the clients of the restaurant: created with a name, phones and a card number (the checks the Front
+// makes on them), and given a surname and a comment. The rest of a client is in Restaurant.Clients.cs.
 using System;
 using System.Collections.Generic;
 
 namespace Brarovo.Front.Model
 {
     [Serializable]
-    public sealed class ClientPhone
-    {
-        public string Value;
-        public bool IsMain;
-    }
-
-    [Serializable]
     public sealed class Client
     {
         public Guid Id;
         public string Name;
         public string Surname;
+        public string CardNumber;
         public string Comment;
-        public string Email;
         public DateTime? Birthday;
         public List<ClientPhone> Phones = new List<ClientPhone>();
+        public List<string> Emails = new List<string>();
+        public List<Address> Addresses = new List<Address>();
+        public int DefaultAddressIndex;
+    }
+
+    [Serializable]
+    public sealed class ClientPhone
+    {
+        public string Value;
+        public bool IsMain;
     }
 
     public sealed partial class State
@@ -36,14 +39,21 @@ namespace Brarovo.Front.Model
             return State.Clients.TryGetValue(clientId, out var client) ? client : throw new Fault(FaultKind.EntityNotFound, "No such client.");
         }
 
-        public Client CreateClient(User user, Guid id, string name, IEnumerable<ClientPhone> phones, string email, DateTime? birthday)
+        /// <summary>A client needs a name, and a phone or a card number.</summary>
+        public Client CreateClient(User user, Guid id, string name, IEnumerable<ClientPhone> phones, string cardNumber, DateTime? birthday)
         {
             CheckId(id, nameof(id));
+            if (name == null)
+                throw new ArgumentNullException(nameof(name));
+            if (name.Trim().Length == 0)
+                throw new ArgumentOutOfRangeException(nameof(name), "A client's name is not blank.");
             Fault.Check(!State.Clients.ContainsKey(id), "A client with this id exists.");
-            var client = new Client { Id = id, Name = name, Email = email, Birthday = birthday };
-            if (phones != null)
-                client.Phones.AddRange(phones);
+            var client = new Client { Id = id, Name = name, Birthday = birthday };
+            SetPhones(client, phones);
             State.Clients.Add(id, client);
+            SetCardNumber(client, cardNumber);
+            if (client.Phones.Count == 0 && client.CardNumber == null)
+                throw new InvalidOperationException("A client has a phone or a card number.");
             return client;
         }
 

@@ -30,6 +30,8 @@ namespace Brarovo.Front.Model
         public bool CanApplyByCard;
         /// <summary>Only for delivery orders.</summary>
         public bool OnlyDelivery;
+        /// <summary>Only for orders in the restaurant (not deliveries).</summary>
+        public bool OnlyRestaurant;
         /// <summary>The sections whose orders may take it; empty: every section.</summary>
         public List<Guid> SectionIds = new List<Guid>();
         /// <summary>The products it covers; empty: every product.</summary>

@@ -11,6 +11,7 @@ namespace Brarovo.Front.Model
         EntityNotFound,
         EntityUsing,
         CannotAddInactiveProduct,
+        CannotCancelNotNewDelivery,
     }
 
     public sealed class Fault : Exception

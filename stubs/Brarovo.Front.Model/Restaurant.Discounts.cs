@@ -104,6 +104,8 @@ namespace Brarovo.Front.Model
             Fault.Check(!type.IsFlyer, "A flyer discount comes with its flyer, not by hand.");
             if (type.OnlyDelivery && (order.OrderTypeId == null || OrderType(order.OrderTypeId.Value).ServiceKind == ServiceKind.Common))
                 throw new Fault(FaultKind.EntityUsing, "The discount type is for delivery orders only.");
+            if (type.OnlyRestaurant && State.Deliveries.ContainsKey(order.Id))
+                throw new Fault(FaultKind.EntityUsing, "The discount type is for orders in the restaurant only.");
             if (type.SectionIds.Count > 0 && !type.SectionIds.Contains(Section(order).Id))
                 throw new Fault(FaultKind.EntityUsing, "The discount type does not work in the order's section.");
             if ((type.Mode == DiscountMode.FlexibleSum) != (sum != null))

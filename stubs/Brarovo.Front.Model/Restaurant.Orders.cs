@@ -126,7 +126,7 @@ namespace Brarovo.Front.Model
             CheckGuestName(name, true);
             var order = EditableOrder(orderId);
             Fault.Check(order.Guest(guestId) == null, "A guest with this id exists.");
-            var guest = new Guest { Id = guestId, Name = name ?? "Гость " + (order.Guests.Count + 1) };
+            var guest = new Guest { Id = guestId, Name = name ?? DefaultGuestName(order) };
             order.Guests.Add(guest);
             return guest;
         }
@@ -219,7 +219,7 @@ namespace Brarovo.Front.Model
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
                 return sizePrice;
-            var categoryId = order.PriceCategoryId ?? Section(order).DefaultPriceCategoryId;
+            var categoryId = order.PriceCategoryId ?? (order.TableIds.Count == 0 ? null : Section(order).DefaultPriceCategoryId);
             if (categoryId != null && product.CategoryPrices.TryGetValue(categoryId.Value, out var categoryPrice))
                 return categoryPrice;
             return product.Price;
@@ -271,6 +271,8 @@ namespace Brarovo.Front.Model
         public void DeleteOrder(User user, Guid orderId)
         {
             var order = Order(orderId);
+            if (State.Deliveries.ContainsKey(orderId))
+                throw new Fault(FaultKind.EntityUsing, "A delivery is cancelled, not deleted.");
             Fault.Check(order.Status == OrderStatus.New && order.ActiveItems.All(item => !item.IsPrinted), "Only an order without printed items can be deleted.");
             order.Status = OrderStatus.Deleted;
         }

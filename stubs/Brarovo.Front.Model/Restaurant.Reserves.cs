@@ -177,6 +177,7 @@ namespace Brarovo.Front.Model
             if (count < MinReserveGuestsCount || count > MaxReserveGuestsCount)
                 throw new ArgumentOutOfRangeException(nameof(count));
             var order = EditableOrder(orderId);
+            Fault.Check(count >= order.Guests.Count, "The estimated guests count is not below the number of guests.");
             order.EstimatedGuestsCount = count;
             var banquet = ReserveOfOrder(orderId);
             if (banquet != null && banquet.IsBanquet)

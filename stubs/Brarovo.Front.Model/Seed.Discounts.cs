@@ -8,7 +8,9 @@ namespace Brarovo.Front.Model
     {
         private void SeedDiscounts()
         {
-            Discount("FE2BC1BA-13A1-4B3C-94C9-3AF3CFB4FBC9", "Скидка 10% ресторанная", 10).CanApplyByCard = true;
+            var restaurantDiscount = Discount("FE2BC1BA-13A1-4B3C-94C9-3AF3CFB4FBC9", "Скидка 10% ресторанная", 10);
+            restaurantDiscount.CanApplyByCard = true;
+            restaurantDiscount.OnlyRestaurant = true;
             Discount("185CC26E-93D1-4E41-8A8F-67E2BF165921", "Скидка 50%", 50).CanApplyByCard = true;
             Discount("4A750795-60A3-49BE-8592-55D22A283160", "Скидка на пиццу 30%", 30).ProductIds.AddRange(
                 new[] { "88270A97-950B-4996-9916-2413864803B1", "DCDAAF54-8A3E-4B8A-A984-87555D26D715", "9A332764-D27D-45F7-90D6-D9EC6C34F4A2" }.Select(id => new Guid(id)));

@@ -13,6 +13,7 @@ namespace Brarovo.Front.Model
         {
             var all = Enum.GetValues(typeof(Right)).Cast<Right>().ToArray();
             SeedStreets();
+            SeedClientsAndDeliveries();
             Users.Add(new User(new Guid("5cbc877b-f382-4a07-8913-099a62e35faf"), "7 Админ", "777", all));
             Users.Add(new User(new Guid("d1629df5-45ce-4499-bbec-52ba4627aa6c"), "1 Официант", "111"));
             Users.Add(new User(Guid.NewGuid(), "20 Официант D_CAD+D_MD+D_CD", "7979"));

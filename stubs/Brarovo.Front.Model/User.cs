@@ -13,6 +13,7 @@ namespace Brarovo.Front.Model
         Banquets,
         /// <summary>Add and delete an order's discounts and increases.</summary>
         EditDiscounts,
+        CancelDeliveries,
     }
 
     public sealed class User

@@ -186,7 +186,7 @@ namespace Brarovo.Front.Service
                 if (writeoffOptions == null)
                     throw new ArgumentNullException(nameof(writeoffOptions));
                 restaurant.DeletePrintedItem(user, Id(order, nameof(order)), Id(orderItem, nameof(orderItem)), comment,
-                    Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), false);
+                    Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), writeoffOptions.IsWriteoffToCafe);
             });
         }
     }

@@ -15,12 +15,14 @@ namespace Brarovo.Front.Service
             Deleted = type.IsDeleted;
             IsActive = type.IsActive;
             CanApplyByDiscountCard = type.CanApplyByCard;
+            CanApplyByCardNumber = type.CanApplyByCard;
         }
 
         public string Name { get; }
         public bool Deleted { get; }
         public bool IsActive { get; }
         public bool CanApplyByDiscountCard { get; }
+        public bool CanApplyByCardNumber { get; }
     }
 
     internal sealed class DiscountCardEntity : Snapshot, IDiscountCard

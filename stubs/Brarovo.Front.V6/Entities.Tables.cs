@@ -4,7 +4,7 @@ using Brarovo.Front.Api.Data.Organization.Sections;
 
 namespace Brarovo.Front.Service
 {
-    internal sealed partial class OrderEntity
+    internal partial class OrderEntity
     {
         public IReadOnlyList<ITable> Tables { get; }
         public int EstimatedGuestsCount { get; }

@@ -58,17 +58,20 @@ namespace Brarovo.Front.Service
 #if V7
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.PersonalDelivery;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.Bring;
+                case ServiceKind.Delivery: return OrderServiceTypes.DeliveryService;
+                case ServiceKind.DiningRoom: return OrderServiceTypes.DiningRoom;
                 default: return OrderServiceTypes.Common;
 #else
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.DeliveryByCourier;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.DeliveryByClient;
+                case ServiceKind.Delivery: return OrderServiceTypes.Delivery;
                 default: return OrderServiceTypes.CommonOrder;
 #endif
             }
         }
     }
 
-    internal sealed partial class OrderEntity : Snapshot, IOrder
+    internal partial class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
@@ -89,7 +92,7 @@ namespace Brarovo.Front.Service
         public IReadOnlyList<IOrderGuestItem> Guests { get; }
         public IReadOnlyList<IOrderRootItem> Items { get; }
         public decimal FullSum { get; }
-        public decimal ResultSum { get; }
+        public decimal ResultSum { get; protected set; }
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
         public IReadOnlyList<IDiscountItem> Discounts { get; }
@@ -319,7 +322,10 @@ namespace Brarovo.Front.Service
     {
         public UserEntity(User user) : base(user.Id)
         {
+            Name = user.Name;
         }
+
+        public string Name { get; }
     }
 
     internal sealed class RestaurantEntity : Snapshot, IRestaurant

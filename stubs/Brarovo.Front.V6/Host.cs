@@ -33,6 +33,8 @@ namespace Brarovo.Front.Service
                     return new EntityUsingException(fault.Message);
                 case FaultKind.CannotAddInactiveProduct:
                     return new CannotAddInactiveProductException(fault.Message);
+                case FaultKind.CannotCancelNotNewDelivery:
+                    return new CannotCancelNotNewDeliveryException(fault.Message);
                 default:
                     return new InvalidOperationException(fault.Message);
             }

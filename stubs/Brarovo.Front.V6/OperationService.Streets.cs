@@ -59,9 +59,11 @@ namespace Brarovo.Front.Service
     {
         public StreetEntity(Restaurant restaurant, Street street) : base(street.Id)
         {
+            Name = street.Name;
             City = new CityEntity(restaurant.City(street.CityId));
         }
 
+        public string Name { get; }
         public ICity City { get; }
     }
 

@@ -252,7 +252,7 @@ namespace Brarovo.Front.Service
 
         public IPaymentType GetPaymentTypeById(Guid paymentTypeId)
         {
-            throw new NotImplementedException();
+            return Read(() => new PaymentTypeEntity(restaurant.PaymentType(paymentTypeId)));
         }
 
 #if V7
@@ -261,7 +261,7 @@ namespace Brarovo.Front.Service
         public void AddExternalPaymentItem(decimal sum, bool isProcessed, string additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
 #endif
         {
-            throw new NotImplementedException();
+            Change(credentials, user => restaurant.AddPayment(user, Id(order, nameof(order)), sum, Id(paymentType, nameof(paymentType)), false, true, isProcessed));
         }
 
         public void PayOrder(ICredentials credentials, IOrder order)
@@ -271,12 +271,12 @@ namespace Brarovo.Front.Service
 
         public void OpenCafeSession(ICredentials credentials)
         {
-            throw new NotImplementedException();
+            Change(credentials, user => restaurant.OpenCafeSession(user));
         }
 
         public void CloseCafeSession(ICredentials credentials)
         {
-            throw new NotImplementedException();
+            Change(credentials, user => restaurant.CloseCafeSession(user));
         }
     }
 

@@ -31,7 +31,7 @@ namespace Brarovo.Front.Api.Extensions
         }
 
 #if V7
-        public static IOrderProductItem AddOrderProductItem(this IOperationService operationService, decimal amount, IProduct product, IOrder order, IOrderGuestItem guest, IProductSize size, ICredentials credentials, OrderItemCourse course = OrderItemCourse.Invalid, string comment = null)
+        public static IOrderProductItem AddOrderProductItem(this IOperationService operationService, decimal amount, IProduct product, IOrder order, IOrderGuestItem guest, IProductSize size = null, ICredentials credentials = null, OrderItemCourse course = OrderItemCourse.Invalid, string comment = null)
         {
             var editSession = OpenEditSession(operationService);
             var stub = editSession.AddOrderProductItem(amount, product, order, guest, size, course, comment);

@@ -1,6 +1,6 @@
-// Stand-in for the Front's plugin API contract, versions 6 and 7: a client as the Front returns it, with the members
-// that reserves and banquets read (the clients fixtures add the rest).
+// Stand-in for the Front's plugin API contract, versions 6 and 7: a client (guest of deliveries and banquets) with phones, e-mails and address.
 using System;
+using System.Collections.Generic;
 using Brarovo.Front.Api.Editors.Stubs;
 
 namespace Brarovo.Front.Api.Data.Brd
@@ -11,6 +11,50 @@ namespace Brarovo.Front.Api.Data.Brd
         Guid Id { get; }
         string Name { get; }
         string Surname { get; }
+        string CardNumber { get; }
         string Comment { get; }
+        DateTime? BirthDate { get; }
+        IReadOnlyList<IPhone> Phones { get; }
+        IReadOnlyList<IEmail> Emails { get; }
+    }
+
+    public interface IPhone
+    {
+        string Value { get; }
+        bool IsMain { get; }
+    }
+
+    public interface IEmail
+    {
+        string Value { get; }
+    }
+
+    /// <summary>An address of a client or of a delivery.</summary>
+    public interface IAddress
+    {
+        IStreet Street { get; }
+        IRegion Region { get; }
+        string House { get; }
+        string Building { get; }
+        string Flat { get; }
+        string Entrance { get; }
+        string Floor { get; }
+        string Doorphone { get; }
+        string AdditionalInfo { get; }
+        string Index { get; }
+    }
+
+    /// <summary>A delivery region (district) of a city.</summary>
+    public interface IRegion
+    {
+        Guid Id { get; }
+        string Name { get; }
+    }
+
+    /// <summary>Where a client heard of the restaurant; set on a delivery.</summary>
+    public interface IMarketingSource
+    {
+        Guid Id { get; }
+        string Name { get; }
     }
 }

@@ -6,6 +6,7 @@ namespace Brarovo.Front.Api.Data.Brd
     public interface IStreet
     {
         Guid Id { get; }
+        string Name { get; }
         ICity City { get; }
     }
 

@@ -17,5 +17,8 @@ namespace Brarovo.Front.Api.Data.Orders
 
         /// <summary>A discount card may carry this type.</summary>
         bool CanApplyByDiscountCard { get; }
+
+        /// <summary>The type is given by a card number (a client's card).</summary>
+        bool CanApplyByCardNumber { get; }
     }
 }

@@ -7,10 +7,16 @@ namespace Brarovo.Front.Api.Data.Organization
         Common,
         PersonalDelivery,
         Bring,
+        /// <summary>A delivery whose way (courier or pickup) the order type does not fix.</summary>
+        DeliveryService,
+        /// <summary>Served in a dining room other than at the tables; no delivery.</summary>
+        DiningRoom,
 #else
         CommonOrder,
         DeliveryByCourier,
         DeliveryByClient,
+        /// <summary>A delivery whose way (courier or pickup) the order type does not fix.</summary>
+        Delivery,
 #endif
     }
 }

@@ -1,0 +1,31 @@
+// Stand-in for the Front's plugin API contract, versions 6 and 7: an address and an e-mail as the suites pass them in.
+using System;
+
+namespace Brarovo.Front.Api.Data.Brd
+{
+    [Serializable]
+    public class AddressDto
+    {
+        /// <summary>The street; Guid.Empty is refused.</summary>
+        public Guid StreetId { get; set; }
+
+        /// <summary>The region; Guid.Empty for none.</summary>
+        public Guid RegionId { get; set; }
+
+        /// <summary>The house; null or blank is refused.</summary>
+        public string House { get; set; }
+        public string Building { get; set; }
+        public string Flat { get; set; }
+        public string Entrance { get; set; }
+        public string Floor { get; set; }
+        public string Doorphone { get; set; }
+        public string AdditionalInfo { get; set; }
+        public string Index { get; set; }
+    }
+
+    [Serializable]
+    public class EmailDto
+    {
+        public string EmailValue { get; set; }
+    }
+}

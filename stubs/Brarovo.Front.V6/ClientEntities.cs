@@ -1,0 +1,153 @@
+// Front stand-in: the snapshots of delivery orders and what belongs to them that API version 6 (or 7) hands to a suite.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Brarovo.Front.Api.Data.Brd;
+using Brarovo.Front.Api.Data.Orders;
+using Brarovo.Front.Api.Data.Organization;
+using Brarovo.Front.Api.Data.Payments;
+using Brarovo.Front.Model;
+
+namespace Brarovo.Front.Service
+{
+    internal sealed class AddressEntity : RemoteObject, IAddress
+    {
+        public AddressEntity(Restaurant restaurant, Address address)
+        {
+            var street = restaurant.State.Streets.FirstOrDefault(s => s.Id == address.StreetId);
+            Street = street == null ? null : new StreetEntity(restaurant, street);
+            var region = restaurant.Regions.FirstOrDefault(r => r.Id == address.RegionId);
+            Region = region == null ? null : new RegionEntity(region);
+            House = address.House;
+            Building = address.Building;
+            Flat = address.Flat;
+            Entrance = address.Entrance;
+            Floor = address.Floor;
+            Doorphone = address.Doorphone;
+            AdditionalInfo = address.AdditionalInfo;
+            Index = address.Index;
+        }
+
+        public IStreet Street { get; }
+        public IRegion Region { get; }
+        public string House { get; }
+        public string Building { get; }
+        public string Flat { get; }
+        public string Entrance { get; }
+        public string Floor { get; }
+        public string Doorphone { get; }
+        public string AdditionalInfo { get; }
+        public string Index { get; }
+    }
+
+    internal sealed class RegionEntity : Snapshot, IRegion
+    {
+        public RegionEntity(Region region) : base(region.Id)
+        {
+            Name = region.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class NamedEntity : Snapshot, IMarketingSource, IDeliveryCancelCause
+    {
+        public NamedEntity(NamedEntry entry) : base(entry.Id)
+        {
+            Name = entry.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class DeliveryOrderEntity : OrderEntity, IDeliveryOrder
+    {
+        public DeliveryOrderEntity(Restaurant restaurant, Order order) : base(restaurant, order)
+        {
+            var delivery = restaurant.State.Deliveries[order.Id];
+            DeliveryStatus = DeliveryMap.DeliveryStatus(delivery.Status);
+            Number = delivery.Number;
+            Client = delivery.ClientId == null ? null : new ClientEntity(restaurant.Client(delivery.ClientId.Value));
+            Phone = delivery.Phone;
+            Address = delivery.Address == null ? null : new AddressEntity(restaurant, delivery.Address);
+            Operator = User(restaurant, delivery.OperatorId);
+            Courier = User(restaurant, delivery.CourierId);
+            CreateTime = delivery.CreateTime;
+            ExpectedDeliverTime = delivery.ExpectedDeliverTime;
+            Comment = delivery.Comment;
+            HasProblem = delivery.HasProblem;
+            ProblemComment = delivery.ProblemComment;
+            SplitBetweenPersons = delivery.SplitBetweenPersons;
+            var source = restaurant.MarketingSources.FirstOrDefault(s => s.Id == delivery.MarketingSourceId);
+            MarketingSource = source == null ? null : new NamedEntity(source);
+            OriginName = delivery.OriginName;
+            Payments = restaurant.Payments(order.Id).Select(payment => new PaymentItemEntity(restaurant, payment)).ToList<IPaymentItem>();
+        }
+
+        private static IUser User(Restaurant restaurant, Guid? userId)
+        {
+            var user = restaurant.Users.FirstOrDefault(u => u.Id == userId);
+            return user == null ? null : new UserEntity(user);
+        }
+
+        public DeliveryStatus DeliveryStatus { get; }
+        public int? Number { get; }
+        public IClient Client { get; }
+        public string Phone { get; }
+        public IAddress Address { get; }
+        public IUser Operator { get; }
+        public IUser Courier { get; }
+        public DateTime CreateTime { get; }
+        public DateTime ExpectedDeliverTime { get; }
+        public string Comment { get; }
+        public bool HasProblem { get; }
+        public string ProblemComment { get; }
+        public bool SplitBetweenPersons { get; }
+        public IMarketingSource MarketingSource { get; }
+        public string OriginName { get; }
+        public IReadOnlyList<IPaymentItem> Payments { get; }
+    }
+
+    internal sealed class PaymentItemEntity : Snapshot, IPaymentItem
+    {
+        public PaymentItemEntity(Restaurant restaurant, Payment payment) : base(payment.Id)
+        {
+            Sum = payment.Sum;
+            Type = new PaymentTypeEntity(restaurant.PaymentType(payment.TypeId));
+            IsPreliminary = payment.IsPreliminary;
+            IsExternal = payment.IsExternal;
+            IsProcessed = payment.IsProcessed;
+        }
+
+        public decimal Sum { get; }
+        public IPaymentType Type { get; }
+        public bool IsPreliminary { get; }
+        public bool IsExternal { get; }
+        public bool IsProcessed { get; }
+    }
+
+    internal sealed class PaymentTypeEntity : Snapshot, IPaymentType
+    {
+        public PaymentTypeEntity(PaymentType type) : base(type.Id)
+        {
+            Name = type.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    /// <summary>How this version names the states of deliveries.</summary>
+    internal static class DeliveryMap
+    {
+        public static DeliveryStatus DeliveryStatus(DeliveryState state)
+        {
+            if (state == DeliveryState.New)
+#if V7
+                return Api.Data.Orders.DeliveryStatus.New;
+#else
+                return Api.Data.Orders.DeliveryStatus.WaitingAccepting;
+#endif
+            return (DeliveryStatus)Enum.Parse(typeof(DeliveryStatus), state.ToString());
+        }
+    }
+}
