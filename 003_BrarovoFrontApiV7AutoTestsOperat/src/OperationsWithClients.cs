@@ -15,10 +15,10 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
     public sealed class OperationsWithClients : TestFixtureBase
     {
         /// <summary>
-        /// Keeps only the digits of "V7", giving "7". Card numbers below append it, so "010101"
-        /// becomes "0101017".
+        /// The digits of "V7", that is "7"; a constant, since OperationsWithDiscountCards builds
+        /// constants from it. Card numbers below append it, so "010101" becomes "0101017".
         /// </summary>
-        internal static readonly string ApiVersion = new string("V7".Where(char.IsDigit).ToArray());
+        internal const string ApiVersion = "7";
 
         #region Fields
 

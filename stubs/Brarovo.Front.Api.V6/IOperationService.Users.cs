@@ -11,7 +11,5 @@ namespace Brarovo.Front.Api
         /// <summary>The user the credentials belong to.</summary>
         IUser GetUser(ICredentials credentials);
 
-        IReadOnlyList<IUser> GetUsers();
-
     }
 }

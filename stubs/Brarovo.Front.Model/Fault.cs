@@ -13,6 +13,7 @@ namespace Brarovo.Front.Model
         CannotAddInactiveProduct,
         PaymentTypeConfiguration,
         PaymentActionFailed,
+        CannotCancelNotNewDelivery,
     }
 
     public sealed class Fault : Exception

@@ -69,6 +69,8 @@ namespace Brarovo.Front.Model
         public bool IsExternal;
         /// <summary>An external payment processed as a prepayment (ProcessPrepay).</summary>
         public bool IsPrepay;
+        /// <summary>Added as a prepayment (AddPreliminaryPaymentItem); processed by ProcessPrepay.</summary>
+        public bool IsPreliminary;
     }
 
     public sealed partial class State
@@ -226,9 +228,11 @@ namespace Brarovo.Front.Model
             user.Demand(Right.ProcessPrepay);
             Fault.Check(IsCafeSessionOpen, "The cafe session is closed.");
             Fault.Check(IsOpen(order), "The order is closed.");
-            Fault.Check(payment.IsExternal, "Only an external payment item can be a prepayment.");
+            Fault.Check(payment.IsExternal || payment.IsPreliminary, "Only an external or preliminary payment item can be a prepayment.");
             Fault.Check(!payment.IsPrepay, "The payment item is a prepayment already.");
             payment.IsPrepay = true;
+            if (payment.IsPreliminary)
+                payment.IsProcessed = true;
             if (needReceipt)
             {
                 var printer = TryGetPrinter(PrinterKind.ReceiptCheque, null, false)

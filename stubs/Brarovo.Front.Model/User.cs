@@ -25,6 +25,7 @@ namespace Brarovo.Front.Model
         EditPayments,
         PayOrder,
         CreateBanquet,
+        CancelDeliveries,
     }
 
     public sealed class User

@@ -206,8 +206,6 @@ namespace Brarovo.Front.Service
         {
             if (stub.Read != null)
                 return stub.Read(restaurant);
-            if (EditSession.Snapshots.TryGetValue(stub, out var snapshot))
-                return snapshot(restaurant);
             if (stub.Order == null)
                 return CreateNew(restaurant, stub);
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));

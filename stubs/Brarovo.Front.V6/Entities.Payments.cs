@@ -22,10 +22,16 @@ namespace Brarovo.Front.Service
             Sum = payment.Sum;
             Type = new PaymentTypeEntity(restaurant.PaymentType(payment.PaymentTypeId));
             IsPrepay = payment.IsPrepay;
+            IsPreliminary = payment.IsPreliminary;
+            IsExternal = payment.IsExternal;
+            IsProcessed = payment.IsProcessed;
         }
 
         public decimal Sum { get; }
         public IPaymentType Type { get; }
         public bool IsPrepay { get; }
+        public bool IsPreliminary { get; }
+        public bool IsExternal { get; }
+        public bool IsProcessed { get; }
     }
 }

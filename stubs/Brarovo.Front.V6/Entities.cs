@@ -61,11 +61,14 @@ namespace Brarovo.Front.Service
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.PersonalDelivery;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.Bring;
                 case ServiceKind.CentralizedDelivery: return OrderServiceTypes.DeliveryByClient;
+                case ServiceKind.Delivery: return OrderServiceTypes.DeliveryService;
+                case ServiceKind.DiningRoom: return OrderServiceTypes.DiningRoom;
                 default: return OrderServiceTypes.Common;
 #else
                 case ServiceKind.DeliveryByCourier: return OrderServiceTypes.DeliveryByCourier;
                 case ServiceKind.DeliveryByClient: return OrderServiceTypes.DeliveryByClient;
                 case ServiceKind.CentralizedDelivery: return OrderServiceTypes.CentralizedDelivery;
+                case ServiceKind.Delivery: return OrderServiceTypes.Delivery;
                 default: return OrderServiceTypes.CommonOrder;
 #endif
             }
@@ -97,7 +100,7 @@ namespace Brarovo.Front.Service
         public IReadOnlyList<IOrderRootItem> Items { get; }
         public IUser Waiter { get; }
         public decimal FullSum { get; }
-        public decimal ResultSum { get; }
+        public decimal ResultSum { get; protected set; }
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
         public IReadOnlyList<IDiscountItem> Discounts { get; }

@@ -41,6 +41,8 @@ namespace Brarovo.Front.Service
                     return new PaymentTypeConfigurationException(fault.Message);
                 case FaultKind.PaymentActionFailed:
                     return new PaymentActionFailedException(fault.Message);
+                case FaultKind.CannotCancelNotNewDelivery:
+                    return new CannotCancelNotNewDeliveryException(fault.Message);
                 default:
                     return new InvalidOperationException(fault.Message);
             }

@@ -32,15 +32,5 @@ namespace Brarovo.Front.Service
                     Id(orderModifierItem, nameof(orderModifierItem)), comment, Id(writeoffOptions.RemovalType, nameof(writeoffOptions)), writeoffOptions.Writeoff);
             });
         }
-
-        public IReadOnlyList<IUser> GetUsers()
-        {
-            return Read(() => restaurant.Users.Select(user => new UserEntity(user)).ToList<IUser>());
-        }
-
-        public IReadOnlyList<IRegion> GetRegions()
-        {
-            return Read(() => restaurant.Regions.Select(region => new RegionEntity(region)).ToList<IRegion>());
-        }
     }
 }

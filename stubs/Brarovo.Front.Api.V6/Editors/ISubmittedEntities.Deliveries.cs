@@ -1,5 +1,4 @@
-// Stand-in for the Front's plugin API contract, versions 6 and 7: what SubmitChanges created (clients and delivery orders).
-using Brarovo.Front.Api.Data.Brd;
+// Stand-in for the Front's plugin API contract, versions 6 and 7: the delivery order that SubmitChanges created.
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Editors.Stubs;
 

@@ -16,6 +16,9 @@ namespace Brarovo.Front.Api.Data.Orders
 
         public IRemovalType RemovalType { get; }
 
+        /// <summary>The products of the removed items are written off to the cafe's expenses.</summary>
+        public bool IsWriteoffToCafe => Writeoff == true;
+
         /// <summary>False: the products are not written off; true: written off to the cafe; null: as the removal type says.</summary>
         public bool? Writeoff { get; }
 

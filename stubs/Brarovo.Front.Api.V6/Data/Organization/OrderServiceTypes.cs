@@ -7,16 +7,23 @@ namespace Brarovo.Front.Api.Data.Organization
         Common,
         PersonalDelivery,
         Bring,
+        /// <summary>A centralized delivery.</summary>
+        DeliveryByClient,
+        /// <summary>A delivery whose way (courier or pickup) the order type does not fix.</summary>
+        DeliveryService,
+        /// <summary>Served in a dining room other than at the tables; no delivery.</summary>
+        DiningRoom,
         /// <summary>The same service type as <see cref="PersonalDelivery"/>, under the name some suites use.</summary>
         Delivery = PersonalDelivery,
-        DeliveryByClient,
 #else
         CommonOrder,
         DeliveryByCourier,
         DeliveryByClient,
+        CentralizedDelivery,
+        /// <summary>A delivery whose way (courier or pickup) the order type does not fix.</summary>
+        Delivery,
         /// <summary>The same service type as <see cref="DeliveryByCourier"/>, under the name some suites use.</summary>
         DeliveryService = DeliveryByCourier,
-        CentralizedDelivery,
 #endif
     }
 }

@@ -12,5 +12,13 @@ namespace Brarovo.Front.Api.Data.Payments
 
         /// <summary>Whether the (external) payment item has been processed as a prepayment.</summary>
         bool IsPrepay { get; }
+
+        /// <summary>Paid before the order is closed (a prepayment), not yet processed.</summary>
+        bool IsPreliminary { get; }
+
+        /// <summary>Paid outside the Front (by an external processor) and only recorded.</summary>
+        bool IsExternal { get; }
+
+        bool IsProcessed { get; }
     }
 }
