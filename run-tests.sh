@@ -7,6 +7,8 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 FILTER=${1:-}
 RESULTS=$(mktemp -d)
+# Mono keeps its IPC sockets in the temp folder: a folder of this run's own lets runs of several checkouts side by side.
+export TMPDIR="$RESULTS"
 FRONT=stubs/Brarovo.Front/bin/Debug/net48/Brarovo.Front.exe
 
 dotnet build Brarovo.Front.ApiTests.slnx -nologo -v quiet || { echo "build failed"; exit 1; }

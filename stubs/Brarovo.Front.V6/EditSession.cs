@@ -30,7 +30,7 @@ namespace Brarovo.Front.Service
         public object Item { get; }
     }
 
-    internal sealed class EditSession : RemoteObject, IEditSession
+    internal sealed partial class EditSession : RemoteObject, IEditSession
     {
         public List<Action<User>> Changes { get; } = new List<Action<User>>();
         public List<Stub> Stubs { get; } = new List<Stub>();
@@ -84,29 +84,18 @@ namespace Brarovo.Front.Service
             return Add(new Stub(order, id), user => restaurant.AddGuest(user, Id(order, nameof(order)), id, name));
         }
 
-#if V7
         public INewOrderProductItemStub AddOrderProductItem(decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course, string comment)
         {
             return AddOrderProductItem(Guid.NewGuid(), amount, product, order, guest, size, course, comment);
         }
 
         public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course, string comment)
-#else
-        public INewOrderProductItemStub AddOrderProductItem(decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course)
-        {
-            return AddOrderProductItem(Guid.NewGuid(), amount, product, order, guest, size, course);
-        }
-
-        public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course)
-#endif
         {
             return Add(new Stub(order, id), user =>
             {
                 var item = restaurant.AddProductItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)), amount,
                     Id(guest, nameof(guest)), size == null ? (Guid?)null : Id(size, nameof(size)), Map.Course(course));
-#if V7
                 item.Comment = comment;
-#endif
             });
         }
 
@@ -152,7 +141,11 @@ namespace Brarovo.Front.Service
 
         private Stub AddModifier(int amount, IProduct product, IProductGroup productGroup, IOrderStub order, object item)
         {
-            var id = Guid.NewGuid();
+            return AddModifier(Guid.NewGuid(), amount, product, productGroup, order, item);
+        }
+
+        private Stub AddModifier(Guid id, int amount, IProduct product, IProductGroup productGroup, IOrderStub order, object item)
+        {
             return Add(new Stub(order, id, item), user => restaurant.AddModifier(user, Id(order, nameof(order)), Id(item, nameof(item)), id,
                 Id(product, nameof(product)), productGroup == null ? (Guid?)null : Id(productGroup, nameof(productGroup)), amount));
         }

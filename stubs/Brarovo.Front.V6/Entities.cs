@@ -41,15 +41,46 @@ namespace Brarovo.Front.Service
             return item.IsPrinted ? OrderItemStatus.CookingStarted : OrderItemStatus.Added;
         }
 
-        /// <summary>The restaurant's course number: 1 is the main course.</summary>
+        /// <summary>The restaurant's course number (see <see cref="OrderItem.Course"/>): 0 is the VIP course, 1 the main
+        /// (first) course, then 2, 3, ...; -1 is no course.</summary>
         public static int Course(OrderItemCourse course)
         {
-#if V7
-            return course == OrderItemCourse.Course2 ? 2 : 1;
-#else
-            return course == OrderItemCourse.SecondCourse ? 2 : 1;
-#endif
+            foreach (var pair in Courses)
+                if (pair.Key == course)
+                    return pair.Value;
+            return 1;
         }
+
+        public static OrderItemCourse Course(int course)
+        {
+            foreach (var pair in Courses)
+                if (pair.Value == course)
+                    return pair.Key;
+            return Courses[0].Key;
+        }
+
+        /// <summary>Each course name of this version with its number; where two names share a number, the first is
+        /// the one read back.</summary>
+        private static readonly KeyValuePair<OrderItemCourse, int>[] Courses =
+        {
+#if V7
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.First, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Invalid, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Vip, 0),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Second, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Course2, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Third, 3),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Fourth, 4),
+#else
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.MainCourse, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Begin, 0),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.SecondCourse, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Salad, 3),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Middle, 4),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Dessert, 5),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Undefined, -1),
+#endif
+        };
 
         public static OrderServiceTypes ServiceType(ServiceKind kind)
         {
@@ -108,8 +139,10 @@ namespace Brarovo.Front.Service
             Status = Map.Status(order, item);
             Amount = item.Amount;
             TaxPercent = item.TaxPercent;
+            Course = Map.Course(item.Course);
         }
 
+        public OrderItemCourse Course { get; }
         public OrderItemStatus Status { get; }
         public decimal Amount { get; }
         public decimal? TaxPercent { get; }

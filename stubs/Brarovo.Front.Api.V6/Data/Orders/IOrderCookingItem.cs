@@ -6,5 +6,7 @@ namespace Brarovo.Front.Api.Data.Orders
     public interface IOrderCookingItem : IOrderRootItem, IOrderCookingItemStub
     {
         decimal Amount { get; }
+
+        OrderItemCourse Course { get; }
     }
 }

@@ -4,11 +4,24 @@ namespace Brarovo.Front.Api.Data.Orders
     public enum OrderItemCourse
     {
 #if V7
+        /// <summary>No course given: an item added so goes to the first course.</summary>
         Invalid,
-        Course2
+        Course2,
+        Vip,
+        First,
+        Second,
+        Third,
+        Fourth,
 #else
         MainCourse,
-        SecondCourse
+        SecondCourse,
+        /// <summary>The course served at once (its cooking starts when the item is printed).</summary>
+        Begin,
+        /// <summary>No course: the item is served when it is ready.</summary>
+        Undefined,
+        Salad,
+        Middle,
+        Dessert,
 #endif
     }
 }
