@@ -70,6 +70,8 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public string Name;
         public Guid? DefaultPriceCategoryId;
+        /// <summary>Whether items of orders in this section may carry comments.</summary>
+        public bool AllowsComments = true;
         public List<Table> Tables = new List<Table>();
     }
 

@@ -87,6 +87,8 @@ namespace Brarovo.Front.Model
             var priceCategoryDish = Dish("1b78b9f1-183b-40ef-a8ef-e8de933b94c3", "Блюдо ЦК", 100);
             priceCategoryDish.CategoryPrices[hallCategory.Id] = 100;
             priceCategoryDish.CategoryPrices[barCategory.Id] = 3;
+
+            SeedModifiers();
         }
 
         private void AddSection(string name, Guid? defaultPriceCategoryId, System.Collections.Generic.IEnumerable<int> tableNumbers)
