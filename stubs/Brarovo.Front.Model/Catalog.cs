@@ -42,6 +42,9 @@ namespace Brarovo.Front.Model
         public Guid? ScaleId;
         /// <summary>For a compound (a pizza of halves): the groups each half takes its modifiers from.</summary>
         public List<Guid> CommonModifierGroupIds = new List<Guid>();
+        /// <summary>The modifiers the product takes; null for a product seeded without a scheme, which takes any
+        /// modifier product as a simple modifier.</summary>
+        public ModifierScheme Modifiers;
         /// <summary>Price per size, where the product has a scale.</summary>
         public Dictionary<Guid, decimal> SizePrices = new Dictionary<Guid, decimal>();
         /// <summary>Price per price category, where it differs from <see cref="Price"/>.</summary>

@@ -41,7 +41,7 @@ namespace Brarovo.Front.Model
 
         public IEnumerable<OrderItem> ActiveItems => Items.Where(item => !item.IsDeleted);
 
-        public decimal FullSum => ActiveItems.Sum(item => item.Cost);
+        public decimal FullSum => ActiveItems.Sum(item => item.TotalCost);
 
         public Guest Guest(Guid guestId)
         {
@@ -60,7 +60,12 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public Guid ProductId;
         public Guid? GroupId;
+        /// <summary>The amount as added; per unit of the item when <see cref="DependsOnItemAmount"/>.</summary>
         public int Amount;
+        public bool DependsOnItemAmount;
+        /// <summary>For a modifier of a compound's component: that component.</summary>
+        public Guid? ComponentId;
+        public string Comment;
         public decimal Price;
         public decimal? TaxPercent;
     }
@@ -108,7 +113,21 @@ namespace Brarovo.Front.Model
         public List<Component> Components = new List<Component>();
         public List<ModifierItem> Modifiers = new List<ModifierItem>();
 
-        public decimal Cost => Price * Amount + Modifiers.Sum(modifier => modifier.Price * modifier.Amount);
+        /// <summary>Price times amount: the item alone, without its modifiers.</summary>
+        public decimal Cost => Price * Amount;
+
+        /// <summary>The item with its modifiers.</summary>
+        public decimal TotalCost => Cost + Modifiers.Sum(ModifierCost);
+
+        public decimal ModifierAmount(ModifierItem modifier)
+        {
+            return modifier.DependsOnItemAmount ? modifier.Amount * Amount : modifier.Amount;
+        }
+
+        public decimal ModifierCost(ModifierItem modifier)
+        {
+            return modifier.Price * ModifierAmount(modifier);
+        }
 
         public bool IsPrinted => Status != ItemStatus.Added;
     }

@@ -207,19 +207,6 @@ namespace Brarovo.Front.Model
             return component;
         }
 
-        public ModifierItem AddModifier(User user, Guid orderId, Guid itemId, Guid modifierId, Guid productId, Guid? groupId, int amount)
-        {
-            CheckId(modifierId, nameof(modifierId));
-            var order = EditableOrder(orderId);
-            var item = Item(order, itemId);
-            var product = Product(productId);
-            Fault.Check(product.Kind == ProductKind.Modifier, "The product is not a modifier.");
-            Fault.Check(amount >= 0, "Wrong modifier amount.");
-            var modifier = new ModifierItem { Id = modifierId, ProductId = productId, GroupId = groupId, Amount = amount, Price = product.Price, TaxPercent = TaxPercent(order, product) };
-            item.Modifiers.Add(modifier);
-            return modifier;
-        }
-
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))

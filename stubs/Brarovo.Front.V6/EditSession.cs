@@ -91,12 +91,14 @@ namespace Brarovo.Front.Service
 
         public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course, string comment)
         {
-            return Add(new Stub(order, id), user =>
+            var stub = Add(new Stub(order, id), user =>
             {
                 var item = restaurant.AddProductItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)), amount,
                     Id(guest, nameof(guest)), size == null ? (Guid?)null : Id(size, nameof(size)), Map.Course(course));
                 item.Comment = comment;
             });
+            RequireModifiers(order, id);
+            return stub;
         }
 
 #if V7
@@ -209,7 +211,7 @@ namespace Brarovo.Front.Service
             var parent = order.Item(EditSession.Id(stub.Item, "item"));
             var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
             if (modifier != null)
-                return new ModifierItemEntity(modifier);
+                return new ModifierItemEntity(restaurant, parent, modifier);
             return new ComponentEntity(parent.Components.First(c => c.Id == stub.Id));
         }
 

@@ -156,13 +156,14 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal class ProductItemEntity : ItemEntity, IOrderProductItem
+    internal partial class ProductItemEntity : ItemEntity, IOrderProductItem
     {
         public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(order, item)
         {
             Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
             Guest = new GuestEntity(order.Guest(item.GuestId));
             Cost = item.Cost;
+            SetModifiers(restaurant, order, item);
         }
 
         public IProduct Product { get; }
@@ -175,16 +176,6 @@ namespace Brarovo.Front.Service
         public ServiceItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
         {
         }
-    }
-
-    internal sealed class ModifierItemEntity : Snapshot, IOrderModifierItem
-    {
-        public ModifierItemEntity(ModifierItem modifier) : base(modifier.Id)
-        {
-            TaxPercent = modifier.TaxPercent;
-        }
-
-        public decimal? TaxPercent { get; }
     }
 
     internal sealed class ComponentEntity : Snapshot, IOrderCompoundItemComponent
@@ -236,7 +227,7 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class GroupModifierEntity : Snapshot, IGroupModifier
+    internal sealed partial class GroupModifierEntity : Snapshot, IGroupModifier
     {
         public GroupModifierEntity(Restaurant restaurant, ProductGroup group) : base(group.Id)
         {
@@ -250,12 +241,18 @@ namespace Brarovo.Front.Service
 
     internal sealed class ChildModifierEntity : Snapshot, IChildModifier
     {
-        public ChildModifierEntity(ProductEntity product) : base(product.Id)
+        public ChildModifierEntity(ProductEntity product, ModifierRule rule = null) : base(product.Id)
         {
             Product = product;
+            DefaultAmount = rule?.DefaultAmount ?? 0;
+            MinimumAmount = rule?.MinAmount ?? 0;
+            MaximumAmount = rule?.MaxAmount ?? (int)Restaurant.MaxAmount - 1;
         }
 
         public IProduct Product { get; }
+        public int DefaultAmount { get; }
+        public int MinimumAmount { get; }
+        public int MaximumAmount { get; }
     }
 
     internal sealed class ProductGroupEntity : Snapshot, IProductGroup

@@ -64,6 +64,8 @@ namespace Brarovo.Front.Service
             {
                 foreach (var change in session.Changes)
                     change(user);
+                foreach (var check in session.Checks)
+                    check();
                 return new SubmittedEntities(restaurant, session.Stubs);
             });
         }

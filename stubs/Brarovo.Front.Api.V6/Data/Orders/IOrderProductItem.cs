@@ -1,4 +1,5 @@
 // Stand-in for the Front's plugin API contract, versions 6 and 7: a product item of an order.
+using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Assortment;
 using Brarovo.Front.Api.Editors.Stubs;
 
@@ -7,6 +8,18 @@ namespace Brarovo.Front.Api.Data.Orders
     public interface IOrderProductItem : IOrderCookingItem, IOrderProductItemStub
     {
         IProduct Product { get; }
+
+        /// <summary>The price of one unit, without modifiers.</summary>
+        decimal Price { get; }
+
+        /// <summary>The simple modifiers the product takes.</summary>
+        IReadOnlyList<ISimpleModifier> AvailableSimpleModifiers { get; }
+
+        /// <summary>The group modifiers the product takes.</summary>
+        IReadOnlyList<IGroupModifier> AvailableGroupModifiers { get; }
+
+        /// <summary>The modifiers added to the item.</summary>
+        IReadOnlyList<IOrderModifierItem> AssignedModifiers { get; }
         IOrderGuestItem Guest { get; }
 
         /// <summary>Price times amount, not rounded.</summary>
