@@ -19,6 +19,10 @@ namespace Brarovo.Front.Model
         public bool DependsOnItemAmount;
         /// <summary>For a compound: the modifier goes on a component (a half), not on the whole item.</summary>
         public bool IsSplittable;
+        /// <summary>The price the template sets for the modifier per size of the item; else <see cref="Price"/>.</summary>
+        public Dictionary<Guid, decimal> SizePrices = new Dictionary<Guid, decimal>();
+        /// <summary>The price the template sets for the modifier whatever the size; null: the modifier's own price.</summary>
+        public decimal? Price;
     }
 
     /// <summary>A group modifier a product takes: a product group with the amounts the group's children may sum to.</summary>

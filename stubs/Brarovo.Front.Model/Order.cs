@@ -76,6 +76,8 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public Guid ProductId;
         public bool IsPrimary;
+        /// <summary>The price of a whole item of this component's product in the item's size.</summary>
+        public decimal Price;
         public decimal? TaxPercent;
     }
 
@@ -114,7 +116,13 @@ namespace Brarovo.Front.Model
         public List<ModifierItem> Modifiers = new List<ModifierItem>();
 
         /// <summary>Price times amount: the item alone, without its modifiers.</summary>
-        public decimal Cost => Price * Amount;
+        public decimal Cost => Components.Count == 0 ? Price * Amount : Components.Sum(ComponentCost);
+
+        /// <summary>A component's share of a compound item: its price times the amount, divided among the components.</summary>
+        public decimal ComponentCost(Component component)
+        {
+            return component.Price * Amount / Components.Count;
+        }
 
         /// <summary>The item with its modifiers.</summary>
         public decimal TotalCost => Cost + Modifiers.Sum(ModifierCost);
@@ -124,9 +132,11 @@ namespace Brarovo.Front.Model
             return modifier.DependsOnItemAmount ? modifier.Amount * Amount : modifier.Amount;
         }
 
+        /// <summary>A modifier of a component is shared like the component: divided among the components.</summary>
         public decimal ModifierCost(ModifierItem modifier)
         {
-            return modifier.Price * ModifierAmount(modifier);
+            var cost = modifier.Price * ModifierAmount(modifier);
+            return modifier.ComponentId != null && Components.Count > 0 ? cost / Components.Count : cost;
         }
 
         public bool IsPrinted => Status != ItemStatus.Added;

@@ -48,17 +48,20 @@ namespace Brarovo.Front.Model
                 ComponentId = componentId,
                 Amount = amount,
                 DependsOnItemAmount = rule.DependsOnItemAmount,
-                Price = ModifierPrice(order, item, product),
+                Price = ModifierPrice(order, item, product, rule),
                 TaxPercent = TaxPercent(order, product),
             };
             item.Modifiers.Add(modifier);
             return modifier;
         }
 
-        /// <summary>The price of a modifier: by the item's size where the modifier has size prices, else its price.</summary>
-        private decimal ModifierPrice(Order order, OrderItem item, Product product)
+        /// <summary>The price of a modifier: as the template of the item's product sets it for the item's size, else the
+        /// modifier's own price.</summary>
+        public decimal ModifierPrice(Order order, OrderItem item, Product product, ModifierRule rule)
         {
-            return Price(order, product, item.SizeId);
+            if (item.SizeId != null && rule.SizePrices.TryGetValue(item.SizeId.Value, out var sizePrice))
+                return sizePrice;
+            return rule.Price ?? Price(order, product, item.SizeId);
         }
 
         private ModifierRule Rule(OrderItem item, Guid productId, Guid? groupId, Guid? componentId)

@@ -198,15 +198,6 @@ namespace Brarovo.Front.Model
             return AddProductItem(user, orderId, itemId, productId, 1, guestId, sizeId, course);
         }
 
-        public Component AddComponent(User user, Guid orderId, Guid itemId, Guid componentId, Guid productId, bool isPrimary)
-        {
-            var order = EditableOrder(orderId);
-            var item = Item(order, itemId);
-            var component = new Component { Id = componentId, ProductId = productId, IsPrimary = isPrimary, TaxPercent = TaxPercent(order, Product(productId)) };
-            item.Components.Add(component);
-            return component;
-        }
-
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))

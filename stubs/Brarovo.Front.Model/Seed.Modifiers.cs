@@ -65,6 +65,69 @@ namespace Brarovo.Front.Model
                 MaxAmount = 20,
                 Children = { Child(toppings.Id, MayonnaiseId, 10, perUnit: true), Child(toppings.Id, KetchupId, 10, perUnit: true) },
             });
+
+            SeedCompounds();
+        }
+
+        private static readonly Guid VegetarianPizzaId = new Guid("DCDAAF54-8A3E-4B8A-A984-87555D26D715");
+        private static readonly Guid MeatPizzaId = new Guid("9A332764-D27D-45F7-90D6-D9EC6C34F4A2");
+        private static readonly Guid PastryGroupId = new Guid("17D75336-5402-4A13-AAE1-509FF00F84F2");
+        private static readonly Guid CheeseGroupId = new Guid("658A005D-C3FB-445B-AB0C-E346B80535DF");
+        private static readonly Guid ModifierFromBarSectionId = new Guid("6FF96086-D307-4163-B043-5B1625BF4D33");
+        private static readonly Guid PaperNapkinId = new Guid("FA08A989-9C5A-4B37-BF72-316C8DBE5604");
+        private static readonly Guid LargeCoffeeId = new Guid("F250CA67-4708-4BB2-8AC9-298F27A59E8D");
+
+        /// <summary>The pizzas' template: dough and cheese for the whole pizza (one of each required), toppings and sauces
+        /// for each half, a bar or a kitchen modifier for the whole pizza, napkins for each half.</summary>
+        private void SeedCompounds()
+        {
+            var kitchenModifier = Modifier(null, "модификатор из кухни", 30);
+            var pizzaScale = Scales.Single(scale => scale.Name == "Размер пиццы");
+            Func<string, Guid> size = name => pizzaScale.Sizes.Single(s => s.Name == name).Id;
+            Func<string, Guid> named = name => Products.Values.Single(p => p.Name == name).Id;
+            foreach (var pizzaId in new[] { VegetarianPizzaId, MeatPizzaId })
+            {
+                var scheme = new ModifierScheme();
+                scheme.GroupModifiers.Add(new ModifierGroupRule
+                {
+                    GroupId = PastryGroupId,
+                    MinAmount = 1,
+                    MaxAmount = 1,
+                    Children = { Child(PastryGroupId, named("Тонкое"), 1, perUnit: true, defaultAmount: 1), Child(PastryGroupId, named("Толстое"), 1, perUnit: true) },
+                });
+                scheme.GroupModifiers.Add(new ModifierGroupRule
+                {
+                    GroupId = CheeseGroupId,
+                    MinAmount = 1,
+                    MaxAmount = 1,
+                    Children = { Child(CheeseGroupId, named("Стандартный сыр"), 1, perUnit: true), Child(CheeseGroupId, named("Двойной сыр"), 1, perUnit: true, defaultAmount: 1) },
+                });
+                // The bar modifier costs more on a bigger pizza.
+                var barModifier = Simple(ModifierFromBarSectionId, 0, 2, perUnit: true);
+                barModifier.SizePrices[size("Малая")] = 15;
+                barModifier.SizePrices[size("Средняя")] = 20;
+                barModifier.SizePrices[size("Большая")] = 25;
+                scheme.SimpleModifiers.Add(barModifier);
+                scheme.SimpleModifiers.Add(Simple(kitchenModifier.Id, 0, 3, perUnit: true));
+                var toppings = new ModifierGroupRule { GroupId = ToppingsGroupId, MaxAmount = 10, IsSplittable = true };
+                foreach (var topping in new[] { "Лук", "Маслины", "Перец болгарский" })
+                    toppings.Children.Add(Child(ToppingsGroupId, named(topping), 3, perUnit: true, defaultAmount: 1));
+                toppings.Children.Add(Child(ToppingsGroupId, named("Помидоры"), 3, perUnit: true, defaultAmount: 2));
+                toppings.Children.Add(Child(ToppingsGroupId, MayonnaiseId, 3, perUnit: true));
+                toppings.Children.Add(Child(ToppingsGroupId, KetchupId, 3, perUnit: true));
+                scheme.GroupModifiers.Add(toppings);
+                // Napkins for a half are counted for the whole item, at the pizza price of a napkin pack.
+                var napkins = Simple(PaperNapkinId, 0, 3, perUnit: false, splittable: true);
+                napkins.Price = 6;
+                scheme.SimpleModifiers.Add(napkins);
+                Product(pizzaId).Modifiers = scheme;
+            }
+
+            var coffeeScale = new ProductScale { Id = Guid.NewGuid(), Name = "Размер кофе" };
+            coffeeScale.Sizes.Add(new ProductSize { Id = Guid.NewGuid(), Name = "Маленький" });
+            coffeeScale.Sizes.Add(new ProductSize { Id = Guid.NewGuid(), Name = "Средний", IsDefault = true });
+            coffeeScale.Sizes.Add(new ProductSize { Id = LargeCoffeeId, Name = "Большой" });
+            Scales.Add(coffeeScale);
         }
 
         private static ModifierRule Simple(Guid productId, int min, int max, bool perUnit, int defaultAmount = 0, bool splittable = false)

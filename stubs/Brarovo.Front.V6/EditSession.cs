@@ -101,17 +101,9 @@ namespace Brarovo.Front.Service
             return stub;
         }
 
-#if V7
-        public INewOrderCompoundItemStub AddOrderCompoundItem(IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size)
-        {
-            var course = OrderItemCourse.Invalid;
-#else
         public INewOrderCompoundItemStub AddOrderCompoundItem(IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course)
         {
-#endif
-            var id = Guid.NewGuid();
-            return Add(new Stub(order, id), user => restaurant.AddCompoundItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)),
-                Id(guest, nameof(guest)), size == null ? (Guid?)null : Id(size, nameof(size)), Map.Course(course)));
+            return AddOrderCompoundItem(Guid.NewGuid(), product, order, guest, size, course);
         }
 
         public INewOrderCompoundItemComponentStub AddPrimaryComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub orderCompoundItem)
@@ -126,7 +118,11 @@ namespace Brarovo.Front.Service
 
         private Stub AddComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub orderCompoundItem, bool isPrimary)
         {
-            var id = Guid.NewGuid();
+            return AddComponent(Guid.NewGuid(), product, order, orderCompoundItem, isPrimary);
+        }
+
+        private Stub AddComponent(Guid id, IProduct product, IOrderStub order, IOrderCompoundItemStub orderCompoundItem, bool isPrimary)
+        {
             return Add(new Stub(order, id, orderCompoundItem), user => restaurant.AddComponent(user, Id(order, nameof(order)),
                 Id(orderCompoundItem, nameof(orderCompoundItem)), id, Id(product, nameof(product)), isPrimary));
         }
@@ -208,11 +204,17 @@ namespace Brarovo.Front.Service
             var item = order.Item(stub.Id);
             if (item != null)
                 return ItemEntity.Create(restaurant, order, item);
-            var parent = order.Item(EditSession.Id(stub.Item, "item"));
-            var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
-            if (modifier != null)
-                return new ModifierItemEntity(restaurant, parent, modifier);
-            return new ComponentEntity(parent.Components.First(c => c.Id == stub.Id));
+            // A modifier (of an item or of one of its components) or a component.
+            foreach (var parent in order.Items)
+            {
+                var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
+                if (modifier != null)
+                    return new ModifierItemEntity(restaurant, parent, modifier);
+                var component = parent.Components.FirstOrDefault(c => c.Id == stub.Id);
+                if (component != null)
+                    return new ComponentEntity(restaurant, order, parent, component);
+            }
+            throw new InvalidOperationException("The submit created nothing for a stub.");
         }
 
         private Snapshot Get(object stub)
@@ -227,5 +229,6 @@ namespace Brarovo.Front.Service
         public IOrderProductItem Get(INewOrderProductItemStub stub) => (IOrderProductItem)Get((object)stub);
         public IOrderModifierItem Get(INewOrderModifierItemStub stub) => (IOrderModifierItem)Get((object)stub);
         public IOrderCompoundItemComponent Get(INewOrderCompoundItemComponentStub stub) => (IOrderCompoundItemComponent)Get((object)stub);
+        public IOrderCompoundItem Get(INewOrderCompoundItemStub stub) => (IOrderCompoundItem)Get((object)stub);
     }
 }

@@ -134,14 +134,20 @@ namespace Brarovo.Front.Service
 
     internal abstract class ItemEntity : Snapshot, IOrderCookingItem
     {
-        protected ItemEntity(Order order, OrderItem item) : base(item.Id)
+        protected ItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(item.Id)
         {
+            Guest = new GuestEntity(order.Guest(item.GuestId));
+            Size = item.SizeId == null ? null : new SizeEntity(restaurant.Size(item.SizeId.Value));
+            PrintTime = item.PrintTime;
             Status = Map.Status(order, item);
             Amount = item.Amount;
             TaxPercent = item.TaxPercent;
             Course = Map.Course(item.Course);
         }
 
+        public IOrderGuestItem Guest { get; }
+        public IProductSize Size { get; }
+        public DateTime? PrintTime { get; }
         public OrderItemCourse Course { get; }
         public OrderItemStatus Status { get; }
         public decimal Amount { get; }
@@ -152,22 +158,22 @@ namespace Brarovo.Front.Service
             var product = restaurant.Product(item.ProductId);
             if (product.Kind == ProductKind.Service)
                 return new ServiceItemEntity(restaurant, order, item);
+            if (product.Kind == ProductKind.Compound)
+                return new CompoundItemEntity(restaurant, order, item);
             return new ProductItemEntity(restaurant, order, item);
         }
     }
 
     internal partial class ProductItemEntity : ItemEntity, IOrderProductItem
     {
-        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(order, item)
+        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
         {
             Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
-            Guest = new GuestEntity(order.Guest(item.GuestId));
             Cost = item.Cost;
             SetModifiers(restaurant, order, item);
         }
 
         public IProduct Product { get; }
-        public IOrderGuestItem Guest { get; }
         public decimal Cost { get; }
     }
 
@@ -176,16 +182,6 @@ namespace Brarovo.Front.Service
         public ServiceItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
         {
         }
-    }
-
-    internal sealed class ComponentEntity : Snapshot, IOrderCompoundItemComponent
-    {
-        public ComponentEntity(Component component) : base(component.Id)
-        {
-            TaxPercent = component.TaxPercent;
-        }
-
-        public decimal? TaxPercent { get; }
     }
 
     internal sealed class ProductEntity : Snapshot, IProduct
@@ -203,28 +199,6 @@ namespace Brarovo.Front.Service
         public decimal Price { get; }
         public decimal? TaxPercent { get; }
         public ICompoundItemTemplate Template { get; }
-    }
-
-    internal sealed class CompoundTemplateEntity : Snapshot, ICompoundItemTemplate
-    {
-        private readonly Restaurant restaurant;
-        private readonly Product product;
-
-        public CompoundTemplateEntity(Restaurant restaurant, Product product) : base(product.Id)
-        {
-            this.restaurant = restaurant;
-            this.product = product;
-            Scale = new ScaleEntity(restaurant.Scales.First(scale => scale.Id == product.ScaleId));
-        }
-
-        public IProductScale Scale { get; }
-
-        public IReadOnlyList<IGroupModifier> GetCommonGroupModifiers(IPriceCategory priceCategory)
-        {
-            return product.CommonModifierGroupIds
-                .Select(id => new GroupModifierEntity(restaurant, restaurant.ProductGroups.First(group => group.Id == id)))
-                .ToList<IGroupModifier>();
-        }
     }
 
     internal sealed partial class GroupModifierEntity : Snapshot, IGroupModifier
@@ -269,7 +243,11 @@ namespace Brarovo.Front.Service
     {
         public ScaleEntity(ProductScale scale) : base(scale.Id)
         {
+            var size = scale.Sizes.FirstOrDefault(s => s.IsDefault);
+            DefaultSize = size == null ? null : new SizeEntity(size);
         }
+
+        public IProductSize DefaultSize { get; }
     }
 
     internal sealed class SizeEntity : Snapshot, IProductSize

@@ -19,5 +19,7 @@ namespace Brarovo.Front.Api.Editors
         IOrderModifierItem Get(INewOrderModifierItemStub stub);
 
         IOrderCompoundItemComponent Get(INewOrderCompoundItemComponentStub stub);
+
+        IOrderCompoundItem Get(INewOrderCompoundItemStub stub);
     }
 }

@@ -12,6 +12,13 @@ namespace Brarovo.Front.Api.Data.Assortment
 
         /// <summary>The group modifiers common to both components, as priced in the given price category.</summary>
         IReadOnlyList<IGroupModifier> GetCommonGroupModifiers(IPriceCategory priceCategory);
+
+        /// <summary>The group modifiers each component takes on its own.</summary>
+        IReadOnlyList<IGroupModifier> GetSplittableGroupModifiers(IPriceCategory priceCategory);
+
+        IReadOnlyList<ISimpleModifier> GetCommonSimpleModifiers(IPriceCategory priceCategory);
+
+        IReadOnlyList<ISimpleModifier> GetSplittableSimpleModifiers(IPriceCategory priceCategory);
 #endif
     }
 }

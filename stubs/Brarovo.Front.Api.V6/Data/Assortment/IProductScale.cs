@@ -3,5 +3,7 @@ namespace Brarovo.Front.Api.Data.Assortment
 {
     public interface IProductScale
     {
+        /// <summary>The size an item of the scale takes when none is chosen.</summary>
+        IProductSize DefaultSize { get; }
     }
 }

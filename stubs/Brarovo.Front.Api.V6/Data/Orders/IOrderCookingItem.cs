@@ -6,7 +6,5 @@ namespace Brarovo.Front.Api.Data.Orders
     public interface IOrderCookingItem : IOrderRootItem, IOrderCookingItemStub
     {
         decimal Amount { get; }
-
-        OrderItemCourse Course { get; }
     }
 }

@@ -20,7 +20,6 @@ namespace Brarovo.Front.Api.Data.Orders
 
         /// <summary>The modifiers added to the item.</summary>
         IReadOnlyList<IOrderModifierItem> AssignedModifiers { get; }
-        IOrderGuestItem Guest { get; }
 
         /// <summary>Price times amount, not rounded.</summary>
         decimal Cost { get; }

@@ -12,6 +12,13 @@ namespace Brarovo.Front.Api.Data.Orders
         Second,
         Third,
         Fourth,
+        First_1,
+        Second_2,
+        Third_3,
+        /// <summary>The last course.</summary>
+        Last,
+        /// <summary>No course chosen: the item goes to the first course.</summary>
+        None,
 #else
         MainCourse,
         SecondCourse,
@@ -22,6 +29,8 @@ namespace Brarovo.Front.Api.Data.Orders
         Salad,
         Middle,
         Dessert,
+        Main,
+        AfterMain,
 #endif
     }
 }

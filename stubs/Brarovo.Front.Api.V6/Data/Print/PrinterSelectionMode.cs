@@ -4,9 +4,11 @@ namespace Brarovo.Front.Api.Data.Print
     public enum PrinterSelectionMode
     {
 #if V7
-        UseDefaultCashPrinter
+        UseDefaultCashPrinter,
+        Default,
 #else
-        Cheque
+        Cheque,
+        UserMode,
 #endif
     }
 }
