@@ -210,6 +210,8 @@ namespace Brarovo.Front.Model
 
         public Section Section(Order order)
         {
+            if (order.TableIds.Count == 0)
+                return DeliverySection;
             return Sections.First(section => section.Id == Table(order.TableIds[0]).SectionId);
         }
 

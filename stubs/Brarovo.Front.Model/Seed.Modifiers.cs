@@ -67,6 +67,7 @@ namespace Brarovo.Front.Model
             });
 
             SeedCompounds();
+            SeedDeliveries();
         }
 
         private static readonly Guid VegetarianPizzaId = new Guid("DCDAAF54-8A3E-4B8A-A984-87555D26D715");

@@ -15,7 +15,7 @@ namespace Brarovo.Front.Service
 {
     /// <summary>What a stub stands for: a new entity of an order (or the order itself).</summary>
     internal sealed class Stub : Snapshot, INewOrderStub, INewOrderGuestItemStub, INewOrderProductItemStub, INewOrderCompoundItemStub,
-        INewOrderModifierItemStub, INewOrderCompoundItemComponentStub
+        INewOrderModifierItemStub, INewOrderCompoundItemComponentStub, INewClientStub
     {
         public Stub(object order, Guid id, object item = null) : base(id)
         {
@@ -196,7 +196,9 @@ namespace Brarovo.Front.Service
         private static Snapshot Create(Restaurant restaurant, Stub stub)
         {
             if (stub.Order == null)
-                return new OrderEntity(restaurant, restaurant.Order(stub.Id));
+                return restaurant.State.Clients.TryGetValue(stub.Id, out var client)
+                    ? (Snapshot)new ClientEntity(client)
+                    : new OrderEntity(restaurant, restaurant.Order(stub.Id));
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));
             var guest = order.Guest(stub.Id);
             if (guest != null)

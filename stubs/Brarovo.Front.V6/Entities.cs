@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Discounts;
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Organization;
 using Brarovo.Front.Api.Data.Organization.Sections;
@@ -71,6 +72,8 @@ namespace Brarovo.Front.Service
             new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Course2, 2),
             new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Third, 3),
             new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Fourth, 4),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.None, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Last, 4),
 #else
             new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.MainCourse, 1),
             new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Begin, 0),
@@ -107,7 +110,8 @@ namespace Brarovo.Front.Service
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
             FullSum = order.FullSum;
-            ResultSum = FullSum;
+            ResultSum = Restaurant.ResultSum(order);
+            Discounts = order.Discounts.Select(discount => new DiscountItemEntity(restaurant, discount)).ToList<IDiscountItem>();
             var category = restaurant.PriceCategories.FirstOrDefault(c => c.Id == order.PriceCategoryId);
             PriceCategory = category == null ? null : new PriceCategoryEntity(category);
             OrderType = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
@@ -120,6 +124,7 @@ namespace Brarovo.Front.Service
         public decimal ResultSum { get; }
         public IPriceCategory PriceCategory { get; }
         public IOrderType OrderType { get; }
+        public IReadOnlyList<IDiscountItem> Discounts { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem

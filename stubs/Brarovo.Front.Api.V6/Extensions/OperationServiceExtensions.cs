@@ -89,10 +89,10 @@ namespace Brarovo.Front.Api.Extensions
             operationService.SubmitChanges(credentials, editSession);
         }
 #else
-        public static void DeletePrintedOrderItem(this IOperationService operationService, string comment, WriteoffOptions writeoffOptions, IOrder order, IOrderRootItem orderItem, ICredentials credentials)
+        public static void DeletePrintedOrderItem(this IOperationService operationService, string comment, WriteoffOptions writeoffOptions, IOrder order, IOrderRootItem orderItemToDelete, ICredentials credentials)
         {
             var editSession = OpenEditSession(operationService);
-            editSession.DeletePrintedOrderItem(comment, writeoffOptions, order, orderItem);
+            editSession.DeletePrintedOrderItem(comment, writeoffOptions, order, orderItemToDelete);
             operationService.SubmitChanges(credentials, editSession);
         }
 #endif

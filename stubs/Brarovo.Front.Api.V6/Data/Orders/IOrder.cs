@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Brarovo.Front.Api.Data.Assortment;
+using Brarovo.Front.Api.Data.Discounts;
 using Brarovo.Front.Api.Editors.Stubs;
 
 namespace Brarovo.Front.Api.Data.Orders
@@ -25,5 +26,8 @@ namespace Brarovo.Front.Api.Data.Orders
 
         /// <summary>Null until an order type is set on the order.</summary>
         IOrderType OrderType { get; }
+
+        /// <summary>The discounts applied to the order; empty when none.</summary>
+        IReadOnlyList<IDiscountItem> Discounts { get; }
     }
 }

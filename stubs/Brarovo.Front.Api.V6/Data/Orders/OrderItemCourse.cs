@@ -12,13 +12,14 @@ namespace Brarovo.Front.Api.Data.Orders
         Second,
         Third,
         Fourth,
-        First_1,
-        Second_2,
-        Third_3,
         /// <summary>The last course.</summary>
         Last,
         /// <summary>No course chosen: the item goes to the first course.</summary>
         None,
+        /// <summary>The first course, by its other name.</summary>
+        First_1 = First,
+        Second_2 = Second,
+        Third_3 = Third,
 #else
         MainCourse,
         SecondCourse,
@@ -29,8 +30,10 @@ namespace Brarovo.Front.Api.Data.Orders
         Salad,
         Middle,
         Dessert,
-        Main,
-        AfterMain,
+        /// <summary>The main course, by its other name.</summary>
+        Main = MainCourse,
+        /// <summary>The course after the main one, by its other name.</summary>
+        AfterMain = SecondCourse,
 #endif
     }
 }

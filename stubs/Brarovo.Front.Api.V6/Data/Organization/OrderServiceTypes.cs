@@ -11,6 +11,8 @@ namespace Brarovo.Front.Api.Data.Organization
         CommonOrder,
         DeliveryByCourier,
         DeliveryByClient,
+        /// <summary>The same service type as <see cref="DeliveryByCourier"/>, by its other name.</summary>
+        CourierDelivery = DeliveryByCourier,
 #endif
     }
 }
