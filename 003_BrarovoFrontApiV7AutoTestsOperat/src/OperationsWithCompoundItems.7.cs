@@ -20,10 +20,8 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 	/// EnvironmentSpecificValues and the exact size, group and modifier names used in the lookups.
 	/// </summary>
 	[TestFixture]
-	public sealed class OperationsWithCompoundItems : TestFixtureBase
+	public sealed partial class OperationsWithCompoundItems : TestFixtureBase
 	{
-		private ICredentials adminCredentials;
-		private IOrder order;
 
 		[Test]
 		[Category("EnvironmentSpecific")]

@@ -16,7 +16,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
     /// each Single call throws if a name is missing or appears more than once.
     /// </summary>
     [TestFixture]
-    public sealed class OperationsWithCompoundItems : TestFixtureBase
+    public sealed partial class OperationsWithCompoundItems : TestFixtureBase
     {
         private const int QUANTITY = 1;
 
