@@ -41,10 +41,10 @@ namespace Brarovo.Front.Model
             potatoes.Modifiers = new ModifierScheme();
             potatoes.Modifiers.SimpleModifiers.Add(Simple(ContainerId, 0, 5, perUnit: false));
 
-            // A hamburger comes with exactly one mayonnaise.
+            // A hamburger comes with exactly one mayonnaise per piece.
             var hamburger = Product(HamburgerId);
             hamburger.Modifiers = new ModifierScheme();
-            hamburger.Modifiers.SimpleModifiers.Add(Simple(MayonnaiseId, 1, 1, perUnit: false, defaultAmount: 1));
+            hamburger.Modifiers.SimpleModifiers.Add(Simple(MayonnaiseId, 1, 1, perUnit: true, defaultAmount: 1));
 
             // A cheeseburger takes sauces from the group "Модификаторы": the group is not limited, mayonnaise is (1).
             var cheeseburger = Product(CheeseburgerId);
