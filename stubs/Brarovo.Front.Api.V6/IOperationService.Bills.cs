@@ -9,9 +9,6 @@ namespace Brarovo.Front.Api
         /// <summary>Returns a billed order to the New status; an order that is not billed gives ConstraintViolationException.</summary>
         void CancelBill(ICredentials credentials, IOrder order);
 
-        /// <summary>Deletes a modifier of an item that is not printed yet.</summary>
-        void DeleteOrderModifierItem(IOrder order, IOrderProductItem orderProductItem, IOrderModifierItem orderModifierItem, ICredentials credentials);
-
         /// <summary>Deletes a modifier of a printed item, with a comment and a removal type, as a printed item is deleted.</summary>
         void DeletePrintedOrderModifierItem(string comment, WriteoffOptions writeoffOptions, IOrder order, IOrderProductItem orderProductItem, IOrderModifierItem orderModifierItem, ICredentials credentials);
     }

@@ -38,10 +38,11 @@ namespace Brarovo.Front.Model
         public Guid? PriceCategoryId;
         public int? EstimatedGuestsCount;
         public Dictionary<string, string> ExternalData = new Dictionary<string, string>();
+        /// <summary>For a delivery order (which has no table): whom, where and when to deliver.</summary>
 
         public IEnumerable<OrderItem> ActiveItems => Items.Where(item => !item.IsDeleted);
 
-        public decimal FullSum => ActiveItems.Sum(item => item.Cost);
+        public decimal FullSum => ActiveItems.Sum(item => item.TotalCost);
 
         public Guest Guest(Guid guestId)
         {
@@ -60,7 +61,12 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public Guid ProductId;
         public Guid? GroupId;
+        /// <summary>The amount as added; per unit of the item when <see cref="DependsOnItemAmount"/>.</summary>
         public int Amount;
+        public bool DependsOnItemAmount;
+        /// <summary>For a modifier of a compound's component: that component.</summary>
+        public Guid? ComponentId;
+        public string Comment;
         public decimal Price;
         public decimal? TaxPercent;
     }
@@ -71,6 +77,8 @@ namespace Brarovo.Front.Model
         public Guid Id;
         public Guid ProductId;
         public bool IsPrimary;
+        /// <summary>The price of a whole item of this component's product in the item's size.</summary>
+        public decimal Price;
         public decimal? TaxPercent;
     }
 
@@ -108,8 +116,29 @@ namespace Brarovo.Front.Model
         public List<Component> Components = new List<Component>();
         public List<ModifierItem> Modifiers = new List<ModifierItem>();
 
-        /// <summary>A modifier's amount is per unit of its item, so its line is price x its amount x the item's amount.</summary>
-        public decimal Cost => Price * Amount + Modifiers.Sum(modifier => modifier.Price * modifier.Amount * Amount);
+        /// <summary>Price times amount: the item alone, without its modifiers.</summary>
+        public decimal Cost => Components.Count == 0 ? Price * Amount : Components.Sum(ComponentCost);
+
+        /// <summary>A component's share of a compound item: its price times the amount, divided among the components.</summary>
+        public decimal ComponentCost(Component component)
+        {
+            return component.Price * Amount / Components.Count;
+        }
+
+        /// <summary>The item with its modifiers.</summary>
+        public decimal TotalCost => Cost + Modifiers.Sum(ModifierCost);
+
+        public decimal ModifierAmount(ModifierItem modifier)
+        {
+            return modifier.DependsOnItemAmount ? modifier.Amount * Amount : modifier.Amount;
+        }
+
+        /// <summary>A modifier of a component is shared like the component: divided among the components.</summary>
+        public decimal ModifierCost(ModifierItem modifier)
+        {
+            var cost = modifier.Price * ModifierAmount(modifier);
+            return modifier.ComponentId != null && Components.Count > 0 ? cost / Components.Count : cost;
+        }
 
         public bool IsPrinted => Status != ItemStatus.Added;
     }

@@ -196,26 +196,6 @@ namespace Brarovo.Front.Model
             return AddProductItem(user, orderId, itemId, productId, 1, guestId, sizeId, course);
         }
 
-        public Component AddComponent(User user, Guid orderId, Guid itemId, Guid componentId, Guid productId, bool isPrimary)
-        {
-            var order = EditableOrder(orderId);
-            var item = Item(order, itemId);
-            var component = new Component { Id = componentId, ProductId = productId, IsPrimary = isPrimary, TaxPercent = TaxPercent(order, Product(productId)) };
-            item.Components.Add(component);
-            return component;
-        }
-
-        public ModifierItem AddModifier(User user, Guid orderId, Guid itemId, Guid modifierId, Guid productId, Guid? groupId, int amount)
-        {
-            CheckId(modifierId, nameof(modifierId));
-            var order = EditableOrder(orderId);
-            var item = Item(order, itemId);
-            var product = ModifierProduct(productId, amount);
-            var modifier = new ModifierItem { Id = modifierId, ProductId = productId, GroupId = groupId, Amount = amount, Price = product.Price, TaxPercent = TaxPercent(order, product) };
-            item.Modifiers.Add(modifier);
-            return modifier;
-        }
-
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
             if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))

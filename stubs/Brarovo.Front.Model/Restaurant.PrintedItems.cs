@@ -62,20 +62,6 @@ namespace Brarovo.Front.Model
             item.IsWrittenOff = writtenOff;
         }
 
-        private static ModifierItem Modifier(OrderItem item, Guid modifierId)
-        {
-            return item.Modifiers.FirstOrDefault(modifier => modifier.Id == modifierId) ?? throw new Fault(FaultKind.EntityNotFound, "The item has no such modifier.");
-        }
-
-        /// <summary>Deletes a modifier of an item that is not printed.</summary>
-        public void RemoveModifier(User user, Guid orderId, Guid itemId, Guid modifierId)
-        {
-            var item = Item(EditableOrder(orderId), itemId);
-            var modifier = Modifier(item, modifierId);
-            Fault.Check(!item.IsPrinted, "A modifier of a printed item is deleted as a printed one.");
-            item.Modifiers.Remove(modifier);
-        }
-
         /// <summary>Deletes a modifier of a printed item with a comment and a removal type.</summary>
         public void RemovePrintedModifier(User user, Guid orderId, Guid itemId, Guid modifierId, string comment, Guid removalTypeId, bool? writeoff)
         {

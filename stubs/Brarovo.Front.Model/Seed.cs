@@ -96,6 +96,7 @@ namespace Brarovo.Front.Model
             SeedCafeSessions();
             SeedPayments();
             SeedDiscounts();
+            SeedModifiers();
         }
 
         private void AddSection(string name, Guid? defaultPriceCategoryId, System.Collections.Generic.IEnumerable<int> tableNumbers)

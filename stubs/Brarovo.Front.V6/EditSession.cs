@@ -84,43 +84,26 @@ namespace Brarovo.Front.Service
             return Add(new Stub(order, id), user => restaurant.AddGuest(user, Id(order, nameof(order)), id, name));
         }
 
-#if V7
         public INewOrderProductItemStub AddOrderProductItem(decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course, string comment)
         {
             return AddOrderProductItem(Guid.NewGuid(), amount, product, order, guest, size, course, comment);
         }
 
         public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course, string comment)
-#else
-        public INewOrderProductItemStub AddOrderProductItem(decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course)
         {
-            return AddOrderProductItem(Guid.NewGuid(), amount, product, order, guest, size, course);
-        }
-
-        public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course)
-#endif
-        {
-            return Add(new Stub(order, id), user =>
+            var stub = Add(new Stub(order, id), user =>
             {
                 var item = restaurant.AddProductItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)), amount,
                     Id(guest, nameof(guest)), size == null ? (Guid?)null : Id(size, nameof(size)), Map.Course(course));
-#if V7
                 item.Comment = comment;
-#endif
             });
+            RequireModifiers(order, id);
+            return stub;
         }
 
-#if V7
-        public INewOrderCompoundItemStub AddOrderCompoundItem(IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size)
-        {
-            var course = OrderItemCourse.Invalid;
-#else
         public INewOrderCompoundItemStub AddOrderCompoundItem(IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize size, OrderItemCourse course)
         {
-#endif
-            var id = Guid.NewGuid();
-            return Add(new Stub(order, id), user => restaurant.AddCompoundItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)),
-                Id(guest, nameof(guest)), size == null ? (Guid?)null : Id(size, nameof(size)), Map.Course(course)));
+            return AddOrderCompoundItem(Guid.NewGuid(), product, order, guest, size, course);
         }
 
         public INewOrderCompoundItemComponentStub AddPrimaryComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub orderCompoundItem)
@@ -135,7 +118,11 @@ namespace Brarovo.Front.Service
 
         private Stub AddComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub orderCompoundItem, bool isPrimary)
         {
-            var id = Guid.NewGuid();
+            return AddComponent(Guid.NewGuid(), product, order, orderCompoundItem, isPrimary);
+        }
+
+        private Stub AddComponent(Guid id, IProduct product, IOrderStub order, IOrderCompoundItemStub orderCompoundItem, bool isPrimary)
+        {
             return Add(new Stub(order, id, orderCompoundItem), user => restaurant.AddComponent(user, Id(order, nameof(order)),
                 Id(orderCompoundItem, nameof(orderCompoundItem)), id, Id(product, nameof(product)), isPrimary));
         }
@@ -152,7 +139,11 @@ namespace Brarovo.Front.Service
 
         private Stub AddModifier(int amount, IProduct product, IProductGroup productGroup, IOrderStub order, object item)
         {
-            var id = Guid.NewGuid();
+            return AddModifier(Guid.NewGuid(), amount, product, productGroup, order, item);
+        }
+
+        private Stub AddModifier(Guid id, int amount, IProduct product, IProductGroup productGroup, IOrderStub order, object item)
+        {
             return Add(new Stub(order, id, item), user => restaurant.AddModifier(user, Id(order, nameof(order)), Id(item, nameof(item)), id,
                 Id(product, nameof(product)), productGroup == null ? (Guid?)null : Id(productGroup, nameof(productGroup)), amount));
         }
@@ -218,8 +209,8 @@ namespace Brarovo.Front.Service
             var parent = order.Item(EditSession.Id(stub.Item, "item"));
             var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
             if (modifier != null)
-                return new ModifierItemEntity(modifier, restaurant.ResultSums(order));
-            return new ComponentEntity(parent.Components.First(c => c.Id == stub.Id));
+                return new ModifierItemEntity(restaurant, parent, modifier);
+            return new ComponentEntity(restaurant, order, parent, parent.Components.First(c => c.Id == stub.Id));
         }
 
         private Snapshot Get(object stub)
@@ -234,5 +225,6 @@ namespace Brarovo.Front.Service
         public IOrderProductItem Get(INewOrderProductItemStub stub) => (IOrderProductItem)Get((object)stub);
         public IOrderModifierItem Get(INewOrderModifierItemStub stub) => (IOrderModifierItem)Get((object)stub);
         public IOrderCompoundItemComponent Get(INewOrderCompoundItemComponentStub stub) => (IOrderCompoundItemComponent)Get((object)stub);
+        public IOrderCompoundItem Get(INewOrderCompoundItemStub stub) => (IOrderCompoundItem)Get((object)stub);
     }
 }

@@ -41,17 +41,50 @@ namespace Brarovo.Front.Service
             return item.IsPrinted ? OrderItemStatus.CookingStarted : OrderItemStatus.Added;
         }
 
-        /// <summary>The restaurant's course number: 1 is the main course.</summary>
+        /// <summary>The restaurant's course number (see <see cref="OrderItem.Course"/>): 0 is the VIP course, 1 the main
+        /// (first) course, then 2, 3, ...; -1 is no course.</summary>
         public static int Course(OrderItemCourse course)
         {
-            if (course == OrderItemCourse.Fourth)
-                return 4;
-#if V7
-            return course == OrderItemCourse.Course2 ? 2 : 1;
-#else
-            return course == OrderItemCourse.SecondCourse ? 2 : 1;
-#endif
+            foreach (var pair in Courses)
+                if (pair.Key == course)
+                    return pair.Value;
+            return 1;
         }
+
+        public static OrderItemCourse Course(int course)
+        {
+            foreach (var pair in Courses)
+                if (pair.Value == course)
+                    return pair.Key;
+            return Courses[0].Key;
+        }
+
+        /// <summary>Each course name of this version with its number; where two names share a number, the first is
+        /// the one read back.</summary>
+        private static readonly KeyValuePair<OrderItemCourse, int>[] Courses =
+        {
+#if V7
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.First, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Invalid, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Vip, 0),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Second, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Course2, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Third, 3),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Fourth, 4),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.None, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Last, 4),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Unspecified, 1),
+#else
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.MainCourse, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Begin, 0),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.SecondCourse, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Salad, 3),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Middle, 4),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Dessert, 5),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Undefined, -1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Fourth, 4),
+#endif
+        };
 
         public static OrderServiceTypes ServiceType(ServiceKind kind)
         {
@@ -120,16 +153,22 @@ namespace Brarovo.Front.Service
 
     internal abstract class ItemEntity : Snapshot, IOrderCookingItem
     {
-        protected ItemEntity(Order order, OrderItem item) : base(item.Id)
+        protected ItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(item.Id)
         {
+            Guest = new GuestEntity(order.Guest(item.GuestId));
+            Size = item.SizeId == null ? null : new SizeEntity(restaurant.Size(item.SizeId.Value));
             Status = Map.Status(order, item);
             PrintTime = item.PrintTime;
             Amount = item.Amount;
             TaxPercent = item.TaxPercent;
+            Course = Map.Course(item.Course);
         }
 
-        public OrderItemStatus Status { get; }
+        public IOrderGuestItem Guest { get; }
+        public IProductSize Size { get; }
         public DateTime? PrintTime { get; }
+        public OrderItemCourse Course { get; }
+        public OrderItemStatus Status { get; }
         public decimal Amount { get; }
         public decimal? TaxPercent { get; }
 
@@ -138,25 +177,24 @@ namespace Brarovo.Front.Service
             var product = restaurant.Product(item.ProductId);
             if (product.Kind == ProductKind.Service)
                 return new ServiceItemEntity(restaurant, order, item);
+            if (product.Kind == ProductKind.Compound)
+                return new CompoundItemEntity(restaurant, order, item);
             return new ProductItemEntity(restaurant, order, item);
         }
     }
 
-    internal class ProductItemEntity : ItemEntity, IOrderProductItem
+    internal partial class ProductItemEntity : ItemEntity, IOrderProductItem
     {
-        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(order, item)
+        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
         {
             Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
-            Guest = new GuestEntity(order.Guest(item.GuestId));
             Cost = item.Cost;
-            Price = item.Price;
             ResultSum = restaurant.ResultSums(order).Of(item.Id);
+            SetModifiers(restaurant, order, item);
         }
 
         public IProduct Product { get; }
-        public IOrderGuestItem Guest { get; }
         public decimal Cost { get; }
-        public decimal Price { get; }
         public decimal ResultSum { get; }
     }
 
@@ -165,30 +203,6 @@ namespace Brarovo.Front.Service
         public ServiceItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
         {
         }
-    }
-
-    internal sealed class ModifierItemEntity : Snapshot, IOrderModifierItem
-    {
-        public ModifierItemEntity(ModifierItem modifier, Restaurant.Sums sums) : base(modifier.Id)
-        {
-            TaxPercent = modifier.TaxPercent;
-            Price = modifier.Price;
-            ResultSum = sums.Of(modifier.Id);
-        }
-
-        public decimal? TaxPercent { get; }
-        public decimal Price { get; }
-        public decimal ResultSum { get; }
-    }
-
-    internal sealed class ComponentEntity : Snapshot, IOrderCompoundItemComponent
-    {
-        public ComponentEntity(Component component) : base(component.Id)
-        {
-            TaxPercent = component.TaxPercent;
-        }
-
-        public decimal? TaxPercent { get; }
     }
 
     internal sealed class ProductEntity : Snapshot, IProduct
@@ -208,29 +222,7 @@ namespace Brarovo.Front.Service
         public ICompoundItemTemplate Template { get; }
     }
 
-    internal sealed class CompoundTemplateEntity : Snapshot, ICompoundItemTemplate
-    {
-        private readonly Restaurant restaurant;
-        private readonly Product product;
-
-        public CompoundTemplateEntity(Restaurant restaurant, Product product) : base(product.Id)
-        {
-            this.restaurant = restaurant;
-            this.product = product;
-            Scale = new ScaleEntity(restaurant.Scales.First(scale => scale.Id == product.ScaleId));
-        }
-
-        public IProductScale Scale { get; }
-
-        public IReadOnlyList<IGroupModifier> GetCommonGroupModifiers(IPriceCategory priceCategory)
-        {
-            return product.CommonModifierGroupIds
-                .Select(id => new GroupModifierEntity(restaurant, restaurant.ProductGroups.First(group => group.Id == id)))
-                .ToList<IGroupModifier>();
-        }
-    }
-
-    internal sealed class GroupModifierEntity : Snapshot, IGroupModifier
+    internal sealed partial class GroupModifierEntity : Snapshot, IGroupModifier
     {
         public GroupModifierEntity(Restaurant restaurant, ProductGroup group) : base(group.Id)
         {
@@ -244,12 +236,18 @@ namespace Brarovo.Front.Service
 
     internal sealed class ChildModifierEntity : Snapshot, IChildModifier
     {
-        public ChildModifierEntity(ProductEntity product) : base(product.Id)
+        public ChildModifierEntity(ProductEntity product, ModifierRule rule = null) : base(product.Id)
         {
             Product = product;
+            DefaultAmount = rule?.DefaultAmount ?? 0;
+            MinimumAmount = rule?.MinAmount ?? 0;
+            MaximumAmount = rule?.MaxAmount ?? (int)Restaurant.MaxAmount - 1;
         }
 
         public IProduct Product { get; }
+        public int DefaultAmount { get; }
+        public int MinimumAmount { get; }
+        public int MaximumAmount { get; }
     }
 
     internal sealed class ProductGroupEntity : Snapshot, IProductGroup
@@ -266,7 +264,11 @@ namespace Brarovo.Front.Service
     {
         public ScaleEntity(ProductScale scale) : base(scale.Id)
         {
+            var size = scale.Sizes.FirstOrDefault(s => s.IsDefault);
+            DefaultSize = size == null ? null : new SizeEntity(size);
         }
+
+        public IProductSize DefaultSize { get; }
     }
 
     internal sealed class SizeEntity : Snapshot, IProductSize

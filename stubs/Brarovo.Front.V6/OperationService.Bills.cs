@@ -16,12 +16,6 @@ namespace Brarovo.Front.Service
             Change(credentials, user => restaurant.CancelBill(user, Id(order, nameof(order))));
         }
 
-        public void DeleteOrderModifierItem(IOrder order, IOrderProductItem orderProductItem, IOrderModifierItem orderModifierItem, ICredentials credentials)
-        {
-            Change(credentials, user => restaurant.RemoveModifier(user, Id(order, nameof(order)), Id(orderProductItem, nameof(orderProductItem)),
-                Id(orderModifierItem, nameof(orderModifierItem))));
-        }
-
         public void DeletePrintedOrderModifierItem(string comment, WriteoffOptions writeoffOptions, IOrder order, IOrderProductItem orderProductItem, IOrderModifierItem orderModifierItem, ICredentials credentials)
         {
             Change(credentials, user =>

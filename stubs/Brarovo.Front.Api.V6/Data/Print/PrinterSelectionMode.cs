@@ -14,6 +14,7 @@ namespace Brarovo.Front.Api.Data.Print
         SelectPrinter,
         /// <summary>Prints on the client's printer, or asks.</summary>
         PrintOnClientOrDisplayDialog,
+        UserMode,
 #endif
     }
 }
