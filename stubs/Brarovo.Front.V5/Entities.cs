@@ -14,7 +14,7 @@ using OrderStatus = Brarovo.Front.Api.V5.Data.Orders.OrderStatus;
 namespace Brarovo.Front.Service
 {
     /// <summary>How version 5 names the restaurant's states.</summary>
-    internal static class Map
+    internal static partial class Map
     {
         public static OrderStatus Status(Order order)
         {
@@ -56,7 +56,7 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class OrderEntity : Snapshot, IOrder
+    internal sealed partial class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
@@ -65,6 +65,8 @@ namespace Brarovo.Front.Service
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
             FullSum = order.FullSum;
             Type = order.OrderTypeId == null ? null : new OrderTypeEntity(restaurant.OrderType(order.OrderTypeId.Value));
+            Tables = order.TableIds.Select(id => new TableEntity(restaurant.Table(id))).ToList<ITable>();
+            EstimatedGuestsCount = Restaurant.EstimatedGuestsCount(order);
         }
 
         public OrderStatus Status { get; }
