@@ -30,7 +30,7 @@ namespace Brarovo.Front.Service
         public object Item { get; }
     }
 
-    internal sealed class EditSession : RemoteObject, IEditSession
+    internal sealed partial class EditSession : RemoteObject, IEditSession
     {
         public List<Action<User>> Changes { get; } = new List<Action<User>>();
         public List<Stub> Stubs { get; } = new List<Stub>();
@@ -171,7 +171,7 @@ namespace Brarovo.Front.Service
             var parent = order.Item(EditSession.Id(stub.Item, "item"));
             var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
             if (modifier != null)
-                return new ModifierItemEntity(modifier);
+                return new ModifierItemEntity(restaurant, order, modifier);
             return new ComponentEntity(parent.Components.First(c => c.Id == stub.Id));
         }
 

@@ -56,10 +56,11 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class OrderEntity : Snapshot, IOrder
+    internal sealed partial class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
+            SetDiscounts(restaurant, order);
             Status = Map.Status(order);
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
@@ -104,10 +105,11 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal class ProductItemEntity : ItemEntity, IOrderProductItem
+    internal partial class ProductItemEntity : ItemEntity, IOrderProductItem
     {
         public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(order, item)
         {
+            SetSums(restaurant, order, item);
             Amount = item.Amount;
             Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
             Guest = new GuestEntity(order.Guest(item.GuestId));
@@ -136,10 +138,11 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class ModifierItemEntity : Snapshot, IOrderModifierItem
+    internal sealed partial class ModifierItemEntity : Snapshot, IOrderModifierItem
     {
-        public ModifierItemEntity(ModifierItem modifier) : base(modifier.Id)
+        public ModifierItemEntity(Restaurant restaurant, Order order, ModifierItem modifier) : base(modifier.Id)
         {
+            SetSums(restaurant, order, modifier);
             TaxPercent = modifier.TaxPercent;
         }
 

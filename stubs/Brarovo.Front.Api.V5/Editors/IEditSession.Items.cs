@@ -10,11 +10,11 @@ namespace Brarovo.Front.Api.V5.Editors
         /// <summary>An amount outside 0.001 to 999.999 or off the 0.001 step, a product that is not on sale or is a
         /// rate, or a billed order gives ConstraintViolationException; a deleted product
         /// CannotAddInactiveProductException.</summary>
-        INewOrderProductItemStub AddOrderProductItem(decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize);
+        INewOrderProductItemStub AddOrderProductItem(decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize = null);
 
         /// <summary>As the overload without id, with the item's id chosen by the caller; Guid.Empty gives
         /// ArgumentOutOfRangeException.</summary>
-        INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize);
+        INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize = null);
 
         /// <summary>Same amount rules as AddOrderProductItem; refused (ConstraintViolationException) once the
         /// item is cooking or the order billed.</summary>

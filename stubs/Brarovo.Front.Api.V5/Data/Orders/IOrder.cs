@@ -6,7 +6,7 @@ using Brarovo.Front.Api.V5.Editors.Stubs;
 
 namespace Brarovo.Front.Api.V5.Data.Orders
 {
-    public interface IOrder : IOrderStub
+    public partial interface IOrder : IOrderStub
     {
         Guid Id { get; }
         IReadOnlyList<IOrderGuestItem> Guests { get; }

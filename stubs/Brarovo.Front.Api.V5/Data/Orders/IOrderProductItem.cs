@@ -4,7 +4,7 @@ using Brarovo.Front.Api.V5.Editors.Stubs;
 
 namespace Brarovo.Front.Api.V5.Data.Orders
 {
-    public interface IOrderProductItem : IOrderRootItem, IOrderCookingItem, IOrderProductItemStub
+    public partial interface IOrderProductItem : IOrderRootItem, IOrderCookingItem, IOrderProductItemStub
     {
         decimal Amount { get; }
         IProduct Product { get; }
