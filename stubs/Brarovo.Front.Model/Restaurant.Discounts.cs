@@ -128,16 +128,18 @@ namespace Brarovo.Front.Model
         }
 
         /// <summary>Adds the discount of a card, shown by its number.</summary>
-        public OrderDiscount AddDiscountByCard(User user, Guid orderId, string cardNumber, Guid cardId, decimal? sum = null)
+        /// <remarks><paramref name="environment"/>: the suite environment whose view of the cards applies (see CardDiscountTypeId).</remarks>
+        public OrderDiscount AddDiscountByCard(User user, Guid orderId, string cardNumber, Guid cardId, decimal? sum = null, SuiteEnvironment environment = SuiteEnvironment.Common)
         {
             if (cardNumber == null)
                 throw new ArgumentNullException(nameof(cardNumber));
             var card = DiscountCard(cardId);
             if (card.Number != cardNumber)
                 throw new Fault(FaultKind.EntityUsing, "The card number is not the card's.");
-            if (card.DiscountTypeId == null)
+            var discountTypeId = CardDiscountTypeId(card, environment);
+            if (discountTypeId == null)
                 throw new Fault(FaultKind.EntityUsing, "The card carries no discount.");
-            return AddDiscount(user, orderId, card.DiscountTypeId.Value, sum, card.Id);
+            return AddDiscount(user, orderId, discountTypeId.Value, sum, card.Id);
         }
 
         public void DeleteDiscount(User user, Guid orderId, Guid discountId)

@@ -33,6 +33,7 @@ namespace Brarovo.Front.Model
             var increaseTen = Discount("85a0b8b0-3b99-498d-a834-4604e509552a", "Наценка 10%", 10);
             increaseTen.IsIncrease = true;
             increaseTen.MinOrderSum = 1000;
+            SeedEnvironments();
 
             var hall = PriceCategories.First(category => category.Name == "ЦК_Зал");
             Card("A1030BAA-32A7-4594-A47C-97499727F01D", "3454", "Автотест", discountTypeId: "185CC26E-93D1-4E41-8A8F-67E2BF165921");

@@ -77,8 +77,9 @@ namespace Brarovo.Front.Service
         {
             CardNumber = card.Number;
             OwnerName = card.OwnerName;
-            if (card.DiscountTypeId != null)
-                DiscountType = DiscountTypeEntity.Of(restaurant.DiscountType(card.DiscountTypeId.Value));
+            var discountTypeId = restaurant.CardDiscountTypeId(card, SuiteEnvironment.V5);
+            if (discountTypeId != null)
+                DiscountType = DiscountTypeEntity.Of(restaurant.DiscountType(discountTypeId.Value));
             if (card.PriceCategoryId != null)
                 PriceCategory = new PriceCategoryEntity(restaurant.PriceCategories.Find(category => category.Id == card.PriceCategoryId));
         }

@@ -65,7 +65,7 @@ namespace Brarovo.Front.Service
                 throw new ArgumentNullException(nameof(cardNumber));
             var orderId = Id(order, nameof(order));
             var cardId = Id(discountCard, nameof(discountCard));
-            Change(credentials, user => restaurant.AddDiscountByCard(user, orderId, cardNumber, cardId));
+            Change(credentials, user => restaurant.AddDiscountByCard(user, orderId, cardNumber, cardId, environment: SuiteEnvironment.V5));
         }
 
         public void DeleteDiscount(IDiscountItem discount, IOrder order, ICredentials credentials)
