@@ -14,7 +14,7 @@ namespace Brarovo.Front.Service
         {
             FaultSinkProvider.Translators[typeof(IPluginHostingService).Assembly] = Translate;
             FaultSinkProvider.Translators[typeof(Host).Assembly] = Translate;
-            return new PluginHostingService(new ServiceProvider(new OperationService(restaurant)));
+            return new PluginHostingService(new ServiceProvider(new OperationService(restaurant), new NotificationService(restaurant)));
         }
 
         private static Exception Translate(Fault fault)

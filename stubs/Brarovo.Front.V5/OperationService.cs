@@ -167,7 +167,7 @@ namespace Brarovo.Front.Service
 
         public void PrintBillCheque(ICredentials credentials, IOrder order)
         {
-            Change(credentials, user => restaurant.Bill(user, Id(order, nameof(order))));
+            restaurant.PrintBillCheque(User(credentials), Id(order, nameof(order)));
         }
 
         /// <summary>Payments are not rebuilt yet (only ignored tests of these fixtures pay an order).</summary>
