@@ -9,6 +9,7 @@ namespace Brarovo.Front.Model
         /// <summary>A preliminary payment: the checks of AddPayment; it may exceed the order's sum.</summary>
         public Payment AddPreliminaryPayment(User user, Guid orderId, decimal sum, Guid paymentTypeId, PaymentData data)
         {
+            CheckTakesPreliminaryPayments(orderId);
             var payment = AddPayment(user, orderId, Guid.NewGuid(), sum, paymentTypeId, false, data);
             payment.IsPreliminary = true;
             return payment;

@@ -30,7 +30,7 @@ namespace Brarovo.Front.Service
         public object Item { get; }
     }
 
-    internal sealed class EditSession : RemoteObject, IEditSession
+    internal sealed partial class EditSession : RemoteObject, IEditSession
     {
         public List<Action<User>> Changes { get; } = new List<Action<User>>();
         public List<Stub> Stubs { get; } = new List<Stub>();
@@ -147,7 +147,7 @@ namespace Brarovo.Front.Service
     }
 
     /// <summary>What a submit created, as it was right after the submit.</summary>
-    internal sealed class SubmittedEntities : RemoteObject, ISubmittedEntities
+    internal sealed partial class SubmittedEntities : RemoteObject, ISubmittedEntities
     {
         private readonly Dictionary<Stub, Snapshot> created = new Dictionary<Stub, Snapshot>();
 

@@ -14,14 +14,14 @@ using OrderStatus = Brarovo.Front.Api.V5.Data.Orders.OrderStatus;
 namespace Brarovo.Front.Service
 {
     /// <summary>How version 5 names the restaurant's states.</summary>
-    internal static class Map
+    internal static partial class Map
     {
         public static OrderStatus Status(Order order)
         {
             switch (order.Status)
             {
                 case Model.OrderStatus.Bill: return OrderStatus.BILL_CHEQUE_PRINTED;
-                case Model.OrderStatus.Closed: return OrderStatus.CLOSED;
+                case Model.OrderStatus.Closed: return OrderStatus.Closed;
                 default: return OrderStatus.NEW;
             }
         }
@@ -61,6 +61,8 @@ namespace Brarovo.Front.Service
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {
             Status = Map.Status(order);
+            Discounts = restaurant.Discounts(order).Select(discount => new DiscountItemEntity(restaurant, discount)).ToList<IDiscountItem>();
+            ProcessedPaymentsSum = restaurant.ProcessedPaymentsSum(order.Id);
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
             FullSum = order.FullSum;
@@ -72,6 +74,8 @@ namespace Brarovo.Front.Service
         public IReadOnlyList<IOrderRootItem> Items { get; }
         public decimal FullSum { get; }
         public IOrderType Type { get; }
+        public IReadOnlyList<IDiscountItem> Discounts { get; }
+        public decimal ProcessedPaymentsSum { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem

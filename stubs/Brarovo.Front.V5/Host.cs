@@ -33,6 +33,10 @@ namespace Brarovo.Front.Service
                     return new EntityUsingException(fault.Message);
                 case FaultKind.CannotAddInactiveProduct:
                     return new CannotAddInactiveProductException(fault.Message);
+                case FaultKind.PaymentTypeConfiguration:
+                    return new PaymentTypeConfigurationException(fault.Message);
+                case FaultKind.PaymentActionFailed:
+                    return new PaymentActionFailedException(fault.Message);
                 default:
                     return new InvalidOperationException(fault.Message);
             }

@@ -169,22 +169,6 @@ namespace Brarovo.Front.Service
         {
             restaurant.PrintBillCheque(User(credentials), Id(order, nameof(order)));
         }
-
-        /// <summary>Payments are not rebuilt yet (only ignored tests of these fixtures pay an order).</summary>
-        public IPaymentType GetPaymentTypeById(Guid paymentTypeId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void AddExternalPaymentItem(decimal sum, bool isProcessed, object additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PayOrder(ICredentials credentials, IOrder order)
-        {
-            throw new NotImplementedException();
-        }
     }
 
     internal sealed class Credentials : RemoteObject, ICredentials

@@ -13,6 +13,10 @@ namespace Brarovo.Front.Api.V5.Data.Orders
         IReadOnlyList<IOrderRootItem> Items { get; }
         decimal FullSum { get; }
         OrderStatus Status { get; }
+        IReadOnlyList<IDiscountItem> Discounts { get; }
+
+        /// <summary>The sum of the order's processed payment items.</summary>
+        decimal ProcessedPaymentsSum { get; }
 
         /// <summary>Null until an order type is set.</summary>
         IOrderType Type { get; }

@@ -3,6 +3,8 @@ namespace Brarovo.Front.Api.V5.Data.Orders
 {
     public enum OrderItemCourse
     {
-        ORDER_COURSE_2
+        ORDER_COURSE_2,
+        /// <summary>The first course, the one an item gets when none is chosen.</summary>
+        Starter,
     }
 }

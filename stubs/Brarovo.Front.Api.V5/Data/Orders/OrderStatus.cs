@@ -5,6 +5,6 @@ namespace Brarovo.Front.Api.V5.Data.Orders
     {
         NEW,
         BILL_CHEQUE_PRINTED,
-        CLOSED
+        Closed
     }
 }

@@ -1,0 +1,9 @@
+// Stand-in for the Front's plugin API contract, version 5: a client of the restaurant.
+using Brarovo.Front.Api.V5.Editors.Stubs;
+
+namespace Brarovo.Front.Api.V5.Data.Brd
+{
+    public interface IClient : IClientStub
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Front's plugin API contract, version 5: a user.
+using System;
+
+namespace Brarovo.Front.Api.V5.Data.Security
+{
+    public interface IUser
+    {
+        Guid Id { get; }
+    }
+}
