@@ -21,7 +21,7 @@ namespace Brarovo.Front.Service
             switch (order.Status)
             {
                 case Model.OrderStatus.Bill: return OrderStatus.BILL_CHEQUE_PRINTED;
-                case Model.OrderStatus.Closed: return OrderStatus.CLOSED;
+                case Model.OrderStatus.Closed: return OrderStatus.Closed;
                 default: return OrderStatus.NEW;
             }
         }
@@ -62,6 +62,7 @@ namespace Brarovo.Front.Service
         {
             SetDiscounts(restaurant, order);
             Status = Map.Status(order);
+            ProcessedPaymentsSum = restaurant.ProcessedPaymentsSum(order.Id);
             Guests = order.Guests.Select(guest => new GuestEntity(guest)).ToList<IOrderGuestItem>();
             Items = order.ActiveItems.Select(item => ItemEntity.Create(restaurant, order, item)).ToList<IOrderRootItem>();
             FullSum = order.FullSum;
@@ -75,6 +76,7 @@ namespace Brarovo.Front.Service
         public IReadOnlyList<IOrderRootItem> Items { get; }
         public decimal FullSum { get; }
         public IOrderType Type { get; }
+        public decimal ProcessedPaymentsSum { get; }
     }
 
     internal sealed class GuestEntity : Snapshot, IOrderGuestItem

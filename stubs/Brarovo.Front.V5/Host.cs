@@ -14,7 +14,7 @@ namespace Brarovo.Front.Service
         {
             FaultSinkProvider.Translators[typeof(IPluginHostingService).Assembly] = Translate;
             FaultSinkProvider.Translators[typeof(Host).Assembly] = Translate;
-            return new PluginHostingService(new ServiceProvider(new OperationService(restaurant)));
+            return new PluginHostingService(new ServiceProvider(new OperationService(restaurant), new NotificationService(restaurant)));
         }
 
         private static Exception Translate(Fault fault)
@@ -33,6 +33,10 @@ namespace Brarovo.Front.Service
                     return new EntityUsingException(fault.Message);
                 case FaultKind.CannotAddInactiveProduct:
                     return new CannotAddInactiveProductException(fault.Message);
+                case FaultKind.PaymentTypeConfiguration:
+                    return new PaymentTypeConfigurationException(fault.Message);
+                case FaultKind.PaymentActionFailed:
+                    return new PaymentActionFailedException(fault.Message);
                 default:
                     return new InvalidOperationException(fault.Message);
             }

@@ -167,23 +167,7 @@ namespace Brarovo.Front.Service
 
         public void PrintBillCheque(ICredentials credentials, IOrder order)
         {
-            Change(credentials, user => restaurant.Bill(user, Id(order, nameof(order))));
-        }
-
-        /// <summary>Payments are not rebuilt yet (only ignored tests of these fixtures pay an order).</summary>
-        public IPaymentType GetPaymentTypeById(Guid paymentTypeId)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void AddExternalPaymentItem(decimal sum, bool isProcessed, object additionalData, IPaymentType paymentType, IOrder order, ICredentials credentials)
-        {
-            throw new NotImplementedException();
-        }
-
-        public void PayOrder(ICredentials credentials, IOrder order)
-        {
-            throw new NotImplementedException();
+            restaurant.PrintBillCheque(User(credentials), Id(order, nameof(order)));
         }
     }
 

@@ -13,6 +13,8 @@ namespace Brarovo.Front.Api.V5.Data.Orders
         IReadOnlyList<IOrderRootItem> Items { get; }
         decimal FullSum { get; }
         OrderStatus Status { get; }
+        /// <summary>The sum of the order's processed payment items.</summary>
+        decimal ProcessedPaymentsSum { get; }
 
         /// <summary>Null until an order type is set.</summary>
         IOrderType Type { get; }
