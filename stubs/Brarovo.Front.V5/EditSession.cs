@@ -14,7 +14,7 @@ using Brarovo.Front.Model;
 namespace Brarovo.Front.Service
 {
     /// <summary>What a stub stands for: a new entity of an order (or the order itself).</summary>
-    internal sealed class Stub : Snapshot, INewOrderStub, INewOrderGuestItemStub, INewOrderProductItemStub, INewOrderCompoundItemStub,
+    internal sealed partial class Stub : Snapshot, INewOrderStub, INewOrderGuestItemStub, INewOrderProductItemStub, INewOrderCompoundItemStub,
         INewOrderModifierItemStub, INewOrderCompoundItemComponentStub
     {
         public Stub(object order, Guid id, object item = null) : base(id)
@@ -30,7 +30,7 @@ namespace Brarovo.Front.Service
         public object Item { get; }
     }
 
-    internal sealed class EditSession : RemoteObject, IEditSession
+    internal sealed partial class EditSession : RemoteObject, IEditSession
     {
         public List<Action<User>> Changes { get; } = new List<Action<User>>();
         public List<Stub> Stubs { get; } = new List<Stub>();
@@ -147,7 +147,7 @@ namespace Brarovo.Front.Service
     }
 
     /// <summary>What a submit created, as it was right after the submit.</summary>
-    internal sealed class SubmittedEntities : RemoteObject, ISubmittedEntities
+    internal sealed partial class SubmittedEntities : RemoteObject, ISubmittedEntities
     {
         private readonly Dictionary<Stub, Snapshot> created = new Dictionary<Stub, Snapshot>();
 
@@ -159,6 +159,8 @@ namespace Brarovo.Front.Service
 
         private static Snapshot Create(Restaurant restaurant, Stub stub)
         {
+            if (stub.Read != null)
+                return stub.Read(restaurant);
             if (stub.Order == null)
                 return new OrderEntity(restaurant, restaurant.Order(stub.Id));
             var order = restaurant.Order(EditSession.Id(stub.Order, "order"));
