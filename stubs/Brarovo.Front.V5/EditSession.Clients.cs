@@ -38,6 +38,37 @@ namespace Brarovo.Front.Service
             });
         }
 
+        public INewClientStub CreateClient(Guid id, string name, List<PhoneDto> phones, string cardNumber, DateTime birthday)
+        {
+            return CreateClient(id, name, phones, cardNumber, birthday, null, null);
+        }
+
+        private static Address Address(AddressDto address)
+        {
+            if (address == null)
+                return null;
+            return new Address
+            {
+                StreetId = address.StreetId,
+                RegionId = address.RegionId == Guid.Empty ? (Guid?)null : address.RegionId,
+                House = address.House,
+                Building = address.Building,
+                Flat = address.Flat,
+                Entrance = address.Entrance,
+                Floor = address.Floor,
+                Doorphone = address.Doorphone,
+                AdditionalInfo = address.AdditionalInfo,
+                Index = address.Index,
+            };
+        }
+
+        public void ChangeClientAddresses(List<AddressDto> addresses, int defaultAddressIndex, IClientStub client)
+        {
+            var list = addresses?.Select(Address).ToList();
+            var clientId = OptionalId(client);
+            Changes.Add(user => restaurant.ChangeClient(user, clientId, c => restaurant.SetAddresses(c, list, defaultAddressIndex)));
+        }
+
         public void ChangeClientCardNumber(string cardNumber, IClientStub client, IPriceCategory priceCategory, IDiscountType discountType)
         {
             var clientId = OptionalId(client);

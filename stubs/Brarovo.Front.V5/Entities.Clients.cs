@@ -1,4 +1,5 @@
 // Front stand-in: the snapshots of clients, discount types and price categories that API version 5 hands to a suite.
+using System.Collections.Generic;
 using System.Linq;
 using Brarovo.Front.Api.V5.Data.Brd;
 using Brarovo.Front.Api.V5.Data.Orders;
@@ -13,11 +14,45 @@ namespace Brarovo.Front.Service
             Name = client.Name;
             Surname = client.Surname;
             CardNumber = client.CardNumber;
+            Phones = client.Phones.Select(phone => new PhoneEntity(phone)).ToList<IPhone>();
         }
 
         public string Name { get; }
         public string Surname { get; }
         public string CardNumber { get; }
+        public IReadOnlyList<IPhone> Phones { get; }
+    }
+
+    internal sealed class PhoneEntity : RemoteObject, IPhone
+    {
+        public PhoneEntity(ClientPhone phone)
+        {
+            Value = phone.Value;
+            IsMain = phone.IsMain;
+        }
+
+        public string Value { get; }
+        public bool IsMain { get; }
+    }
+
+    internal sealed class StreetEntity : Snapshot, IStreet
+    {
+        public StreetEntity(Street street) : base(street.Id)
+        {
+            Name = street.Name;
+        }
+
+        public string Name { get; }
+    }
+
+    internal sealed class RegionEntity : Snapshot, IRegion
+    {
+        public RegionEntity(Region region) : base(region.Id)
+        {
+            Name = region.Name;
+        }
+
+        public string Name { get; }
     }
 
     internal sealed class DiscountTypeEntity : Snapshot, IDiscountType

@@ -45,6 +45,12 @@ namespace Brarovo.Front.Service
             return course == OrderItemCourse.ORDER_COURSE_2 ? 2 : 1;
         }
 
+        /// <summary>Version 5 calls a word's beginning Exact and a whole word Inexact.</summary>
+        public static SearchKind SearchKind(Api.V5.Data.Search.SearchType type)
+        {
+            return type == Api.V5.Data.Search.SearchType.Exact ? Model.SearchKind.StartsWith : Model.SearchKind.Exact;
+        }
+
         public static OrderServiceType ServiceType(ServiceKind kind)
         {
             switch (kind)

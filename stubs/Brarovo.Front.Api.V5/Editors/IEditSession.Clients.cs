@@ -15,6 +15,13 @@ namespace Brarovo.Front.Api.V5.Editors
         INewClientStub CreateClient(Guid id, string name, List<PhoneDto> phones, string cardNumber, DateTime birthday,
             IPriceCategory priceCategory, IDiscountType discountType);
 
+        /// <summary>As the overload with price category and discount type, with neither.</summary>
+        INewClientStub CreateClient(Guid id, string name, List<PhoneDto> phones, string cardNumber, DateTime birthday);
+
+        /// <summary>Replaces the client's addresses; checked on submit: a null address or Guid.Empty street
+        /// ArgumentNullException or ArgumentOutOfRangeException, a default index off the list ArgumentOutOfRangeException.</summary>
+        void ChangeClientAddresses(List<AddressDto> addresses, int defaultAddressIndex, IClientStub client);
+
         /// <summary>Null or empty removes the card number; checked on submit as CreateClient.</summary>
         void ChangeClientCardNumber(string cardNumber, IClientStub client, IPriceCategory priceCategory, IDiscountType discountType);
     }
