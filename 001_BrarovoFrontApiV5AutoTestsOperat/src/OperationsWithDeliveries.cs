@@ -7,7 +7,6 @@ using Brarovo.Framework.Common;
 using Brarovo.Framework.Testing;
 using Brarovo.Front.Api.V5.Data.Assortment;
 using Brarovo.Front.Api.V5.Data.Brd;
-using Brarovo.Front.Api.V5.Data.Common;
 using Brarovo.Front.Api.V5.Data.DataTransferObjects;
 using Brarovo.Front.Api.V5.Data.Orders;
 using Brarovo.Front.Api.V5.Data.Organization;

@@ -22,7 +22,7 @@ namespace Brarovo.Front.Service
             {
                 case Model.OrderStatus.Bill: return OrderStatus.BILL_CHEQUE_PRINTED;
                 case Model.OrderStatus.Closed: return OrderStatus.CLOSED;
-                default: return OrderStatus.NEW;
+                default: return OrderStatus.New;
             }
         }
 
@@ -45,6 +45,14 @@ namespace Brarovo.Front.Service
             return course == OrderItemCourse.ORDER_COURSE_2 ? 2 : 1;
         }
 
+        /// <summary>Version 5 calls a delivery's first state WaitingForCook.</summary>
+        public static Api.V5.Data.Orders.DeliveryStatus DeliveryStatus(DeliveryState state)
+        {
+            if (state == DeliveryState.New)
+                return Api.V5.Data.Orders.DeliveryStatus.WaitingForCook;
+            return (Api.V5.Data.Orders.DeliveryStatus)Enum.Parse(typeof(Api.V5.Data.Orders.DeliveryStatus), state.ToString());
+        }
+
         /// <summary>Version 5 calls a word's beginning Exact and a whole word Inexact.</summary>
         public static SearchKind SearchKind(Api.V5.Data.Search.SearchType type)
         {
@@ -62,7 +70,7 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class OrderEntity : Snapshot, IOrder
+    internal class OrderEntity : Snapshot, IOrder
     {
         public OrderEntity(Restaurant restaurant, Order order) : base(order.Id)
         {

@@ -29,7 +29,7 @@ namespace Brarovo.Front.Service
 
         public IReadOnlyList<IStreet> GetActiveStreets()
         {
-            return Read(() => restaurant.State.Streets.Where(street => !street.IsDeleted).Select(street => new StreetEntity(street)).ToList<IStreet>());
+            return Read(() => restaurant.State.Streets.Where(street => !street.IsDeleted).Select(street => new StreetEntity(restaurant, street)).ToList<IStreet>());
         }
 
         public IReadOnlyList<IRegion> GetRegions()

@@ -13,6 +13,9 @@ namespace Brarovo.Front.Api.V5.Data.Brd
         string Surname { get; }
         string CardNumber { get; }
         IReadOnlyList<IPhone> Phones { get; }
+        string Comment { get; }
+        DateTime? BirthDate { get; }
+        IReadOnlyList<IEmail> Emails { get; }
     }
 
     public interface IPhone

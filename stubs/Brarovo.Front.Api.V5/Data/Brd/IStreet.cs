@@ -7,6 +7,7 @@ namespace Brarovo.Front.Api.V5.Data.Brd
     {
         Guid Id { get; }
         string Name { get; }
+        ICity City { get; }
     }
 
     /// <summary>A delivery region (district) of a city.</summary>

@@ -3,7 +3,7 @@ namespace Brarovo.Front.Api.V5.Data.Orders
 {
     public enum OrderStatus
     {
-        NEW,
+        New,
         BILL_CHEQUE_PRINTED,
         CLOSED
     }
