@@ -30,7 +30,5 @@ namespace Brarovo.Front.Service
     }
 
     internal sealed partial class SubmittedEntities
-    {
-        public IClient Get(INewClientStub stub) => (IClient)Get((object)stub);
-    }
+    {    }
 }

@@ -10,8 +10,6 @@ namespace Brarovo.Front.Service
     /// <summary>A stub may stand for an entity that is not of an order: then it reads that entity back itself.</summary>
     internal sealed partial class Stub : INewClientStub, INewReserveStub
     {
-        /// <summary>For a stub of an entity that is not of an order: reads it after the submit.</summary>
-        public Func<Restaurant, Snapshot> Read { get; set; }
     }
 
     internal sealed partial class EditSession

@@ -10,7 +10,7 @@ using Model = Brarovo.Front.Model;
 
 namespace Brarovo.Front.Service
 {
-    internal sealed partial class OrderEntity
+    internal partial class OrderEntity
     {
         private void SetDiscounts(Restaurant restaurant, Order order)
         {
@@ -63,12 +63,14 @@ namespace Brarovo.Front.Service
             Deleted = type.IsDeleted;
             IsActive = type.IsActive;
             CanApplyByDiscountCard = type.CanApplyByCard;
+            CanApplyByCardNumber = type.CanApplyByCard;
         }
 
         public string Name { get; }
         public bool Deleted { get; }
         public bool IsActive { get; }
         public bool CanApplyByDiscountCard { get; }
+        public bool CanApplyByCardNumber { get; }
     }
 
     internal sealed class DiscountCardEntity : Snapshot, IDiscountCard

@@ -68,7 +68,7 @@ namespace Brarovo.Front.Service
         public string Name { get; }
     }
 
-    internal sealed partial class OrderEntity
+    internal partial class OrderEntity
     {
         public IReadOnlyList<ITable> Tables { get; }
         public int EstimatedGuestsCount { get; }

@@ -17,5 +17,8 @@ namespace Brarovo.Front.Api.V5.Data.Orders
 
         /// <summary>A discount card may carry this type.</summary>
         bool CanApplyByDiscountCard { get; }
+
+        /// <summary>A discount of this type may be added by a card number.</summary>
+        bool CanApplyByCardNumber { get; }
     }
 }
