@@ -237,12 +237,6 @@ namespace Brarovo.Front.Model
             order.Items.Remove(item);
         }
 
-        /// <summary>Deletes a printed item with a removal type; it stays in the order as deleted (see RemovePrintedItem).</summary>
-        public void DeletePrintedItem(User user, Guid orderId, Guid itemId, string comment, Guid removalTypeId, bool writeOff)
-        {
-            RemovePrintedItem(user, orderId, itemId, comment, removalTypeId, writeOff);
-        }
-
         public void DeleteOrder(User user, Guid orderId)
         {
             var order = Order(orderId);

@@ -150,11 +150,7 @@ namespace Brarovo.Front.Service
 
         public void ChangeDeliveryExpectedDeliverTime(DateTime expectedDeliverTime, IDeliveryOrderStub deliveryOrder)
         {
-            ChangeDelivery(deliveryOrder, delivery =>
-            {
-                Fault.Check(expectedDeliverTime >= delivery.CreateTime, "A delivery is not expected before it was created.");
-                delivery.ExpectedDeliverTime = expectedDeliverTime;
-            });
+            Add(user => restaurant.ChangeDeliveryExpectedDeliverTime(user, Id(deliveryOrder, "deliveryOrder"), expectedDeliverTime));
         }
 
         public void ChangeDeliverySplitBetweenPersons(bool splitBetweenPersons, IDeliveryOrderStub deliveryOrder)
