@@ -202,7 +202,8 @@ namespace Brarovo.Front.Model
         }
 
         /// <summary>
-        /// Cancels a delivery in its first status: it needs an open cafe session, no item ever printed and no payment.
+        /// Cancels a delivery in its first status: it needs an open cafe session, no item ever printed, no payment,
+        /// and an item on the bill of each guest.
         /// </summary>
         public void CancelNewDelivery(User user, Guid orderId, Guid? causeId, string comment)
         {
@@ -211,6 +212,7 @@ namespace Brarovo.Front.Model
             var order = Order(orderId);
             Fault.Check(order.Items.All(item => !item.IsPrinted), "The delivery has printed items.");
             Fault.Check(Payments(orderId).Count == 0, "The delivery has payments.");
+            Fault.Check(order.Guests.All(guest => order.ActiveItems.Any(item => item.GuestId == guest.Id)), "A guest's bill keeps no item.");
             Cancel(order, delivery, causeId.Value, comment);
         }
 
