@@ -1,6 +1,5 @@
 using System.Linq;
 using NUnit.Framework;
-using Brarovo.Front.Api.V5.Data.Common;
 using Brarovo.Front.Api.V5.Data.Security;
 using Brarovo.Front.Api.V5.Editors.Stubs;
 using Brarovo.Front.Api.V5.Exceptions;

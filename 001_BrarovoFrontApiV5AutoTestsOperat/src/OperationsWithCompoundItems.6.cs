@@ -7,7 +7,6 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
 
 	using Brarovo.Front.Api.V5.Data.Orders;
 	using Brarovo.Front.Api.V5.Data.Security;
-	using Brarovo.Front.Api.V5.Data.Common;
 	using Brarovo.Front.Api.V5.Data.Assortment;
 	using Brarovo.Front.Api.V5.Editors;
 	using Brarovo.Front.Api.V5.Extensions;

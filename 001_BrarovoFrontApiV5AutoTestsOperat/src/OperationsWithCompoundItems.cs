@@ -8,7 +8,6 @@ using Brarovo.Front.Api.V5.Editors;
 using Brarovo.Front.Api.V5.Data.Security;
 using Brarovo.Front.Api.V5.Editors.Stubs;
 using Brarovo.Front.Api.V5.Exceptions;
-using Brarovo.Front.Api.V5.AutoTests.Commands;
 
 namespace Brarovo.Front.Api.V5.AutoTests.Operations {
 	[TestFixture]

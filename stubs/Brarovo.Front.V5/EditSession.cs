@@ -120,30 +120,6 @@ namespace Brarovo.Front.Service
             return Add(new Stub(order, id, item), user => restaurant.AddModifier(user, Id(order, nameof(order)), Id(item, nameof(item)), id,
                 Id(product, nameof(product)), OptionalId(productGroup), amount));
         }
-
-        public INewOrderCompoundItemStub AddOrderCompoundItem(IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize)
-        {
-            var id = Guid.NewGuid();
-            return Add(new Stub(order, id), user => restaurant.AddCompoundItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)),
-                Id(guest, nameof(guest)), OptionalId(productSize), 1));
-        }
-
-        public INewOrderCompoundItemComponentStub AddPrimaryComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub compoundItem)
-        {
-            return AddComponent(product, order, compoundItem, true);
-        }
-
-        public INewOrderCompoundItemComponentStub AddSecondaryComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub compoundItem)
-        {
-            return AddComponent(product, order, compoundItem, false);
-        }
-
-        private Stub AddComponent(IProduct product, IOrderStub order, IOrderCompoundItemStub compoundItem, bool isPrimary)
-        {
-            var id = Guid.NewGuid();
-            return Add(new Stub(order, id, compoundItem), user => restaurant.AddComponent(user, Id(order, nameof(order)),
-                Id(compoundItem, nameof(compoundItem)), id, Id(product, nameof(product)), isPrimary));
-        }
     }
 
     /// <summary>What a submit created, as it was right after the submit.</summary>
@@ -174,7 +150,7 @@ namespace Brarovo.Front.Service
             var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
             if (modifier != null)
                 return new ModifierItemEntity(restaurant, order, modifier);
-            return new ComponentEntity(parent.Components.First(c => c.Id == stub.Id));
+            return new ComponentEntity(restaurant, order, parent, parent.Components.First(c => c.Id == stub.Id));
         }
 
         private Snapshot Get(object stub)

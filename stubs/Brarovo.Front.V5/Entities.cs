@@ -39,11 +39,36 @@ namespace Brarovo.Front.Service
             }
         }
 
-        /// <summary>The restaurant's course number: 1 is the main course.</summary>
+        /// <summary>The restaurant's course number (see <see cref="OrderItem.Course"/>): 0 is the VIP course, 1 the main
+        /// (first) course, then 2, 3, ...; -1 is no course.</summary>
         public static int Course(OrderItemCourse course)
         {
-            return course == OrderItemCourse.ORDER_COURSE_2 ? 2 : 1;
+            foreach (var pair in Courses)
+                if (pair.Key == course)
+                    return pair.Value;
+            return 1;
         }
+
+        public static OrderItemCourse Course(int course)
+        {
+            foreach (var pair in Courses)
+                if (pair.Value == course)
+                    return pair.Key;
+            return OrderItemCourse.Starter;
+        }
+
+        /// <summary>Each course name of version 5 with its number (its other names share the value of the first).</summary>
+        private static readonly KeyValuePair<OrderItemCourse, int>[] Courses =
+        {
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Starter, 1),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.ORDER_COURSE_2, 2),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Appetizer, 3),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Soup, 4),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Garnish, 5),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.Drinks, 6),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.PreparedAhead, 0),
+            new KeyValuePair<OrderItemCourse, int>(OrderItemCourse.InMeanTime, -1),
+        };
 
         /// <summary>Version 5 calls a delivery's first state WaitingForCook.</summary>
         public static Api.V5.Data.Orders.DeliveryStatus DeliveryStatus(DeliveryState state)
@@ -105,19 +130,27 @@ namespace Brarovo.Front.Service
 
     internal abstract class ItemEntity : Snapshot, IOrderRootItem, IOrderCookingItem
     {
-        protected ItemEntity(Order order, OrderItem item) : base(item.Id)
+        protected ItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(item.Id)
         {
             Status = Map.Status(order, item);
+            Guest = new GuestEntity(order.Guest(item.GuestId));
+            Size = item.SizeId == null ? null : new SizeEntity(restaurant.Size(item.SizeId.Value));
+            PrintTime = item.PrintTime;
+            Course = Map.Course(item.Course);
         }
 
         public OrderItemStatus Status { get; }
+        public IOrderGuestItem Guest { get; }
+        public IProductSize Size { get; }
+        public DateTime? PrintTime { get; }
+        public OrderItemCourse Course { get; }
 
         public static ItemEntity Create(Restaurant restaurant, Order order, OrderItem item)
         {
             switch (restaurant.Product(item.ProductId).Kind)
             {
                 case ProductKind.Service: return new ServiceItemEntity(restaurant, order, item);
-                case ProductKind.Compound: return new CompoundItemEntity(order, item);
+                case ProductKind.Compound: return new CompoundItemEntity(restaurant, order, item);
                 default: return new ProductItemEntity(restaurant, order, item);
             }
         }
@@ -125,19 +158,18 @@ namespace Brarovo.Front.Service
 
     internal partial class ProductItemEntity : ItemEntity, IOrderProductItem
     {
-        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(order, item)
+        public ProductItemEntity(Restaurant restaurant, Order order, OrderItem item) : base(restaurant, order, item)
         {
             SetSums(restaurant, order, item);
+            SetModifiers(restaurant, order, item);
             Amount = item.Amount;
             Product = new ProductEntity(restaurant, restaurant.Product(item.ProductId));
-            Guest = new GuestEntity(order.Guest(item.GuestId));
             Cost = item.Cost;
             TaxPercent = item.TaxPercent;
         }
 
         public decimal Amount { get; }
         public IProduct Product { get; }
-        public IOrderGuestItem Guest { get; }
         public decimal Cost { get; }
         public decimal? TaxPercent { get; }
     }
@@ -149,29 +181,13 @@ namespace Brarovo.Front.Service
         }
     }
 
-    internal sealed class CompoundItemEntity : ItemEntity, IOrderCompoundItem
-    {
-        public CompoundItemEntity(Order order, OrderItem item) : base(order, item)
-        {
-        }
-    }
-
     internal sealed partial class ModifierItemEntity : Snapshot, IOrderModifierItem
     {
         public ModifierItemEntity(Restaurant restaurant, Order order, ModifierItem modifier) : base(modifier.Id)
         {
             SetSums(restaurant, order, modifier);
+            SetAmounts(restaurant, order, modifier);
             TaxPercent = modifier.TaxPercent;
-        }
-
-        public decimal? TaxPercent { get; }
-    }
-
-    internal sealed class ComponentEntity : Snapshot, IOrderCompoundItemComponent
-    {
-        public ComponentEntity(Component component) : base(component.Id)
-        {
-            TaxPercent = component.TaxPercent;
         }
 
         public decimal? TaxPercent { get; }
@@ -194,29 +210,7 @@ namespace Brarovo.Front.Service
         public ICompoundItemTemplate Template { get; }
     }
 
-    internal sealed class CompoundTemplateEntity : Snapshot, ICompoundItemTemplate
-    {
-        private readonly Restaurant restaurant;
-        private readonly Product product;
-
-        public CompoundTemplateEntity(Restaurant restaurant, Product product) : base(product.Id)
-        {
-            this.restaurant = restaurant;
-            this.product = product;
-            Scale = new ScaleEntity(restaurant.Scales.First(scale => scale.Id == product.ScaleId));
-        }
-
-        public IProductScale Scale { get; }
-
-        public IReadOnlyList<IGroupModifier> GetCommonGroupModifiers()
-        {
-            return product.CommonModifierGroupIds
-                .Select(id => new GroupModifierEntity(restaurant, restaurant.ProductGroups.First(group => group.Id == id)))
-                .ToList<IGroupModifier>();
-        }
-    }
-
-    internal sealed class GroupModifierEntity : Snapshot, IGroupModifier
+    internal sealed partial class GroupModifierEntity : Snapshot, IGroupModifier
     {
         public GroupModifierEntity(Restaurant restaurant, ProductGroup group) : base(group.Id)
         {
@@ -230,12 +224,14 @@ namespace Brarovo.Front.Service
 
     internal sealed class ChildModifierEntity : Snapshot, IChildModifier
     {
-        public ChildModifierEntity(ProductEntity product) : base(product.Id)
+        public ChildModifierEntity(ProductEntity product, ModifierRule rule = null) : base(product.Id)
         {
             Product = product;
+            DefaultAmount = rule?.DefaultAmount ?? 0;
         }
 
         public IProduct Product { get; }
+        public int DefaultAmount { get; }
     }
 
     internal sealed class ProductGroupEntity : Snapshot, IProductGroup
@@ -252,7 +248,11 @@ namespace Brarovo.Front.Service
     {
         public ScaleEntity(ProductScale scale) : base(scale.Id)
         {
+            var size = scale.Sizes.FirstOrDefault(s => s.IsDefault);
+            DefaultSize = size == null ? null : new SizeEntity(size);
         }
+
+        public IProductSize DefaultSize { get; }
     }
 
     internal sealed class SizeEntity : Snapshot, IProductSize

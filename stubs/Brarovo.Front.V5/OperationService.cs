@@ -70,6 +70,8 @@ namespace Brarovo.Front.Service
             {
                 foreach (var change in session.Changes)
                     change(user);
+                foreach (var check in session.Checks)
+                    check();
                 return new SubmittedEntities(restaurant, session.Stubs);
             });
         }
@@ -87,9 +89,7 @@ namespace Brarovo.Front.Service
 
         public IReadOnlyList<IGroupModifier> GetCommonGroupModifiersByCompoundItemTemplate(ICompoundItemTemplate template)
         {
-            if (template == null)
-                throw new ArgumentNullException(nameof(template));
-            return Read(() => ((CompoundTemplateEntity)template).GetCommonGroupModifiers());
+            return Read(() => Template(template).GetGroupModifiers(false));
         }
 
         public IReadOnlyList<IRestaurantSection> GetRestaurantSections()

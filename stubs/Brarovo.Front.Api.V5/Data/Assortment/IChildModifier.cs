@@ -4,5 +4,8 @@ namespace Brarovo.Front.Api.V5.Data.Assortment
     public interface IChildModifier
     {
         IProduct Product { get; }
+
+        /// <summary>The amount an item gets by default; 0 when the modifier is not added by default.</summary>
+        int DefaultAmount { get; }
     }
 }

@@ -3,5 +3,7 @@ namespace Brarovo.Front.Api.V5.Data.Assortment
 {
     public interface IProductScale
     {
+        /// <summary>Null for a scale without a default size.</summary>
+        IProductSize DefaultSize { get; }
     }
 }

@@ -8,7 +8,6 @@ namespace Brarovo.Front.Api.V5.Data.Orders
     {
         decimal Amount { get; }
         IProduct Product { get; }
-        IOrderGuestItem Guest { get; }
 
         /// <summary>Price times amount, exactly.</summary>
         decimal Cost { get; }

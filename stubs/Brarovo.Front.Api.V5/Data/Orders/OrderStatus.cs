@@ -5,6 +5,8 @@ namespace Brarovo.Front.Api.V5.Data.Orders
     {
         New,
         BILL_CHEQUE_PRINTED,
-        Closed
+        Closed,
+        /// <summary>The bill cheque is printed, by its other name.</summary>
+        Bill = BILL_CHEQUE_PRINTED,
     }
 }
