@@ -6,7 +6,6 @@ using Brarovo.Front.Api.V5.Exceptions;
 using Brarovo.Front.Api.V5.Extensions;
 using Brarovo.Framework.Common;
 using Brarovo.Framework.Testing;
-using Brarovo.FrontApiV5.Testing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -70,6 +70,12 @@ namespace Brarovo.Front.Service
             return CreateDeliveryOrder(Guid.NewGuid(), Guid.NewGuid(), number, createTime, phone, address, expectedDeliverTime, orderType, client, deliveryOperator, null);
         }
 
+        public INewDeliveryOrderStub CreateDeliveryOrder(int? number, DateTime createTime, string phone, AddressDto address,
+            DateTime expectedDeliverTime, IOrderType orderType, IClientStub client, IUser deliveryOperator, TimeSpan? duration)
+        {
+            return CreateDeliveryOrder(Guid.NewGuid(), Guid.NewGuid(), number, createTime, phone, address, expectedDeliverTime, orderType, client, deliveryOperator, duration);
+        }
+
         private void ChangeDelivery(IOrderStub order, Action<Delivery> change)
         {
             Add(user => restaurant.ChangeDelivery(user, Id(order, "deliveryOrder"), change));

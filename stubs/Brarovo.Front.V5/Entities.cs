@@ -42,6 +42,8 @@ namespace Brarovo.Front.Service
         /// <summary>The restaurant's course number: 1 is the main course.</summary>
         public static int Course(OrderItemCourse course)
         {
+            if (course == OrderItemCourse.Fourth)
+                return 4;
             return course == OrderItemCourse.ORDER_COURSE_2 ? 2 : 1;
         }
 
@@ -108,9 +110,11 @@ namespace Brarovo.Front.Service
         protected ItemEntity(Order order, OrderItem item) : base(item.Id)
         {
             Status = Map.Status(order, item);
+            PrintTime = item.PrintTime;
         }
 
         public OrderItemStatus Status { get; }
+        public DateTime? PrintTime { get; }
 
         public static ItemEntity Create(Restaurant restaurant, Order order, OrderItem item)
         {

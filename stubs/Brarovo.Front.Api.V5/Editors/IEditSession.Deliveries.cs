@@ -44,6 +44,10 @@ namespace Brarovo.Front.Api.V5.Editors
         /// <summary>Fewer than the order's guests gives ConstraintViolationException.</summary>
         void ChangeEstimatedOrderGuestsCount(int estimatedGuestsCount, IOrderStub order);
 
+        /// <summary>As the overload with ids, with new ids.</summary>
+        INewDeliveryOrderStub CreateDeliveryOrder(int? number, DateTime createTime, string phone, AddressDto address,
+            DateTime expectedDeliverTime, IOrderType orderType, IClientStub client, IUser deliveryOperator, TimeSpan? duration);
+
         /// <summary>Removes a printed item with a removal type.</summary>
         void DeletePrintedOrderItem(string comment, WriteoffOptions writeoffOptions, IOrderStub order, IOrderRootItem orderItem);
     }

@@ -7,5 +7,8 @@ namespace Brarovo.Front.Api.V5.Data.Orders
     {
         Guid Id { get; }
         OrderItemStatus Status { get; }
+
+        /// <summary>When the item was printed (sent to the kitchen); null while it is not.</summary>
+        DateTime? PrintTime { get; }
     }
 }

@@ -11,7 +11,7 @@ namespace Brarovo.Front.Api.V5.Data.Orders
     [Serializable]
     public sealed class WriteoffOptions
     {
-        private WriteoffOptions(IRemovalType removalType, bool writeoff)
+        private WriteoffOptions(IRemovalType removalType, bool? writeoff)
         {
             RemovalType = removalType;
             Writeoff = writeoff;
@@ -19,8 +19,21 @@ namespace Brarovo.Front.Api.V5.Data.Orders
 
         public IRemovalType RemovalType { get; }
 
-        /// <summary>The products of the removed items are written off to the cafe's expenses.</summary>
-        public bool Writeoff { get; }
+        /// <summary>False: the products of the removed items are not written off; true: written off to the cafe's
+        /// expenses; null: as the removal type says.</summary>
+        public bool? Writeoff { get; }
+
+        /// <summary>Writes the products off or not, as the removal type says.</summary>
+        public static WriteoffOptions Auto(IRemovalType removalType)
+        {
+            return new WriteoffOptions(removalType, null);
+        }
+
+        /// <summary>Writes the products off to the cafe; the removal type must be one that writes off.</summary>
+        public static WriteoffOptions WriteoffToCafe(IRemovalType removalType)
+        {
+            return new WriteoffOptions(removalType, true);
+        }
 
         public static WriteoffOptions WithoutWriteoff(IRemovalType removalType)
         {

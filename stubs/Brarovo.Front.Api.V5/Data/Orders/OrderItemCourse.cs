@@ -6,5 +6,9 @@ namespace Brarovo.Front.Api.V5.Data.Orders
         ORDER_COURSE_2,
         /// <summary>The first course, the one an item gets when none is chosen.</summary>
         Starter,
+        Fourth,
+        /// <summary>The first course, by its other names.</summary>
+        First = Starter,
+        FirstCourse = Starter,
     }
 }

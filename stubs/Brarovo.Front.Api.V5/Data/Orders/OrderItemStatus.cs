@@ -6,6 +6,10 @@ namespace Brarovo.Front.Api.V5.Data.Orders
         ADDED,
         PRINTED,
         SERVED,
-        BILL_CHECK_PRINTED
+        BILL_CHECK_PRINTED,
+        /// <summary>Served, by its other name.</summary>
+        Served = SERVED,
+        /// <summary>Printed and cooking, by its other name.</summary>
+        Cooking = PRINTED,
     }
 }
