@@ -1,10 +1,9 @@
-// Front stand-in: the operation service of API version 5: compound templates, sizes, prices, moving items.
+// Front stand-in: the operation service of API version 5: compound templates, sizes, prices.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Brarovo.Front.Api.V5.Data.Assortment;
 using Brarovo.Front.Api.V5.Data.Orders;
-using Brarovo.Front.Api.V5.Data.Organization.Sections;
 using Brarovo.Front.Api.V5.Data.Security;
 using Brarovo.Front.Model;
 using static Brarovo.Front.Service.EditSession;
@@ -65,23 +64,6 @@ namespace Brarovo.Front.Service
             if (size == null)
                 throw new ArgumentNullException(nameof(size));
             Change(credentials, user => restaurant.ChangeSize(user, Id(order, nameof(order)), Id(cookingItem, nameof(cookingItem)), Id(size, nameof(size))));
-        }
-
-        public IReadOnlyList<ITable> GetTables()
-        {
-            return Read(() => restaurant.Tables.Select(table => new TableEntity(table)).ToList<ITable>());
-        }
-
-        public void MoveOrderItemToAnotherOrder(IOrderRootItem item, IOrder order, IOrderGuestItem destinationGuest, IOrder destinationOrder, ICredentials credentials)
-        {
-            Change(credentials, user => restaurant.MoveItemToOrder(user, Id(order, nameof(order)), Id(item, nameof(item)),
-                Id(destinationOrder, nameof(destinationOrder)), Id(destinationGuest, nameof(destinationGuest))));
-        }
-
-        public void MoveOrderItemToAnotherGuest(IOrderRootItem item, IOrderGuestItem destinationGuest, IOrder order, ICredentials credentials)
-        {
-            Change(credentials, user => restaurant.MoveItemToOrder(user, Id(order, nameof(order)), Id(item, nameof(item)),
-                Id(order, nameof(order)), Id(destinationGuest, nameof(destinationGuest))));
         }
     }
 }

@@ -20,5 +20,7 @@ namespace Brarovo.Front.Api.V5.Data.Orders
         MainCourse = Starter,
         /// <summary>The second course, by its other name.</summary>
         Second = ORDER_COURSE_2,
+        /// <summary>The fourth course, by its other name.</summary>
+        Fourth = Soup,
     }
 }
