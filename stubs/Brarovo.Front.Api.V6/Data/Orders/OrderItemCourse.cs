@@ -22,6 +22,8 @@ namespace Brarovo.Front.Api.Data.Orders
         First_1 = First,
         Second_2 = Second,
         Third_3 = Third,
+        /// <summary>No course chosen, by its other name.</summary>
+        NotAssigned = None,
 #else
         MainCourse,
         SecondCourse,
@@ -40,6 +42,8 @@ namespace Brarovo.Front.Api.Data.Orders
         AfterMain = SecondCourse,
         /// <summary>The first (main) course, by its other name.</summary>
         FIRST_COURSE = MainCourse,
+        /// <summary>The first (main) course, by its third name.</summary>
+        FIRST = MainCourse,
 #endif
     }
 }
