@@ -3,7 +3,7 @@ using Brarovo.Front.Api.V5.Editors.Stubs;
 
 namespace Brarovo.Front.Api.V5.Data.Orders
 {
-    public interface IOrderCookingItem : IOrderCookingItemStub
+    public interface IOrderCookingItem : IOrderRootItem, IOrderCookingItemStub
     {
     }
 }
