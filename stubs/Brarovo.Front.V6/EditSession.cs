@@ -206,7 +206,7 @@ namespace Brarovo.Front.Service
             var item = order.Item(stub.Id);
             if (item != null)
                 return ItemEntity.Create(restaurant, order, item);
-            var parent = order.Item(EditSession.Id(stub.Item, "item"));
+            var parent = order.Item(EditSession.Id(stub.Item, "item")) ?? order.Item(EditSession.ItemOf(stub.Item));
             var modifier = parent.Modifiers.FirstOrDefault(m => m.Id == stub.Id);
             if (modifier != null)
                 return new ModifierItemEntity(restaurant, parent, modifier);

@@ -34,9 +34,9 @@ namespace Brarovo.Front.Api.Editors
         INewDeliveryOrderStub CreateDeliveryOrder(Guid orderId, Guid deliveryId, int? number, DateTime createTime, string phone, AddressDto address,
             DateTime expectedDeliverTime, IOrderType orderType, IClientStub client, IUser deliveryOperator, TimeSpan? duration);
 
-        /// <summary>A delivery order with new ids.</summary>
-        INewDeliveryOrderStub CreateDeliveryOrder(int? number, DateTime createTime, string phone, AddressDto address,
-            DateTime expectedDeliverTime, IOrderType orderType, IClientStub client, IUser deliveryOperator, TimeSpan? duration);
+        /// <summary>A delivery order with new ids; the parameters bear the names the compound items suite gives them.</summary>
+        INewDeliveryOrderStub CreateDeliveryOrder(int? number, DateTime openTime, string phone, AddressDto customerAddress,
+            DateTime deliveryExpectedTime, IOrderType orderType, IClientStub customerId, IUser deliveryManager, TimeSpan? cookingDuration);
 #endif
 
         void ChangeDeliveryPhone(string phone, IDeliveryOrderStub deliveryOrder);

@@ -24,6 +24,8 @@ namespace Brarovo.Front.Api.Data.Organization
         Delivery,
         /// <summary>The same service type as <see cref="DeliveryByCourier"/>, under the name some suites use.</summary>
         DeliveryService = DeliveryByCourier,
+        /// <summary>The same service type as <see cref="DeliveryByCourier"/>, under the name the compound items suite uses.</summary>
+        CourierDelivery = DeliveryByCourier,
 #endif
     }
 }
