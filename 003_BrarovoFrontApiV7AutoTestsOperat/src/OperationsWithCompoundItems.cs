@@ -38,7 +38,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
         {
             // Every SubmitChanges in this fixture uses these credentials, so the PIN must belong
             // to a user allowed to edit orders.
-            this.adminCredentials = this.PluginContext.Operations.AuthenticateByPin("777");
+            this.adminCredentials = PluginContext.Operations.AuthenticateByPin("777");
         }
 
         [Test]
@@ -49,12 +49,12 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             this.order = this.CreateOrder();
             var guestItem = this.order.Guests.Single();
 
-            var product = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+            var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
             // The cast throws InvalidCastException if the product's template is not a compound
             // item template.
             var template = (ICompoundItemTemplate)product.Template;
 
-            var compoundOrderItemSize = this.PluginContext.Operations
+            var compoundOrderItemSize = PluginContext.Operations
                 .GetProductScaleSizes(template.Scale)
                 .Single(s => s.Name == "Средняя");
 
@@ -68,13 +68,13 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 
             // This is the full price of the product at the chosen size; with a single primary
             // component the component is expected to carry all of it.
-            var priceOfCompoundItem = this.PluginContext.Operations.GetPrice(
+            var priceOfCompoundItem = PluginContext.Operations.GetPrice(
                 product,
                 compoundOrderItemSize,
                 null,
                 System.DateTime.Today);
 
-            var editSession = this.PluginContext.Operations.CreateEditSession();
+            var editSession = PluginContext.Operations.CreateEditSession();
             var compoundItem = editSession.AddOrderCompoundItem(
                 product,
                 this.order,
@@ -101,7 +101,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 
             // Nothing is stored until this call; the entities created in the edit session are read
             // back through submittedEntities.Get.
-            var submittedEntities = this.PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession);
+            var submittedEntities = PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession);
 
             Assert.AreEqual(guestItem, submittedEntities.Get(compoundItem).Guest);
             Assert.AreEqual(product, submittedEntities.Get(component).Product);
@@ -118,11 +118,11 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             this.order = this.CreateOrder();
             var guestItem = this.order.Guests.Single();
 
-            var vegetarianProduct = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
-            var meatProduct = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
+            var vegetarianProduct = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+            var meatProduct = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
             var template = (ICompoundItemTemplate)vegetarianProduct.Template;
 
-            var compoundOrderItemSize = this.PluginContext.Operations
+            var compoundOrderItemSize = PluginContext.Operations
                 .GetProductScaleSizes(template.Scale)
                 .Single(s => s.Name == "Большая");
 
@@ -143,27 +143,27 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             var primarySplittableSimpleModifier = template.GetSplittableSimpleModifiers(this.order.PriceCategory)
                 .Single(m => m.Product.Name == "Бумажная салфетка");
 
-            var priceOfCompoundItem = this.PluginContext.Operations.GetPrice(
+            var priceOfCompoundItem = PluginContext.Operations.GetPrice(
                 vegetarianProduct,
                 compoundOrderItemSize,
                 null,
                 System.DateTime.Today);
-            var priceOfMeatProduct = this.PluginContext.Operations.GetPrice(
+            var priceOfMeatProduct = PluginContext.Operations.GetPrice(
                 meatProduct,
                 compoundOrderItemSize,
                 null,
                 System.DateTime.Today);
-            var priceOfChildModifier = this.PluginContext.Operations.GetPrice(
+            var priceOfChildModifier = PluginContext.Operations.GetPrice(
                 primarySplittableChildModifier.Product,
                 compoundOrderItemSize,
                 null,
                 System.DateTime.Today);
-            var priceOfSimpleModifier = this.PluginContext.Operations.GetPrice(
+            var priceOfSimpleModifier = PluginContext.Operations.GetPrice(
                 primarySimpleModifier.Product,
                 compoundOrderItemSize,
                 null,
                 System.DateTime.Today);
-            var priceOfSplittableSimpleModifier = this.PluginContext.Operations.GetPrice(
+            var priceOfSplittableSimpleModifier = PluginContext.Operations.GetPrice(
                 primarySplittableSimpleModifier.Product,
                 compoundOrderItemSize,
                 null,
@@ -175,7 +175,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             var expectedCost = priceOfCompoundItem / 2 + priceOfMeatProduct / 2 + priceOfChildModifier / 2
                                + priceOfSimpleModifier / 2 + (priceOfSimpleModifier * 2)
                                + (priceOfSplittableSimpleModifier * 3);
-            var editSession = this.PluginContext.Operations.CreateEditSession();
+            var editSession = PluginContext.Operations.CreateEditSession();
 
             var compoundItem = editSession.AddOrderCompoundItem(
                 vegetarianProduct,
@@ -226,7 +226,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
                 this.order,
                 primaryComponent);
 
-            var submittedEntities = this.PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession);
+            var submittedEntities = PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession);
 
             Assert.AreEqual(guestItem, submittedEntities.Get(compoundItem).Guest);
             Assert.AreEqual(vegetarianProduct, submittedEntities.Get(primaryComponent).Product);
@@ -251,12 +251,12 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             this.order = this.CreateOrder();
             var guestItem = this.order.Guests.Single();
 
-            var product = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+            var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
             var template = (ICompoundItemTemplate)product.Template;
-            var compoundOrderItemSize = this.PluginContext.Operations
+            var compoundOrderItemSize = PluginContext.Operations
                 .GetProductScaleSizes(template.Scale)
                 .Single(s => s.Name == "Средняя");
-            var editSession = this.PluginContext.Operations.CreateEditSession();
+            var editSession = PluginContext.Operations.CreateEditSession();
 
             editSession.AddOrderCompoundItem(
                 product,
@@ -267,7 +267,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 
             // Adding the compound item without components raises no error; the constraint is
             // checked only by SubmitChanges.
-            Assert.Throws<ConstraintViolationException>(() => this.PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
+            Assert.Throws<ConstraintViolationException>(() => PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
         }
 
         [Test]
@@ -278,12 +278,12 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             this.order = this.CreateOrder();
             var guestItem = this.order.Guests.Single();
 
-            var product = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+            var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
             var template = (ICompoundItemTemplate)product.Template;
-            var compoundOrderItemSize = this.PluginContext.Operations
+            var compoundOrderItemSize = PluginContext.Operations
                 .GetProductScaleSizes(template.Scale)
                 .Single(s => s.Name == "Средняя");
-            var editSession = this.PluginContext.Operations.CreateEditSession();
+            var editSession = PluginContext.Operations.CreateEditSession();
 
             var compoundItem = editSession.AddOrderCompoundItem(
                 product,
@@ -295,7 +295,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             // dish.
             editSession.AddSecondaryComponent(product, this.order, compoundItem);
 
-            Assert.Throws<ConstraintViolationException>(() => this.PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
+            Assert.Throws<ConstraintViolationException>(() => PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
         }
 
         [Test]
@@ -306,12 +306,12 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             this.order = this.CreateOrder();
             var guestItem = this.order.Guests.Single();
 
-            var product = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+            var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
             var template = (ICompoundItemTemplate)product.Template;
-            var compoundOrderItemSize = this.PluginContext.Operations
+            var compoundOrderItemSize = PluginContext.Operations
                 .GetProductScaleSizes(template.Scale)
                 .Single(s => s.Name == "Средняя");
-            var editSession = this.PluginContext.Operations.CreateEditSession();
+            var editSession = PluginContext.Operations.CreateEditSession();
 
             var compoundItem = editSession.AddOrderCompoundItem(
                 product,
@@ -324,7 +324,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             // rejects the duplicate.
             editSession.AddPrimaryComponent(product, this.order, compoundItem);
 
-            Assert.Throws<ConstraintViolationException>(() => this.PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
+            Assert.Throws<ConstraintViolationException>(() => PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
         }
 
         /// <summary>
@@ -337,16 +337,16 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             this.order = this.CreateOrder();
             var guestItem = this.order.Guests.Single();
 
-            var product = this.PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+            var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
             var template = (ICompoundItemTemplate)product.Template;
-            var compoundOrderItemSize = this.PluginContext.Operations
+            var compoundOrderItemSize = PluginContext.Operations
                 .GetProductScaleSizes(template.Scale)
                 .Single(s => s.Name == "Средняя");
             var productGroupModifier = template.GetCommonGroupModifiers(this.order.PriceCategory)
                 .Single(m => m.ProductGroup.Name == "Тесто");
             var childModifier = productGroupModifier.Items.Single(m => m.Product.Name == "Тонкое");
             var quantity = 1;
-            var editSession = this.PluginContext.Operations.CreateEditSession();
+            var editSession = PluginContext.Operations.CreateEditSession();
 
             var compoundItem = editSession.AddOrderCompoundItem(
                 product,
@@ -366,7 +366,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
                 compoundItem);
 
             Assert.Throws<EntityNotFoundException>(
-                () => this.PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
+                () => PluginContext.Operations.SubmitChanges(this.adminCredentials, editSession));
         }
     }
 }

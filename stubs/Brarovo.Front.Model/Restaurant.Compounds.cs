@@ -83,11 +83,21 @@ namespace Brarovo.Front.Model
             }
         }
 
+        /// <summary>The price of a product priced by size (one with size prices) in a size: 0 in a size it has no price
+        /// for; null for no size or a product not priced by size.</summary>
+        public static decimal? SizePrice(Product product, Guid? sizeId)
+        {
+            if (sizeId == null || product.SizePrices.Count == 0)
+                return null;
+            return product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice) ? sizePrice : 0;
+        }
+
         /// <summary>A product's price by size where it has size prices, else by the price category given, else its own.</summary>
         public decimal PriceOf(Product product, Guid? sizeId, Guid? priceCategoryId)
         {
-            if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
-                return sizePrice;
+            var sizePrice = SizePrice(product, sizeId);
+            if (sizePrice != null)
+                return sizePrice.Value;
             if (priceCategoryId != null && product.CategoryPrices.TryGetValue(priceCategoryId.Value, out var categoryPrice))
                 return categoryPrice;
             return product.Price;

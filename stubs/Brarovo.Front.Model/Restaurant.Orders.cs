@@ -198,8 +198,9 @@ namespace Brarovo.Front.Model
 
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
-            if (sizeId != null && product.SizePrices.TryGetValue(sizeId.Value, out var sizePrice))
-                return sizePrice;
+            var sizePrice = SizePrice(product, sizeId);
+            if (sizePrice != null)
+                return sizePrice.Value;
             var categoryId = order.PriceCategoryId ?? Section(order)?.DefaultPriceCategoryId;
             if (categoryId != null && product.CategoryPrices.TryGetValue(categoryId.Value, out var categoryPrice))
                 return categoryPrice;

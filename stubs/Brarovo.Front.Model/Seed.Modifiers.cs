@@ -84,6 +84,8 @@ namespace Brarovo.Front.Model
             var kitchenModifier = Modifier(null, "модификатор из кухни", 30);
             var pizzaScale = Scales.Single(scale => scale.Name == "Размер пиццы");
             Func<string, Guid> size = name => pizzaScale.Sizes.Single(s => s.Name == name).Id;
+            // The pizza scale has a size that no pizza has a price for.
+            pizzaScale.Sizes.Add(new ProductSize { Id = Guid.NewGuid(), Name = "Маленькая" });
             Func<string, Guid> named = name => Products.Values.Single(p => p.Name == name).Id;
             foreach (var pizzaId in new[] { VegetarianPizzaId, MeatPizzaId })
             {

@@ -312,14 +312,21 @@ namespace Brarovo.Front.Service
 
     internal sealed class SectionEntity : Snapshot, IRestaurantSection
     {
-        public SectionEntity(Section section) : base(section.Id)
+        public SectionEntity(Restaurant restaurant, Section section) : base(section.Id)
         {
             Name = section.Name;
             Tables = section.Tables.Select(table => new TableEntity(table)).ToList<ITable>();
+#if V7
+            var category = restaurant.PriceCategories.Find(c => c.Id == section.DefaultPriceCategoryId);
+            DefaultPriceCategory = category == null ? null : new PriceCategoryEntity(category);
+#endif
         }
 
         public string Name { get; }
         public IReadOnlyList<ITable> Tables { get; }
+#if V7
+        public IPriceCategory DefaultPriceCategory { get; }
+#endif
     }
 
     internal sealed class TableEntity : Snapshot, ITable

@@ -126,7 +126,7 @@ namespace Brarovo.Front.Service
 
         private IReadOnlyList<IRestaurantSection> Sections()
         {
-            return Read(() => restaurant.Sections.Select(section => new SectionEntity(section)).ToList<IRestaurantSection>());
+            return Read(() => restaurant.Sections.Select(section => new SectionEntity(restaurant, section)).ToList<IRestaurantSection>());
         }
 
         public IRemovalType GetRemovalTypeById(Guid removalTypeId)
