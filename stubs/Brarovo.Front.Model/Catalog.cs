@@ -40,8 +40,6 @@ namespace Brarovo.Front.Model
         public bool IsTimePayService;
         public Guid? GroupId;
         public Guid? ScaleId;
-        /// <summary>For a compound (a pizza of halves): the groups each half takes its modifiers from.</summary>
-        public List<Guid> CommonModifierGroupIds = new List<Guid>();
         /// <summary>The modifiers the product takes; null for a product seeded without a scheme, which takes any
         /// modifier product as a simple modifier.</summary>
         public ModifierScheme Modifiers;

@@ -74,19 +74,19 @@ namespace Brarovo.Front.Model
             bottle.HasOpenPrice = true;
             bottle.IsForPurchase = true;
             Dish("A7CB2B69-473F-411A-91D0-08EC94D7E9C5", "Ставка 10%", 100, kind: ProductKind.Rate);
-            var pastry = Group("17D75336-5402-4A13-AAE1-509FF00F84F2", "Тесто",
+            Group("17D75336-5402-4A13-AAE1-509FF00F84F2", "Тесто",
                 Modifier("50A06A41-8723-451D-A7FE-C22AC894266B", "Тонкое", 0), Modifier(null, "Толстое", 0));
-            var cheese = Group("658A005D-C3FB-445B-AB0C-E346B80535DF", "Сыр",
+            Group("658A005D-C3FB-445B-AB0C-E346B80535DF", "Сыр",
                 Modifier("91114594-E238-410B-98C3-D39EF752A48B", "Стандартный сыр", 0), Modifier(null, "Двойной сыр", 20));
-            var toppings = Group("718A8093-4985-4985-9339-00CAA9CAB7EB", "Модификаторы",
+            Group("718A8093-4985-4985-9339-00CAA9CAB7EB", "Модификаторы",
                 Modifier(null, "Лук", 5), Modifier(null, "Маслины", 10), Modifier(null, "Перец болгарский", 10), Modifier(null, "Помидоры", 10));
             var pizzaScale = new ProductScale { Id = Guid.NewGuid(), Name = "Размер пиццы" };
             pizzaScale.Sizes.Add(new ProductSize { Id = Guid.NewGuid(), Name = "Малая" });
             pizzaScale.Sizes.Add(new ProductSize { Id = Guid.NewGuid(), Name = "Средняя", IsDefault = true });
             pizzaScale.Sizes.Add(new ProductSize { Id = Guid.NewGuid(), Name = "Большая" });
             Scales.Add(pizzaScale);
-            Pizza("DCDAAF54-8A3E-4B8A-A984-87555D26D715", "Пицца вегетарианская", null, pizzaScale, new decimal[] { 230, 240, 250 }, pastry, cheese, toppings);
-            Pizza("9A332764-D27D-45F7-90D6-D9EC6C34F4A2", "Пицца мясная", 10, pizzaScale, new decimal[] { 330, 340, 350 }, pastry, cheese, toppings);
+            Pizza("DCDAAF54-8A3E-4B8A-A984-87555D26D715", "Пицца вегетарианская", null, pizzaScale, new decimal[] { 230, 240, 250 });
+            Pizza("9A332764-D27D-45F7-90D6-D9EC6C34F4A2", "Пицца мясная", 10, pizzaScale, new decimal[] { 330, 340, 350 });
 
             var priceCategoryDish = Dish("1b78b9f1-183b-40ef-a8ef-e8de933b94c3", "Блюдо ЦК", 100);
             priceCategoryDish.CategoryPrices[hallCategory.Id] = 100;
@@ -123,13 +123,12 @@ namespace Brarovo.Front.Model
             return group;
         }
 
-        private void Pizza(string id, string name, decimal? tax, ProductScale scale, decimal[] prices, params ProductGroup[] groups)
+        private void Pizza(string id, string name, decimal? tax, ProductScale scale, decimal[] prices)
         {
             var pizza = Dish(id, name, prices[1], tax, ProductKind.Compound);
             pizza.ScaleId = scale.Id;
             for (var i = 0; i < prices.Length; i++)
                 pizza.SizePrices[scale.Sizes[i].Id] = prices[i];
-            pizza.CommonModifierGroupIds.AddRange(groups.Select(group => group.Id));
         }
 
         private Product Dish(string id, string name, decimal price, decimal? tax = null, ProductKind kind = ProductKind.Dish)
