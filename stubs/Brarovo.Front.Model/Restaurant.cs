@@ -37,14 +37,14 @@ namespace Brarovo.Front.Model
         {
             lock (sync)
             {
-                var backup = State.Copy();
+                var backup = State.Save();
                 try
                 {
                     changes();
                 }
                 catch
                 {
-                    State = backup;
+                    State = State.Load(backup);
                     throw;
                 }
             }

@@ -14,13 +14,24 @@ namespace Brarovo.Front.Model
 
         public State Copy()
         {
-            var formatter = new BinaryFormatter();
+            return Load(Save());
+        }
+
+        /// <summary>The state as it is now, to be restored by <see cref="Load"/> (a submit's backup: only a failed
+        /// submit pays for reading it back).</summary>
+        public byte[] Save()
+        {
             using (var stream = new MemoryStream())
             {
-                formatter.Serialize(stream, this);
-                stream.Position = 0;
-                return (State)formatter.Deserialize(stream);
+                new BinaryFormatter().Serialize(stream, this);
+                return stream.ToArray();
             }
+        }
+
+        public static State Load(byte[] saved)
+        {
+            using (var stream = new MemoryStream(saved))
+                return (State)new BinaryFormatter().Deserialize(stream);
         }
     }
 }
