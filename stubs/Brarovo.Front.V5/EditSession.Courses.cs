@@ -15,9 +15,7 @@ namespace Brarovo.Front.Service
 
         public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize, OrderItemCourse course)
         {
-            var courseNumber = Map.Course(course);
-            return Add(new Stub(order, id), user => restaurant.AddProductItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)), amount,
-                Id(guest, nameof(guest)), OptionalId(productSize), courseNumber));
+            return AddOrderProductItem(id, amount, product, order, guest, productSize, course, null);
         }
     }
 }

@@ -11,12 +11,14 @@ namespace Brarovo.Front.Service
         public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize,
             OrderItemCourse course, string comment)
         {
-            return Add(new Stub(order, id), user =>
+            var stub = Add(new Stub(order, id), user =>
             {
                 var item = restaurant.AddProductItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)), amount,
                     Id(guest, nameof(guest)), OptionalId(productSize), Map.Course(course));
                 item.Comment = comment;
             });
+            Checks.Add(() => restaurant.CheckRequiredModifiers(Id(order, nameof(order)), id));
+            return stub;
         }
 
         public INewOrderModifierItemStub AddOrderModifierItem(Guid id, int amount, IProduct product, IProductGroup productGroup, IOrderStub order, IOrderProductItemStub productItem,

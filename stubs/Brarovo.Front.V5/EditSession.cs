@@ -95,8 +95,7 @@ namespace Brarovo.Front.Service
 
         public INewOrderProductItemStub AddOrderProductItem(Guid id, decimal amount, IProduct product, IOrderStub order, IOrderGuestItemStub guest, IProductSize productSize)
         {
-            return Add(new Stub(order, id), user => restaurant.AddProductItem(user, Id(order, nameof(order)), id, Id(product, nameof(product)), amount,
-                Id(guest, nameof(guest)), OptionalId(productSize), 1));
+            return AddOrderProductItem(id, amount, product, order, guest, productSize, OrderItemCourse.Starter, null);
         }
 
         public void ChangeOrderCookingItemAmount(decimal amount, IOrderCookingItemStub cookingItem, IOrderStub order)
