@@ -61,8 +61,7 @@ namespace Brarovo.Front.Service
         public INewOrderModifierItemStub AddOrderModifierItem(Guid id, int amount, IProduct product, IProductGroup productGroup, IOrderStub order, IOrderCompoundItemStub compoundItem)
         {
             Restaurant.CheckId(id, nameof(id));
-            return Add(new Stub(order, id, compoundItem), user => restaurant.AddModifier(user, Id(order, nameof(order)), Id(compoundItem, nameof(compoundItem)), id,
-                Id(product, nameof(product)), OptionalId(productGroup), amount));
+            return AddModifier(id, amount, product, productGroup, order, compoundItem);
         }
 
         public INewOrderModifierItemStub AddOrderModifierItem(int amount, IProduct product, IProductGroup productGroup, IOrderStub order, IOrderCompoundItemComponentStub component)

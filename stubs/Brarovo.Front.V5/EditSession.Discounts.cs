@@ -28,8 +28,7 @@ namespace Brarovo.Front.Service
 
         public INewOrderModifierItemStub AddOrderModifierItem(Guid id, int amount, IProduct product, IProductGroup productGroup, IOrderStub order, IOrderProductItemStub orderProductItem)
         {
-            return Add(new Stub(order, id, orderProductItem), user => restaurant.AddModifier(user, Id(order, nameof(order)), Id(orderProductItem, nameof(orderProductItem)), id,
-                Id(product, nameof(product)), OptionalId(productGroup), amount));
+            return AddModifier(id, amount, product, productGroup, order, orderProductItem);
         }
     }
 }

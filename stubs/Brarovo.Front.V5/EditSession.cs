@@ -105,17 +105,16 @@ namespace Brarovo.Front.Service
 
         public INewOrderModifierItemStub AddOrderModifierItem(int amount, IProduct product, IProductGroup productGroup, IOrderStub order, IOrderProductItemStub productItem)
         {
-            return AddModifier(amount, product, productGroup, order, productItem);
+            return AddModifier(Guid.NewGuid(), amount, product, productGroup, order, productItem);
         }
 
         public INewOrderModifierItemStub AddOrderModifierItem(int amount, IProduct product, IProductGroup productGroup, IOrderStub order, IOrderCompoundItemStub compoundItem)
         {
-            return AddModifier(amount, product, productGroup, order, compoundItem);
+            return AddModifier(Guid.NewGuid(), amount, product, productGroup, order, compoundItem);
         }
 
-        private Stub AddModifier(int amount, IProduct product, IProductGroup productGroup, IOrderStub order, object item)
+        private Stub AddModifier(Guid id, int amount, IProduct product, IProductGroup productGroup, IOrderStub order, object item)
         {
-            var id = Guid.NewGuid();
             return Add(new Stub(order, id, item), user => restaurant.AddModifier(user, Id(order, nameof(order)), Id(item, nameof(item)), id,
                 Id(product, nameof(product)), OptionalId(productGroup), amount));
         }
