@@ -74,10 +74,5 @@ namespace Brarovo.Front.Service
             var orderId = Id(order, nameof(order));
             Change(credentials, user => restaurant.DeleteDiscount(user, orderId, discountId));
         }
-
-        public void ServeOrderCookingItem(IOrderCookingItem orderCookingItem, IOrder order, ICredentials credentials)
-        {
-            Change(credentials, user => restaurant.Serve(user, Id(order, nameof(order)), Id(orderCookingItem, nameof(orderCookingItem))));
-        }
     }
 }

@@ -1,4 +1,4 @@
-// Front stand-in: the operation service of API version 5, tables and moving items between orders and guests.
+// Front stand-in: the operation service of API version 5, tables and moving items between orders.
 using System.Collections.Generic;
 using System.Linq;
 using Brarovo.Front.Api.V5.Data.Orders;
@@ -19,12 +19,6 @@ namespace Brarovo.Front.Service
         {
             Change(credentials, user => restaurant.MoveItemToOrder(user, Id(order, nameof(order)), Id(orderItem, nameof(orderItem)),
                 Id(destinationOrder, nameof(destinationOrder)), Id(destinationGuest, nameof(destinationGuest))));
-        }
-
-        public void MoveOrderItemToAnotherGuest(IOrderRootItem item, IOrderGuestItem destinationGuest, IOrder order, ICredentials credentials)
-        {
-            Change(credentials, user => restaurant.MoveItemToOrder(user, Id(order, nameof(order)), Id(item, nameof(item)),
-                Id(order, nameof(order)), Id(destinationGuest, nameof(destinationGuest))));
         }
     }
 }

@@ -1,7 +1,11 @@
-// Front stand-in: the notification service of API version 6 (or 7): calls back the handlers that a plugin
+// Front stand-in: the notification service of API version 5, 6 or 7 (V5, V7 defined): calls back the handlers that a plugin
 // subscribes, through the plugin's own IPC channel.
 using System;
+#if V5
+using Brarovo.Front.Api.V5;
+#else
 using Brarovo.Front.Api;
+#endif
 using Brarovo.Front.Model;
 
 namespace Brarovo.Front.Service

@@ -1,6 +1,11 @@
-// Front stand-in: the operation service of API version 6 (or 7), serving cooked items.
+// Front stand-in: the operation service of API version 5, 6 or 7 (V5, V7 defined), serving cooked items.
+#if V5
+using Brarovo.Front.Api.V5.Data.Orders;
+using Brarovo.Front.Api.V5.Data.Security;
+#else
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Security;
+#endif
 using static Brarovo.Front.Service.EditSession;
 
 namespace Brarovo.Front.Service
