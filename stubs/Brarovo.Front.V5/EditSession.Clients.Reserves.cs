@@ -9,6 +9,11 @@ using Brarovo.Front.Model;
 
 namespace Brarovo.Front.Service
 {
+    /// <summary>A stub may stand for an entity that is not of an order: then it reads that entity back itself.</summary>
+    internal sealed partial class Stub : INewClientStub, INewReserveStub
+    {
+    }
+
     internal sealed partial class EditSession
     {
         public INewClientStub CreateClient(Guid id, string name, IReadOnlyList<PhoneDto> phones, string cardNumber, DateTime? birthday)

@@ -1,8 +1,14 @@
-// Front stand-in: an edit session's reserves and banquets in API version 6 (or 7).
+// Front stand-in: an edit session's reserves and banquets in API version 5, 6 or 7 (V5, V7 defined).
 using System;
+#if V5
+using Brarovo.Front.Api.V5.Data.Brd;
+using Brarovo.Front.Api.V5.Data.Organization.Sections;
+using Brarovo.Front.Api.V5.Editors.Stubs;
+#else
 using Brarovo.Front.Api.Data.Brd;
 using Brarovo.Front.Api.Data.Organization.Sections;
 using Brarovo.Front.Api.Editors.Stubs;
+#endif
 using Brarovo.Front.Model;
 
 namespace Brarovo.Front.Service
