@@ -1,9 +1,15 @@
-// Front stand-in: the operation service of API version 6 (or 7), moving items and orders.
+// Front stand-in: the operation service of API version 5, 6 or 7 (V5, V7 defined), tables and moving items between orders.
 using System.Collections.Generic;
 using System.Linq;
+#if V5
+using Brarovo.Front.Api.V5.Data.Orders;
+using Brarovo.Front.Api.V5.Data.Organization.Sections;
+using Brarovo.Front.Api.V5.Data.Security;
+#else
 using Brarovo.Front.Api.Data.Orders;
 using Brarovo.Front.Api.Data.Organization.Sections;
 using Brarovo.Front.Api.Data.Security;
+#endif
 using static Brarovo.Front.Service.EditSession;
 
 namespace Brarovo.Front.Service
