@@ -139,10 +139,11 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
         [TestCase("9529")]
         public void MoveOrderToAnotherWaither_WithoutF_AOT(string pin)
         {
-            // Creating an order on the table that already holds orderFirst with the 111 waiter's
-            // credentials must be refused with PermissionDeniedException. Single() requires
+            // Creating an order on the table that already holds orderFirst with the credentials
+            // for the given pin must be refused with PermissionDeniedException. Single() requires
             // orderFirst to sit on exactly one table.
-            Assert.Throws<PermissionDeniedException>(() => { CreateOrder(waiterCredentials, orderFirst.Tables.Single()); });
+            var pinCredentials = operationService.AuthenticateByPin(pin);
+            Assert.Throws<PermissionDeniedException>(() => { CreateOrder(pinCredentials, orderFirst.Tables.Single()); });
         }
 
         [Test, Category("EnvironmentSpecific")]
