@@ -855,7 +855,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
                 table);
 
             INewOrderStub orderTwo = editSessionTwo.ActivateReserve(reserve);
-            editSession.AddOrderGuest(null, orderTwo);
+            editSessionTwo.AddOrderGuest(null, orderTwo);
 
             // The manager is refused when submitting an activation on a table that already has an
             // open order.
