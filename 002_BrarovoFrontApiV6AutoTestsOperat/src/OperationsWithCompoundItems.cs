@@ -1039,9 +1039,10 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
             // Only the mayonnaise on the secondary half is removed. The expected cost then holds
             // the two half prices plus dough and cheese.
             operationService.DeleteOrderModifierItem(operationService.GetOrderById(order.Id), entities.Get(secondaryComponentStub), entities.Get(sourceModifierStub), adminCredentials);
-            Assert.AreEqual(vegetarianPizza, entities.Get(primaryComponentstub).Product);
-            Assert.AreEqual(meatPizza, entities.Get(secondaryComponentStub).Product);
-            Assert.AreEqual(productPrice, entities.Get(primaryComponentstub).Cost + entities.Get(secondaryComponentStub).Cost + entities.Get(doughModifierStub).Cost + entities.Get(cheeseModifierStub).Cost);
+            var updatedItem = (IOrderCompoundItem)operationService.GetOrderById(order.Id).Items.Single(p => p.Id == entities.Get(orderCompoundItemStub).Id);
+            Assert.AreEqual(vegetarianPizza, updatedItem.PrimaryComponent.Product);
+            Assert.AreEqual(meatPizza, updatedItem.SecondaryComponent.Product);
+            Assert.AreEqual(productPrice, updatedItem.PrimaryComponent.Cost + updatedItem.SecondaryComponent.Cost + updatedItem.CommonModifiers.Sum(m => m.Cost) + updatedItem.PrimaryComponent.Modifiers.Sum(m => m.Cost) + updatedItem.SecondaryComponent.Modifiers.Sum(m => m.Cost));
         }
 
         /// <summary>
@@ -1106,6 +1107,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
         [Category(TestCategories.EnvironmentSpecific)]
         public void AddOrderCompoundItemWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             Assert.Throws<ArgumentOutOfRangeException>(() =>
@@ -1124,6 +1126,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
         [Category(TestCategories.EnvironmentSpecific)]
         public void AddOrderModifierItemToCompoundItemWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             var guest = order.Guests.First();
@@ -1142,6 +1145,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
         [Category(TestCategories.EnvironmentSpecific)]
         public void AddOrderModifierItemToCompoundItemComponentWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             var guest = order.Guests.First();
@@ -1163,6 +1167,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
         [Category(TestCategories.EnvironmentSpecific)]
         public void AddPrimaryComponentWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             Assert.Throws<ArgumentOutOfRangeException>(() =>
@@ -1180,6 +1185,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
         [Category(TestCategories.EnvironmentSpecific)]
         public void AddSecondaryComponentWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             Assert.Throws<ArgumentOutOfRangeException>(() =>
