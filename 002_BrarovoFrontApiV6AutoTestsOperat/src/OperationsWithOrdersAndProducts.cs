@@ -1074,8 +1074,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
 			var product = operationService.GetProductById(EnvironmentSpecificValues.SandwichId);
 			var orderItemProduct = operationService.AddOrderProductItem(Decimal.One, product, order, guest, null, adminCredentials, OrderItemCourse.MainCourse);
             operationService.PrintOrderItems(adminCredentials, operationService.GetOrderById(order.Id), new List<IOrderCookingItem> { orderItemProduct });
-			// Passes the order object from before printing, not a fresh fetch.
-			operationService.PrintBillCheque(adminCredentials, order, PrinterSelectionMode.Cheque);
+			operationService.PrintBillCheque(adminCredentials, operationService.GetOrderById(order.Id), PrinterSelectionMode.Cheque);
             Assert.Throws<ConstraintViolationException>(() => operationService.ChangePriceCategory(priceCategories.Last(c => c.Name == priceCategoryHall), operationService.GetOrderById(order.Id), adminCredentials));
 		}
 
