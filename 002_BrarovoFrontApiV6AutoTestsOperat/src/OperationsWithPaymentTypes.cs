@@ -250,8 +250,8 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
 			operationService.SubmitChanges(adminCredentials, editSession);
 
 			// Assert
-			Assert.NotNull(operationService.GetOrderById(order.Id).Discounts
-				.Where(d => d.DiscountType == increaseType));
+			Assert.IsTrue(operationService.GetOrderById(order.Id).Discounts
+				.Any(d => d.DiscountType == increaseType));
 		}
 
 		[Test]
