@@ -282,7 +282,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
 
             // Any exception is accepted here, because a null write-off option has no specific
             // expected exception type.
-            Assert.Throws<Exception>(() =>
+            Assert.Catch<Exception>(() =>
             {
                 this.operationService.DeletePrintedOrderItem("Test", null, this.operationService.GetOrderById(order.Id), orderItemProduct, this.adminCredentials);
             });
