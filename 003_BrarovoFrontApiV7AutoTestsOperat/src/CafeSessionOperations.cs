@@ -184,7 +184,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			// added above, so PayOrder sees a fully covered order.
 			PluginContext.Operations.AddPaymentItem(product.Price * 2, null, paymentType, PluginContext.Operations.GetOrderById(order.Id), adminCredentials);
 
-			PluginContext.Operations.PayOrder(adminCredentials, order, null);
+			PluginContext.Operations.PayOrder(adminCredentials, PluginContext.Operations.GetOrderById(order.Id), null);
 
 			// The order is re-read so ChangeOrderWaiter gets its paid state; a paid order must
 			// refuse a new waiter.
