@@ -771,7 +771,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
             var reserveStub = editSession2.CreateReserve( DateTime.Now + TimeSpan.FromHours( 3.0d ), client, table );
             var orderStub = editSession2.ActivateReserve( reserveStub );
 
-            editSession.AddOrderGuest( null, orderStub );
+            editSession2.AddOrderGuest( null, orderStub );
 
             // Submitting the activation on a table that already has an order must be refused for
             // the manager.
