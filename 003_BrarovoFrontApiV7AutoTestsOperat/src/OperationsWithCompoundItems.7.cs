@@ -101,9 +101,9 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			var secondPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
 			var template = pizzaWithHam.Template;
 			var size = PluginContext.Operations.GetProductScaleSizes(template.Scale).Single(s => s.Name == "Большая");
-			var dough = template.GetCommonGroupModifiers(order.PriceCategory).Single(m => m.ProductGroup.Name == "Тесто");
+			var dough = template.GetCommonGroupModifiers(pc).Single(m => m.ProductGroup.Name == "Тесто");
 			var thinDough = dough.Items.Single(m => m.Product.Name == "Тонкое");
-			var cheese = template.GetCommonGroupModifiers(order.PriceCategory).Single(m => m.ProductGroup.Name == "Сыр");
+			var cheese = template.GetCommonGroupModifiers(pc).Single(m => m.ProductGroup.Name == "Сыр");
 			var standartCheese = cheese.Items.Single(m => m.Product.Name == "Стандартный сыр");
 			var pizzaWithHamPrice = PluginContext.Operations.GetPrice(pizzaWithHam, size, null, DateTime.Today);
 			var secondPizzaPrice = PluginContext.Operations.GetPrice(secondPizza, size, null, DateTime.Today);
