@@ -1634,9 +1634,9 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
                     orderItemDish
                 });
 
-            // The stub from CreateOrder is passed here, not the order fetched again. The bill
-            // still prints, which then blocks the category change.
-            PluginContext.Operations.PrintBillCheque(adminCredentials, order,
+            // The order is fetched again here, so the bill sees the printed item. The printed
+            // bill then blocks the category change.
+            PluginContext.Operations.PrintBillCheque(adminCredentials, PluginContext.Operations.GetOrderById(order.Id),
                 PrinterSelectionMode.UseDefaultCashPrinter);
 
             Assert.Throws<ConstraintViolationException>(
