@@ -957,7 +957,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations {
 			);
 
 			Assert.Throws<PaymentActionFailedException>(
-				() => PluginContext.Operations.PayOrder(waiterCredentials, PluginContext.Operations.GetOrderById(order.Id), null)
+				() => PluginContext.Operations.PayOrder(adminCredentials, PluginContext.Operations.GetOrderById(order.Id), null)
 			);
 		}
 
