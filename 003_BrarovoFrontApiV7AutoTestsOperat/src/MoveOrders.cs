@@ -208,11 +208,11 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
                 Assert.Throws<PermissionDeniedException>(
                     () =>
                     {
-                        // The table already holds orderFirst, so opening another order on it under
-                        // waiterCredentials must be refused with PermissionDeniedException. The
+                        // The table already holds orderFirst, so opening another order on it with the
+                        // credentials for the given pin must be refused with PermissionDeniedException. The
                         // exception carries the code and localized name of the "several orders per
                         // table" flag, which are checked below.
-                        this.CreateOrder(waiterCredentials, orderFirst.Tables.Single());
+                        this.CreateOrder(PluginContext.Operations.AuthenticateByPin(pin), orderFirst.Tables.Single());
                     }
                 );
 
