@@ -982,7 +982,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
             var sessionSecond = operationService.CreateEditSession();
             var addReserve = sessionSecond.CreateReserve(DateTime.Now + TimeSpan.FromHours(3), client, table);
             var addOrderStub = sessionSecond.ActivateReserve(addReserve);
-            sessionFirst.AddOrderGuest(null, addOrderStub);
+            sessionSecond.AddOrderGuest(null, addOrderStub);
 
             // Only the second session is submitted here, and a PermissionDeniedException is
             // expected from it.
