@@ -62,12 +62,12 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
             // edit-session stubs.
             operationService.DeleteOrderModifierItem(operationService.GetOrderById(order.Id), submitedEntities.Get(secondaryComponent), submitedEntities.Get(secondaryComponentModifierMayo), adminCredentials);
 
-            Assert.AreEqual(vegetarianPizza, submitedEntities.Get(primaryComponent).Product);
-            Assert.AreEqual(meatPizza, submitedEntities.Get(secondaryComponent).Product);
-            // Only the dough and cheese modifiers on the compound item are summed with the two
-            // halves. The mayonnaise on the secondary half was deleted above, so its cost does not
-            // enter the check.
-            Assert.AreEqual(expectedPrice, submitedEntities.Get(primaryComponent).Cost + submitedEntities.Get(secondaryComponent).Cost + submitedEntities.Get(primaryComponentModifierFlatDough).Cost + submitedEntities.Get(primaryComponentModifierStandardCheese).Cost);
+            var updatedItem = (IOrderCompoundItem)operationService.GetOrderById(order.Id).Items.Single(p => p.Id == submitedEntities.Get(compoundItem).Id);
+            Assert.AreEqual(vegetarianPizza, updatedItem.PrimaryComponent.Product);
+            Assert.AreEqual(meatPizza, updatedItem.SecondaryComponent.Product);
+            // The item is read again after the deletion and all its modifiers are summed with the
+            // two halves, so the sum holds only if the mayonnaise is gone from the secondary half.
+            Assert.AreEqual(expectedPrice, updatedItem.PrimaryComponent.Cost + updatedItem.SecondaryComponent.Cost + updatedItem.CommonModifiers.Sum(m => m.Cost) + updatedItem.PrimaryComponent.Modifiers.Sum(m => m.Cost) + updatedItem.SecondaryComponent.Modifiers.Sum(m => m.Cost));
         }
 
         [Test, Category("EnvironmentSpecific")]
@@ -146,6 +146,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
         [Test, Category("EnvironmentSpecific")]
         public void AddOrderCompoundItemWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 
@@ -155,8 +156,6 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
             Assert.Throws<ArgumentOutOfRangeException>(
                 () =>
                 {
-                    // The order field used here is the one left by an earlier test, or set up by
-                    // the base fixture.
                     editSession.AddOrderCompoundItem(Guid.Empty, product, order, new NewOrderGuestItemStub(0, 0));
                     operationService.SubmitChanges(adminCredentials, editSession);
                 });
@@ -165,6 +164,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
         [Test, Category("EnvironmentSpecific")]
         public void AddOrderModifierItemToCompoundItemWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             var guest = order.Guests.First();
@@ -185,6 +185,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
         [Test, Category("EnvironmentSpecific")]
         public void AddOrderModifierItemToCompoundItemComponentWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
             var guest = order.Guests.First();
@@ -206,6 +207,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
         [Test, Category("EnvironmentSpecific")]
         public void AddPrimaryComponentWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 
@@ -223,6 +225,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
         [Test, Category("EnvironmentSpecific")]
         public void AddSecondaryComponentWithEmptyGuid()
         {
+            order = CreateOrder();
             var editSession = operationService.CreateEditSession();
             var product = operationService.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 
