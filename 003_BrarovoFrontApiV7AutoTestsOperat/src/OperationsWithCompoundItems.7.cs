@@ -66,13 +66,15 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			PluginContext.Operations.DeleteOrderModifierItem(PluginContext.Operations.GetOrderById(order.Id),
 				submittedEntities.Get(secondaryComponent), submittedEntities.Get(standartCheeseMod2), adminCredentials);
 
-			Assert.AreEqual(pizzaWithHam, submittedEntities.Get(primaryComponent).Product);
-			Assert.AreEqual(secondPizza, submittedEntities.Get(secondaryComponent).Product);
-			// Dough and cheese costs are added to the component costs, so this passes only while
-			// all four together equal the half-and-half figure.
-			Assert.AreEqual(secondPizzaCost, submittedEntities.Get(primaryComponent).Cost +
-									  submittedEntities.Get(secondaryComponent).Cost +
-									  submittedEntities.Get(pizzaWithHamMod).Cost + submittedEntities.Get(standartCheeseMod).Cost);
+			var updatedItem = (IOrderCompoundItem)PluginContext.Operations.GetOrderById(order.Id).Items.Single(p => p.Id == submittedEntities.Get(oci).Id);
+			Assert.AreEqual(pizzaWithHam, updatedItem.PrimaryComponent.Product);
+			Assert.AreEqual(secondPizza, updatedItem.SecondaryComponent.Product);
+			// The item is read again after the deletion. Dough and cheese costs are added to the
+			// component costs, with the modifiers left on the halves, so this passes only while
+			// they together equal the half-and-half figure and the mayonnaise is gone.
+			Assert.AreEqual(secondPizzaCost, updatedItem.PrimaryComponent.Cost +
+									  updatedItem.SecondaryComponent.Cost +
+									  updatedItem.CommonModifiers.Sum(m => m.Cost) + updatedItem.PrimaryComponent.Modifiers.Sum(m => m.Cost) + updatedItem.SecondaryComponent.Modifiers.Sum(m => m.Cost));
 		}
 
 		[Test]
@@ -135,6 +137,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 		[Category("EnvironmentSpecific")]
 		public void AddOrderCompoundItemWithEmptyGuid()
 		{
+			order = CreateOrder();
 			var editSession = PluginContext.Operations.CreateEditSession();
 			var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 
@@ -152,6 +155,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 		[Category("EnvironmentSpecific")]
 		public void AddOrderModifierItemToCompoundItemWithEmptyGuid()
 		{
+			order = CreateOrder();
 			var editSession = PluginContext.Operations.CreateEditSession();
 			var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 			var guest = order.Guests.First();
@@ -168,6 +172,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 		[Category("EnvironmentSpecific")]
 		public void AddOrderModifierItemToCompoundItemComponentWithEmptyGuid()
 		{
+			order = CreateOrder();
 			var editSession = PluginContext.Operations.CreateEditSession();
 			var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 			var guest = order.Guests.First();
@@ -187,6 +192,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 		[Category("EnvironmentSpecific")]
 		public void AddPrimaryComponentWithEmptyGuid()
 		{
+			order = CreateOrder();
 			var editSession = PluginContext.Operations.CreateEditSession();
 			var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 
@@ -203,6 +209,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 		[Category("EnvironmentSpecific")]
 		public void AddSecondaryComponentWithEmptyGuid()
 		{
+			order = CreateOrder();
 			var editSession = PluginContext.Operations.CreateEditSession();
 			var product = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.Nds10ProductId);
 
