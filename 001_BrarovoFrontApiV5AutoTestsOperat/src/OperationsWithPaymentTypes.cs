@@ -209,7 +209,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
 			session.AddPaymentItem(100.5m, null, paymentType, order);
 			session.AddDiscount(increaseType, order);
 			operationService.SubmitChanges(adminCredentials, session);
-			Assert.NotNull(operationService.GetOrderById(order.Id).Discounts.Where(d => d.DiscountType == increaseType));
+			Assert.IsTrue(operationService.GetOrderById(order.Id).Discounts.Any(d => d.DiscountType == increaseType));
 		}
 
 		[Test]
