@@ -702,8 +702,7 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
 			operationService.AddOrderProductItem(1.0m, product, operationService.GetOrderById(order.Id), guest, null, adminCredentials, OrderItemCourse.Starter);
 			operationService.AddExternalPaymentItem(70, true, null, paymentType, operationService.GetOrderById(order.Id), adminCredentials);
 			// PayOrder on a banquet order is expected to fail with PaymentActionFailedException.
-			// This call is made with the waiter credentials.
-			Assert.Throws<PaymentActionFailedException>(() => operationService.PayOrder(waiterCredentials, operationService.GetOrderById(order.Id)));
+			Assert.Throws<PaymentActionFailedException>(() => operationService.PayOrder(adminCredentials, operationService.GetOrderById(order.Id)));
 		}
 
 		[Test]

@@ -875,7 +875,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
 			operationService.AddExternalPaymentItem(70, true, null, paymentType, operationService.GetOrderById(order.Id), adminCredentials);
 
 			// Act, Assert
-			Assert.Throws<PaymentActionFailedException>(() => operationService.PayOrder(waiterCredentials, operationService.GetOrderById(order.Id)));
+			Assert.Throws<PaymentActionFailedException>(() => operationService.PayOrder(adminCredentials, operationService.GetOrderById(order.Id)));
 		}
 
 		[Test]
