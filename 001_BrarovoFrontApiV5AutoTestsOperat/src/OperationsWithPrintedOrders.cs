@@ -262,8 +262,8 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
 			                                 		orderItemProduct
 			                                 	});
 
-			// Asserts the base Exception type, so any exception thrown by the call satisfies it.
-			Assert.Throws<Exception>(
+			// Catches the base Exception type, so any exception thrown by the call satisfies it.
+			Assert.Catch<Exception>(
 				() =>
 				operationService.DeletePrintedOrderItem("Test", null, operationService.GetOrderById(order.Id),
 				                                        orderItemProduct, adminCredentials));

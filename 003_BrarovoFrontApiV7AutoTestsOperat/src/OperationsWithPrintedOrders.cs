@@ -281,7 +281,7 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 				orderId, 1.25m, sausageModel, order, guest, null, adminCredentials);
 			PluginContext.Operations.PrintOrderItems(adminCredentials, PluginContext.Operations.GetOrderById(order.Id), new[] { orderItemProduct });
 
-			Assert.Throws<Exception>(
+			Assert.Catch<Exception>(
 				() =>
 					{
 						PluginContext.Operations.DeletePrintedOrderItems(
