@@ -199,7 +199,7 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
             // the payment covers the whole order.
             operationService.AddPaymentItem(product.Price * 2, null, cash, operationService.GetOrderById(order.Id), adminCredentials);
             operationService.OpenCafeSession(adminCredentials);
-            operationService.PayOrder(adminCredentials, order);
+            operationService.PayOrder(adminCredentials, operationService.GetOrderById(order.Id));
             // A paid order must reject the waiter change with ConstraintViolationException.
             Assert.Throws<ConstraintViolationException>(
                                                      () =>
