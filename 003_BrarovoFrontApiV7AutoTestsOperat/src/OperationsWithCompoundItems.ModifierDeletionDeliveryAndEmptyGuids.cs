@@ -30,9 +30,9 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			order = CreateOrder();
 
 			var guest = order.Guests.Single();
-			var pizzaWithHam = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
-			var secondPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
-			var template = pizzaWithHam.Template;
+			var vegetarianPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+			var meatPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
+			var template = vegetarianPizza.Template;
 			// Single throws unless exactly one size has this name, so a renamed or duplicated size
 			// fails the test here. The group and item lookups below behave the same way.
 			var size = PluginContext.Operations.GetProductScaleSizes(template.Scale).Single(s => s.Name == "Большая");
@@ -44,35 +44,35 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			// above, which apply to the whole compound item.
 			var modifier = template.GetSplittableGroupModifiers(order.PriceCategory).Single(m => m.ProductGroup.Name == "Модификаторы");
 			var mayoModifier = modifier.Items.Single(m => m.Product.Name == "Мод. Майонез");
-			var pizzaWithHamPrice = PluginContext.Operations.GetPrice(pizzaWithHam, size, null, DateTime.Today);
-			var secondPizzaPrice = PluginContext.Operations.GetPrice(secondPizza, size, null, DateTime.Today);
+			var vegetarianPizzaPrice = PluginContext.Operations.GetPrice(vegetarianPizza, size, null, DateTime.Today);
+			var meatPizzaPrice = PluginContext.Operations.GetPrice(meatPizza, size, null, DateTime.Today);
 			// The expected cost of a split item is half of each half's price at the same size. For
 			// example, 250 and 300 give 125 + 150 = 275.
-			var secondPizzaCost = pizzaWithHamPrice / 2m + secondPizzaPrice / 2m;
+			var expectedCost = vegetarianPizzaPrice / 2m + meatPizzaPrice / 2m;
 			var editSession = PluginContext.Operations.CreateEditSession();
-			var oci = editSession.AddOrderCompoundItem(pizzaWithHam, order, guest, size);
-			var primaryComponent = editSession.AddPrimaryComponent(pizzaWithHam, order, oci);
-			var secondaryComponent = editSession.AddSecondaryComponent(secondPizza, order, oci);
-			var pizzaWithHamMod = editSession.AddOrderModifierItem(1, thinDough.Product, dough.ProductGroup, order, oci);
-			var standartCheeseMod = editSession.AddOrderModifierItem(1, standartCheese.Product, cheese.ProductGroup, order, oci);
+			var compoundItem = editSession.AddOrderCompoundItem(vegetarianPizza, order, guest, size);
+			var primaryComponent = editSession.AddPrimaryComponent(vegetarianPizza, order, compoundItem);
+			var secondaryComponent = editSession.AddSecondaryComponent(meatPizza, order, compoundItem);
+			var thinDoughMod = editSession.AddOrderModifierItem(1, thinDough.Product, dough.ProductGroup, order, compoundItem);
+			var standartCheeseMod = editSession.AddOrderModifierItem(1, standartCheese.Product, cheese.ProductGroup, order, compoundItem);
 			// Mayo goes on the secondary component and is the item deleted below. Its cost is
 			// therefore left out of the sum compared at the end.
-			var standartCheeseMod2 = editSession.AddOrderModifierItem(1, mayoModifier.Product, modifier.ProductGroup, order, secondaryComponent);
+			var mayoMod = editSession.AddOrderModifierItem(1, mayoModifier.Product, modifier.ProductGroup, order, secondaryComponent);
 
 			var submittedEntities = PluginContext.Operations.SubmitChanges(adminCredentials, editSession);
 			// The order is read again by id so the deletion sees the state after submit. The
 			// component and modifier are passed as the submitted entities resolved from their
 			// stubs.
 			PluginContext.Operations.DeleteOrderModifierItem(PluginContext.Operations.GetOrderById(order.Id),
-				submittedEntities.Get(secondaryComponent), submittedEntities.Get(standartCheeseMod2), adminCredentials);
+				submittedEntities.Get(secondaryComponent), submittedEntities.Get(mayoMod), adminCredentials);
 
-			var updatedItem = (IOrderCompoundItem)PluginContext.Operations.GetOrderById(order.Id).Items.Single(p => p.Id == submittedEntities.Get(oci).Id);
-			Assert.AreEqual(pizzaWithHam, updatedItem.PrimaryComponent.Product);
-			Assert.AreEqual(secondPizza, updatedItem.SecondaryComponent.Product);
+			var updatedItem = (IOrderCompoundItem)PluginContext.Operations.GetOrderById(order.Id).Items.Single(p => p.Id == submittedEntities.Get(compoundItem).Id);
+			Assert.AreEqual(vegetarianPizza, updatedItem.PrimaryComponent.Product);
+			Assert.AreEqual(meatPizza, updatedItem.SecondaryComponent.Product);
 			// The item is read again after the deletion. Dough and cheese costs are added to the
 			// component costs, with the modifiers left on the halves, so this passes only while
 			// they together equal the half-and-half figure and the mayonnaise is gone.
-			Assert.AreEqual(secondPizzaCost, updatedItem.PrimaryComponent.Cost +
+			Assert.AreEqual(expectedCost, updatedItem.PrimaryComponent.Cost +
 									  updatedItem.SecondaryComponent.Cost +
 									  updatedItem.CommonModifiers.Sum(m => m.Cost) + updatedItem.PrimaryComponent.Modifiers.Sum(m => m.Cost) + updatedItem.SecondaryComponent.Modifiers.Sum(m => m.Cost));
 		}
@@ -98,27 +98,27 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			// Throws if no order type has the DeliveryByClient service type.
 			var orderType = PluginContext.Operations.GetOrderTypes().Last(type => type.OrderServiceType == OrderServiceTypes.DeliveryByClient);
 			var date = DateTime.Now;
-			var pc = PluginContext.Operations.GetDeliverySection().DefaultPriceCategory;
-			var pizzaWithHam = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
-			var secondPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
-			var template = pizzaWithHam.Template;
+			var priceCategory = PluginContext.Operations.GetDeliverySection().DefaultPriceCategory;
+			var vegetarianPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.VegetarianPizzaId);
+			var meatPizza = PluginContext.Operations.GetProductById(EnvironmentSpecificValues.MeatPizzaId);
+			var template = vegetarianPizza.Template;
 			var size = PluginContext.Operations.GetProductScaleSizes(template.Scale).Single(s => s.Name == "Большая");
-			var dough = template.GetCommonGroupModifiers(pc).Single(m => m.ProductGroup.Name == "Тесто");
+			var dough = template.GetCommonGroupModifiers(priceCategory).Single(m => m.ProductGroup.Name == "Тесто");
 			var thinDough = dough.Items.Single(m => m.Product.Name == "Тонкое");
-			var cheese = template.GetCommonGroupModifiers(pc).Single(m => m.ProductGroup.Name == "Сыр");
+			var cheese = template.GetCommonGroupModifiers(priceCategory).Single(m => m.ProductGroup.Name == "Сыр");
 			var standartCheese = cheese.Items.Single(m => m.Product.Name == "Стандартный сыр");
-			var pizzaWithHamPrice = PluginContext.Operations.GetPrice(pizzaWithHam, size, null, DateTime.Today);
-			var secondPizzaPrice = PluginContext.Operations.GetPrice(secondPizza, size, null, DateTime.Today);
-			var secondPizzaCost = pizzaWithHamPrice / 2m + secondPizzaPrice / 2m;
+			var vegetarianPizzaPrice = PluginContext.Operations.GetPrice(vegetarianPizza, size, null, DateTime.Today);
+			var meatPizzaPrice = PluginContext.Operations.GetPrice(meatPizza, size, null, DateTime.Today);
+			var expectedCost = vegetarianPizzaPrice / 2m + meatPizzaPrice / 2m;
 			var editSession = PluginContext.Operations.CreateEditSession();
 			var client = editSession.CreateClient(Guid.NewGuid(), "Jenny", new List<PhoneDto> { phone }, null, date);
 			var departureDate = date.AddHours(1);
 			var deliveryOrderStub = editSession.CreateDeliveryOrder(1149, date, phone.PhoneValue, address, departureDate, orderType, client, user,
 				TimeSpan.FromMinutes(60), false);
 			var guestStub = editSession.AddOrderGuest("Alex", deliveryOrderStub);
-			var compoundItemStub = editSession.AddOrderCompoundItem(pizzaWithHam, deliveryOrderStub, guestStub, size);
-			var primaryComponentStub = editSession.AddPrimaryComponent(pizzaWithHam, deliveryOrderStub, compoundItemStub);
-			var secondaryComponentStub = editSession.AddSecondaryComponent(secondPizza, deliveryOrderStub, compoundItemStub);
+			var compoundItemStub = editSession.AddOrderCompoundItem(vegetarianPizza, deliveryOrderStub, guestStub, size);
+			var primaryComponentStub = editSession.AddPrimaryComponent(vegetarianPizza, deliveryOrderStub, compoundItemStub);
+			var secondaryComponentStub = editSession.AddSecondaryComponent(meatPizza, deliveryOrderStub, compoundItemStub);
 			editSession.AddOrderModifierItem(1, thinDough.Product, dough.ProductGroup, deliveryOrderStub, compoundItemStub);
 			editSession.AddOrderModifierItem(1, standartCheese.Product, cheese.ProductGroup, deliveryOrderStub, compoundItemStub);
 
@@ -127,10 +127,10 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			// Exactly one guest is expected: the one added to the delivery stub below the order.
 			Assert.AreEqual(1, submittedEntities.Get(deliveryOrderStub).Guests.Count);
 			Assert.AreEqual(submittedEntities.Get(guestStub), submittedEntities.Get(compoundItemStub).Guest);
-			Assert.AreEqual(pizzaWithHam, submittedEntities.Get(primaryComponentStub).Product);
-			Assert.AreEqual(secondPizza, submittedEntities.Get(secondaryComponentStub).Product);
+			Assert.AreEqual(vegetarianPizza, submittedEntities.Get(primaryComponentStub).Product);
+			Assert.AreEqual(meatPizza, submittedEntities.Get(secondaryComponentStub).Product);
 			// Unlike the table-order test, modifier costs are not part of this sum.
-			Assert.AreEqual(secondPizzaCost, submittedEntities.Get(primaryComponentStub).Cost + submittedEntities.Get(secondaryComponentStub).Cost);
+			Assert.AreEqual(expectedCost, submittedEntities.Get(primaryComponentStub).Cost + submittedEntities.Get(secondaryComponentStub).Cost);
 		}
 
 		[Test]
@@ -162,8 +162,8 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 
 			Assert.Throws<ArgumentOutOfRangeException>(() =>
 			{
-				var oci = editSession.AddOrderCompoundItem(product, order, guest, null);
-				editSession.AddOrderModifierItem(Guid.Empty, 1, product, null, PluginContext.Operations.GetOrderById(order.Id), oci);
+				var compoundItem = editSession.AddOrderCompoundItem(product, order, guest, null);
+				editSession.AddOrderModifierItem(Guid.Empty, 1, product, null, PluginContext.Operations.GetOrderById(order.Id), compoundItem);
 				PluginContext.Operations.SubmitChanges(adminCredentials, editSession);
 			});
 		}
@@ -179,8 +179,8 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 
 			Assert.Throws<ArgumentOutOfRangeException>(() =>
 			{
-				var oci = editSession.AddOrderCompoundItem(product, order, guest, null);
-				var primaryComponent = editSession.AddPrimaryComponent(Guid.Empty, product, order, oci);
+				var compoundItem = editSession.AddOrderCompoundItem(product, order, guest, null);
+				var primaryComponent = editSession.AddPrimaryComponent(Guid.Empty, product, order, compoundItem);
 				// If AddPrimaryComponent throws on its empty id, this call is never reached and
 				// the assert still passes.
 				editSession.AddOrderModifierItem(Guid.Empty, 1, product, null, PluginContext.Operations.GetOrderById(order.Id), primaryComponent);
