@@ -15,8 +15,7 @@ namespace Brarovo.Front.Model
                 throw new ArgumentNullException(nameof(comment));
             if (comment.Length > MaxCommentLength || comment.Trim().Length == 0)
                 throw new ArgumentOutOfRangeException(nameof(comment), "A comment is 1 to " + MaxCommentLength + " characters, not blank.");
-            var item = CommentableItem(orderId, itemId);
-            item.Comment = comment;
+            CommentableItem(orderId, itemId).Comment = comment;
         }
 
         public void DeleteComment(User user, Guid orderId, Guid itemId)
