@@ -38,7 +38,6 @@ namespace Brarovo.Front.Model
         public Guid? PriceCategoryId;
         public int? EstimatedGuestsCount;
         public Dictionary<string, string> ExternalData = new Dictionary<string, string>();
-        /// <summary>For a delivery order (which has no table): whom, where and when to deliver.</summary>
 
         public IEnumerable<OrderItem> ActiveItems => Items.Where(item => !item.IsDeleted);
 

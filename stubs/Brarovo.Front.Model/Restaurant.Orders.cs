@@ -188,7 +188,6 @@ namespace Brarovo.Front.Model
             return item;
         }
 
-        /// <summary>The price by size, else by the order's price category (or its section's when it has none).</summary>
         public OrderItem AddCompoundItem(User user, Guid orderId, Guid itemId, Guid productId, Guid guestId, Guid? sizeId, int course)
         {
             var product = Product(productId);
@@ -196,6 +195,7 @@ namespace Brarovo.Front.Model
             return AddProductItem(user, orderId, itemId, productId, 1, guestId, sizeId, course);
         }
 
+        /// <summary>The price by size, else by the order's price category (or its section's when it has none).</summary>
         public decimal Price(Order order, Product product, Guid? sizeId)
         {
             var sizePrice = SizePrice(product, sizeId);
