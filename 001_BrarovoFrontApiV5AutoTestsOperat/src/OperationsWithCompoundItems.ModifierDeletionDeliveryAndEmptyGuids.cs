@@ -53,8 +53,8 @@ namespace Brarovo.Front.Api.V5.AutoTests.Operations
             // Common-group modifiers such as dough and cheese are attached to the compound item
             // itself, not to a half. Splittable-group modifiers, such as the mayonnaise below, go
             // on a single component.
-            var primaryComponentModifierFlatDough = editSession.AddOrderModifierItem(1, modifierGroupFlatDough.Product, doughModifierGroup.ProductGroup, order, compoundItem);
-            var primaryComponentModifierStandardCheese = editSession.AddOrderModifierItem(1, modifierGroupStandardCheese.Product, cheeseModifierGroup.ProductGroup, order, compoundItem);
+            editSession.AddOrderModifierItem(1, modifierGroupFlatDough.Product, doughModifierGroup.ProductGroup, order, compoundItem);
+            editSession.AddOrderModifierItem(1, modifierGroupStandardCheese.Product, cheeseModifierGroup.ProductGroup, order, compoundItem);
             var secondaryComponentModifierMayo = editSession.AddOrderModifierItem(1, modifierGroupMayo.Product, modifiersModifierGroup.ProductGroup, order, secondaryComponent);
             var submitedEntities = operationService.SubmitChanges(adminCredentials, editSession);
             // The order is fetched again after submit so the delete works on its submitted state.

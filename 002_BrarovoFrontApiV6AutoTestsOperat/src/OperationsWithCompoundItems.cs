@@ -1031,8 +1031,8 @@ namespace Brarovo.Front.Api.V6.AutoTests.Operations
             var orderCompoundItemStub = editSession.AddOrderCompoundItem(vegetarianPizza, order, guest, vegetarianPizzaSize, OrderItemCourse.Main);
             var primaryComponentstub = editSession.AddPrimaryComponent(vegetarianPizza, order, orderCompoundItemStub);
             var secondaryComponentStub = editSession.AddSecondaryComponent(meatPizza, order, orderCompoundItemStub);
-            var doughModifierStub = editSession.AddOrderModifierItem(amount: 1, product: doughModifier.Product, productGroup: doughModifierGroup.ProductGroup, order: order, orderCompoundItem: orderCompoundItemStub);
-            var cheeseModifierStub = editSession.AddOrderModifierItem(amount: 1, product: cheeseModifier.Product, productGroup: cheeseModifierGroup.ProductGroup, order: order, orderCompoundItem: orderCompoundItemStub);
+            editSession.AddOrderModifierItem(amount: 1, product: doughModifier.Product, productGroup: doughModifierGroup.ProductGroup, order: order, orderCompoundItem: orderCompoundItemStub);
+            editSession.AddOrderModifierItem(amount: 1, product: cheeseModifier.Product, productGroup: cheeseModifierGroup.ProductGroup, order: order, orderCompoundItem: orderCompoundItemStub);
             var sourceModifierStub = editSession.AddOrderModifierItem(amount: 1, product: sourceModifier.Product, productGroup: sourceModifierGroup.ProductGroup, order: order, orderCompoundItemComponent: secondaryComponentStub);
             var entities = operationService.SubmitChanges(adminCredentials, editSession);
 

@@ -53,8 +53,8 @@ namespace Brarovo.Front.Api.V7.AutoTests.Operations
 			var compoundItem = editSession.AddOrderCompoundItem(vegetarianPizza, order, guest, size);
 			var primaryComponent = editSession.AddPrimaryComponent(vegetarianPizza, order, compoundItem);
 			var secondaryComponent = editSession.AddSecondaryComponent(meatPizza, order, compoundItem);
-			var thinDoughMod = editSession.AddOrderModifierItem(1, thinDough.Product, dough.ProductGroup, order, compoundItem);
-			var standartCheeseMod = editSession.AddOrderModifierItem(1, standartCheese.Product, cheese.ProductGroup, order, compoundItem);
+			editSession.AddOrderModifierItem(1, thinDough.Product, dough.ProductGroup, order, compoundItem);
+			editSession.AddOrderModifierItem(1, standartCheese.Product, cheese.ProductGroup, order, compoundItem);
 			// Mayo goes on the secondary component and is the item deleted below. Its cost is
 			// therefore left out of the sum compared at the end.
 			var mayoMod = editSession.AddOrderModifierItem(1, mayoModifier.Product, modifier.ProductGroup, order, secondaryComponent);
