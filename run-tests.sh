@@ -13,7 +13,7 @@ FRONT=stubs/Brarovo.Front/bin/Debug/net48/Brarovo.Front.exe
 
 dotnet build Brarovo.Front.ApiTests.slnx -nologo -v quiet || { echo "build failed"; exit 1; }
 
-for suite in 001_BrarovoFrontApiV5AutoTestsOperat 002_BrarovoFrontApiV6AutoTestsOperat 003_BrarovoFrontApiV7AutoTestsOperat; do
+for suite in Brarovo.Front.Api.V5.AutoTests Brarovo.Front.Api.V6.AutoTests Brarovo.Front.Api.V7.AutoTests; do
     mono "$FRONT" > "$RESULTS/$suite.front.log" 2>&1 &
     front=$!
     for _ in $(seq 50); do grep -q '^ready' "$RESULTS/$suite.front.log" && break; sleep 0.2; done
@@ -38,7 +38,7 @@ if os.path.exists(known_file):
 ns = {"t": "http://microsoft.com/schemas/VisualStudio/TeamTest/2010"}
 passed = failed = skipped = known_failed = 0
 bad = []
-suites = ["001_BrarovoFrontApiV5AutoTestsOperat", "002_BrarovoFrontApiV6AutoTestsOperat", "003_BrarovoFrontApiV7AutoTestsOperat"]
+suites = ["Brarovo.Front.Api.V5.AutoTests", "Brarovo.Front.Api.V6.AutoTests", "Brarovo.Front.Api.V7.AutoTests"]
 for suite in suites:
     trx = os.path.join(results, suite + ".trx")
     if not os.path.exists(trx):
