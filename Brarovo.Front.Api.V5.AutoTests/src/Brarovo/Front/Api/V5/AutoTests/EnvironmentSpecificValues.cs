@@ -150,11 +150,7 @@ namespace Brarovo.Front.Api.V5.AutoTests
 		public const string DoubleCheeseName = "Двойной сыр";
 		public const int DoubleCheeseDefaultAmount = 1;
 
-		/// <summary>
-		/// Same Guid as StandardCheeseId, so any lookup by this id finds the same entity as the
-		/// standard cheese.
-		/// </summary>
-		public static readonly Guid CervelatId = new Guid("91114594-E238-410B-98C3-D39EF752A48B");
+		public static readonly Guid CervelatId = new Guid("CEEF4678-3C73-4F75-95B5-F72CF5228982");
 		public const string CervelatName = "Сервелат";
 
 		public const string OnionName = "Лук";

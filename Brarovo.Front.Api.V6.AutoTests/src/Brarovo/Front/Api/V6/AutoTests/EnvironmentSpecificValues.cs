@@ -348,10 +348,6 @@ namespace Brarovo.Front.Api.V6.AutoTests
         /// </summary>
         public const int ThinPastryDefaultAmount = 1;
 
-        /// <summary>
-        /// StandardCheeseId and CervelatId hold the same Guid, so a lookup by this id cannot tell
-        /// the two apart.
-        /// </summary>
         public static readonly Guid StandardCheeseId = new Guid("91114594-E238-410B-98C3-D39EF752A48B");
         /// <summary>
         /// Name of the standard cheese, for StandardCheeseId above.
@@ -365,9 +361,9 @@ namespace Brarovo.Front.Api.V6.AutoTests
         public const int DoubleCheeseDefaultAmount = 1;
  
         // Почти колбаса. Ни ДРМ, ни РМС не додумалось до этого. Колбаса любительская называется.
-        public static readonly Guid CervelatId = new Guid("91114594-E238-410B-98C3-D39EF752A48B");
+        public static readonly Guid CervelatId = new Guid("CEEF4678-3C73-4F75-95B5-F72CF5228982");
         /// <summary>
-        /// Name of the cervelat, which shares its id with the standard cheese.
+        /// Name of the cervelat, for CervelatId above.
         /// </summary>
         public const string CervelatName = "Сервелат";
 
